@@ -1,0 +1,67 @@
+using System.Collections;
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.SceneManagement;
+using CatLib;
+using Spine.Unity;
+using UnityFramework;
+using XLua;
+
+public class ReviewStep : StepBase
+{
+    public QuestionData[] questionDatas;
+    /// <summary>
+    /// 当前题目编号
+    /// </summary>
+    public int CurSubject { get; private set; }
+
+    public override void Start()
+    {
+        // Assigned before base.Start so base start-up code already sees the review type.
+        gameType = ETOPICSTEP_TYPE.ReviewStep;
+        base.Start();
+    }
+
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+        StopAllCoroutines();
+    }
+
+    public override void BeginStep()
+    {
+        base.BeginStep();
+        UIIntent intent = new UIIntent(EUITYPE.ReviewStep);
+        intent.PutExtra("isSpecialProgress", isSpecialProgress);
+        intent.PutExtra("CurSubject", CurSubject);
+        // Needs questionDatas filled by InitData; a null array throws here.
+        intent.PutExtra("SubjectLen", questionDatas.Length);
+        intent.PutExtra("HadPassed", HadPassed);
+        intent.PutExtra("stepType", stepType);
+        intent.PutExtra("stepId", StepId);
+        UIManager.Instance.OpenUI(intent);
+        TransState(StateType.Init);
+        // IntoScene always follows Init at once within the same call.
+        this.TransState(StateType.IntoScene);
+    }
+
+    protected override void InitData()
+    {
+        questionDatas = GetQuestionData();
+    }
+
+    public override void Release()
+    {
+        base.Release();
+        UIManager.Instance.CloseUI(EUITYPE.ReviewStep, null);
+    }
+
+    //播放通过动画
+    protected override IEnumerator IeShowGameOver()
+    {
+        yield return base.IeShowGameOver();
+        // Finishes straight after the base animation, with no extra wait or game-over screen.
+        FinishStep();
+        yield return null;
+    }
+}

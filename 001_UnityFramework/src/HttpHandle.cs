@@ -99,7 +99,7 @@ namespace UnityFramework
         /// <summary>
         /// HTTP连接
         /// </summary>
-        public HttpHandle(string url, Callback<HttpHandle> onReceive, EHTTPACTIONHANDLETYPE handleType)
+        public HttpHandle(string url, Callback<HttpHandle> onReceive, EHTTPACTIONHANDLETYPE handleType = EHTTPACTIONHANDLETYPE.GetStringValue)
         {
             // Both dictionaries start empty rather than null, so Log can enumerate headers without
             // a null check unless a caller nulls them.

@@ -223,7 +223,7 @@ public static class ADVSystem
         Alert.Show(title, desc, btnlist, ()=>
         {
             AudioManager.Instance.StopSound();
-        }, onOpen: ()=>
+        }, LoadDoneCallback: ()=>
         {
             AudioManager.Instance.PlaySound("audio/upgrades", "OldUser_UpTips", false);
         });
@@ -274,13 +274,13 @@ public class ADVUpdateInfo
         var http = new HttpHandle(picUrl, (HttpHandle http) => {
 
             //下载后发现没有成功保存那么删除无效的网络图片
-            if (http.State== EHTTPHANDLESTATE.FILE && HasFileFromBase())
+            if (http.State== EHTTPHANDLESTATE.fail && HasFileFromBase())
             {
                 FileTool.DeleteFile(Define_Path.NetPicSavePath, GetPictureName());
             }
             finish?.Invoke();
 
-        },EHTTPACTIONHANDLETYPE.SUB);
+        },EHTTPACTIONHANDLETYPE.LoadFile);
 
         http.FileName = GetPictureName();
         http.Path = Define_Path.NetPicSavePath;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityFramework;
-using XMSchool;
-using XMTool;
 
 /// <summary>
 /// 玩家学习数据数据访问(local/net)

@@ -194,7 +194,7 @@ public class BaseInfo
     private void RequestPic(HttpHandle handle)
     {
         Texture2D tex;
-        if (handle!=null&&handle.State == EHTTPHANDLESTATE.DONE)
+        if (handle!=null&&handle.State == EHTTPHANDLESTATE.success)
         {
             tex = FileTool.LoadTextureFile(Define_Path.NetPicSavePath, handle.FileName);
             if (_loadPicCallBack.ContainsKey(handle.FileName))

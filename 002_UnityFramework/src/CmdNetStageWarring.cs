@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityFramework;
-using XMTool;
 
 /// <summary>
 /// 处理手机联网的状态提醒相关的操作
@@ -42,7 +41,7 @@ public class CmdNetStageWarring
     /// <returns>是否使用运营商网络</returns>
     public static bool CheckMobileNetwork()
     {
-        if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.ReachableViaCarrierDataNetwork)
+        if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.MobileNetwork)
         {
             return true;
         }
@@ -139,7 +138,7 @@ public class CmdNetStageWarring
     {
         // Only a switch from no network to carrier data warns. Moving from Wi-Fi to carrier data
         // shows nothing.
-        if (lastStage == ENETWORKTYPE.NotReachable && currentType == ENETWORKTYPE.ReachableViaCarrierDataNetwork)
+        if (lastStage == ENETWORKTYPE.NotReachable && currentType == ENETWORKTYPE.MobileNetwork)
         {
             if(!ProxyPlayer.Instance.NetDataSwitch)
             {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using DG;
 
 /// <summary>
 /// Follows a target horizontally at a fixed x offset and tweens orthographic size for zoom.

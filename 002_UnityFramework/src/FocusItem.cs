@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using System;
 using UnityEngine.EventSystems;
-using UnityEngine.UIExtendsions;
 
 /// <summary>
 /// Base for anything reachable by direction keys. Neighbours are found by screen-space angle and

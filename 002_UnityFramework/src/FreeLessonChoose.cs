@@ -119,7 +119,7 @@ public class FreeLessonChoose:UIBase
                 return;
             }
             // The clip is stored on ProxyPlayer so later screens can reuse the current music.
-            if (assetItem.AssetStage == EASSETSTAGE.SUCCESSED)
+            if (assetItem.AssetStage == EASSETSTAGE.LOAD_DONE)
             {
                 ProxyPlayer.Instance.curBGM = assetItem.AssetObjectDic[bgmName] as AudioClip;
                 AudioManager.Instance.PlayMusic(ProxyPlayer.Instance.curBGM);

@@ -650,7 +650,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     void FinishWordCardDownLoad(HttpHandle handle)
     {
-        if (handle.State == EHTTPHANDLESTATE.COMPLETED)
+        if (handle.State == EHTTPHANDLESTATE.success)
         {
             Debug.Log($"下载单词卡文件资源完成->{handle.FileName}->{handle.State}");
             wordcardDownloadCount--;
@@ -1059,7 +1059,7 @@ public class GameController : MonoBehaviour
             }
 
         }
-        else if (currentType == ENETWORKTYPE.WIFI)
+        else if (currentType == ENETWORKTYPE.Wifi)
         {
             netWorkAbleToLoad = true;
             UIManager.Instance.CloseUI(EUITYPE.Alert);
@@ -1120,7 +1120,7 @@ public class GameController : MonoBehaviour
                 btnInfoList.Add(alertBtnInfo1);
                 Alert.Show("当前网络不可用，请检查网络设置\r\n请确保网络通畅后重试", "", btnInfoList);
             }
-            else if (currentType == ENETWORKTYPE.WIFI)
+            else if (currentType == ENETWORKTYPE.Wifi)
             {
                 netWorkAbleToLoad = true;
                 item.BeginDownload();
@@ -1207,7 +1207,7 @@ public class GameController : MonoBehaviour
         // span since BeginStep.
         SetCanvasScaler(intent.StepData);
         stopwatch.Stop();
-        XMDebug.Log(XMDebug.COLOR.Cyan, CurrentGameIntent.StepData.Id, "加载时间", stopwatch.ElapsedMilliseconds + "ms");
+        XMDebug.Log(XMDebug.COLOR.CYAN, CurrentGameIntent.StepData.Id, "加载时间", stopwatch.ElapsedMilliseconds + "ms");
 
         BroadcastManager.Broadcast(EBROADCASTEVENT.STEP_LOAD_END);
         yield return null;

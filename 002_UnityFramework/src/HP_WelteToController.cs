@@ -17,6 +17,13 @@ public class HP_WelteToController : HomePage_FSM, IPointerClickHandler
         Greetings,//打招呼
     }
 
+    [Serializable]
+    public struct TimeRange
+    {
+        public float min;
+        public float max;
+    }
+
     private string _curAudioClipName;
     [SerializeField]
     private TimeRange _range;

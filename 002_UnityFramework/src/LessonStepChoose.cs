@@ -331,7 +331,7 @@ public class LessonStepChoose : UIBase
         Callback<AssetItem> callback = delegate (AssetItem assetItem)
         {
             if (assetItem == null) return;
-            if (assetItem.AssetStage == EASSETSTAGE.ASSET_LOADED_ALL)
+            if (assetItem.AssetStage == EASSETSTAGE.LOAD_DONE)
             {
                 ProxyPlayer.Instance.curBGM = assetItem.AssetObjectDic["BGM_Level1"] as AudioClip;
                 AudioManager.Instance.PlayMusic(ProxyPlayer.Instance.curBGM);

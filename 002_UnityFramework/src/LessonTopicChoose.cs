@@ -215,7 +215,7 @@ public class LessonTopicChoose : UIBase
                 return;
             }
 
-            if (assetItem.AssetStage == EASSETSTAGE.LOAD_SUCCESS)
+            if (assetItem.AssetStage == EASSETSTAGE.LOAD_DONE)
             {
                 guideAudios[0] = assetItem.AssetObjectDic[bgmNames[0]] as AudioClip;
                 guideAudios[1] = assetItem.AssetObjectDic[bgmNames[1]] as AudioClip;
@@ -311,7 +311,7 @@ public class LessonTopicChoose : UIBase
             {
                 if (topicIndex > 0 && _topicDatas[topicIndex - 1].StepType == STEP_TYPE.Review)
                 {
-                    GameController.Instance.BeginStep(_topicDatas[topicIndex - 1], _topicDatas[topicIndex - 1].StepDatas[0], null);
+                    GameController.Instance.BeginStep(_topicDatas[topicIndex - 1], _topicDatas[topicIndex - 1].StepDatas[0]);
                     BroadcastManager.Broadcast<bool>(1306, false);
                     UIManager.Instance.CloseUI(this);
                 }
@@ -620,7 +620,7 @@ public class LessonTopicChoose : UIBase
                 return;
             }
 
-            if (assetItem.AssetStage == EASSETSTAGE.LOAD_SUCCESS)
+            if (assetItem.AssetStage == EASSETSTAGE.LOAD_DONE)
             {
                 ProxyPlayer.Instance.curBGM = assetItem.AssetObjectDic[bgmName] as AudioClip;
                 AudioManager.Instance.PlayMusic(ProxyPlayer.Instance.curBGM);
@@ -870,7 +870,7 @@ public class LessonTopicChoose : UIBase
 
                 if (_topicDatas[typeIndex - 1].StepType == STEP_TYPE.Review)
                 {
-                    GameController.Instance.BeginStep(_topicDatas[typeIndex - 1], _topicDatas[typeIndex - 1].StepDatas[0], null);
+                    GameController.Instance.BeginStep(_topicDatas[typeIndex - 1], _topicDatas[typeIndex - 1].StepDatas[0]);
                     UIManager.Instance.CloseUI(this);
                     return;
                 }

@@ -121,7 +121,7 @@ public class LessonTopicItem : MonoBehaviour
     /// Sets the visuals directly as well, since isOn raises onValueChanged only when the value
     /// actually changes.
     /// </summary>
-    public void ActivateEdit(bool isActivate, bool isOn)
+    public void ActivateEdit(bool isActivate, bool isOn = false)
     {
         _selectCorner.SetActive(isActivate);
         _selectedToggle.interactable = isActivate;

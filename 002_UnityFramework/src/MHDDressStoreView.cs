@@ -1,8 +1,7 @@
-using com.selnotec.dravonia.UnityFramework;
-using com.selnotec.dravonia.UnityFramework.NetData;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityFramework;
 
 /// <summary>
 /// 兑换装扮视图

@@ -1,7 +1,7 @@
-using com.selnotec.dravonia.UnityFramework;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityFramework;
 
 /// <summary>
 /// 头像装扮

@@ -1,6 +1,6 @@
-using com.selnotec.dravonia.UnityFramework;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityFramework;
 
 /// <summary>
 /// 头像视图

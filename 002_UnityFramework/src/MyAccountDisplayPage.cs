@@ -215,7 +215,7 @@ public class MyAccountDisplayPage : MonoBehaviour
         Debug.Log("打开优惠券面板。");
 
         UIIntent intent = new UIIntent(EUITYPE.CouponListPage);
-        intent.PutExtra("style", CouponListStyleType.Normal);
+        intent.PutExtra("style", CouponListStyleType.Payment);
         intent.PutExtra("reset", false);
         UIManager.Instance.OpenUI(intent);
 

@@ -301,7 +301,7 @@ public class UserAccountInfo
                             {
                                 // Retry syncs only when there is no login exception and the
                                 // network is back; a pending exception is handled first.
-                                if (ProxyPlayer.Instance.LoginExceptionCode == LoginManager.LoginExceptionCode.NONE)
+                                if (ProxyPlayer.Instance.LoginExceptionCode == GetUserInfoResultCode.Success)
                                 {
                                     if (DeviceManager.Instance.NetworkState != ENETWORKTYPE.None)
                                     {

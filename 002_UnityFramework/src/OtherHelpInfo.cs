@@ -231,7 +231,7 @@ public class PictureBookDetails : BaseInfo
 
         // A failed download or a null handle invokes no callback, and _requestABCallback stays
         // set, so later calls keep joining it rather than retrying.
-        if (handle != null && handle.State == UnityFramework.EHTTPHANDLESTATE.SUCCESS)
+        if (handle != null && handle.State == UnityFramework.EHTTPHANDLESTATE.success)
         {
             byte[] bytes = UnityFramework.FileTool.ReadByte(handle.Path, handle.FileName);
             Debug.Log(bytes);

@@ -10,7 +10,7 @@ public class PartList : MonoBehaviour
     /// 题目部分列表
     /// </summary>
     [SerializeField]
-    public List<Part> Parts;
+    public List<PartBase> Parts;
 
     //部分对应subject数目
     public List<int> PartSubjectNums;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityFramework;
-using XMLog;
 
 /// <summary>
 /// Singleton that drives the purchase UI: it opens the web store page, starts the Alipay, WeChat
@@ -307,7 +306,7 @@ public class PayUIControler
 
         if (!CheckNetIfNoneToast()) return;
 
-        _curChannel = EPAYMENT_CHANNEL.LiaInter;
+        _curChannel = EPAYMENT_CHANNEL.AliPayInter;
 
         if (!ProxyPlayer.Instance.IsLogin)
         {

@@ -47,7 +47,7 @@ public class PaymentManager : MonoBehaviour, ISingleton
 
             bool succeed = true;
             Hashtable ht = new Hashtable();
-            if (http.State == EHTTPHANDLESTATE.SUCCESS)
+            if (http.State == EHTTPHANDLESTATE.success)
             {
                 ht = MiniJSON.jsonDecode(result) as Hashtable;
             }
@@ -308,9 +308,9 @@ public class PaymentManager : MonoBehaviour, ISingleton
     {
         try
         {
-            // Only an order still in UserRequest_Success is sent, so the same order is never
-            // requested from the server twice.
-            if (order.State != EPAYMENTORDER_STATE.UserRequest_Success)
+            // Only an order still in Init is sent, so the same order is never requested from the
+            // server twice.
+            if (order.State != EPAYMENTORDER_STATE.Init)
             {
                 order.ResultHandle(EPAYMENT_RESULT.PaymentStateErr);
                 return;
@@ -361,10 +361,10 @@ public class PaymentManager : MonoBehaviour, ISingleton
                 rs = EPAYMENT_RESULT.Unrealized;
             }
 
-            // A Success from sending only means the request went out, so the order stays in
-            // ServerRequest_Wait until the reply handler runs. The caller is told the send result
-            // either way.
-            if (rs == EPAYMENT_RESULT.Success)
+            // A ServerOrderInitSuccess from sending only means the request went out, so the order
+            // stays in ServerRequest_Wait until the reply handler runs. The caller is told the send
+            // result either way.
+            if (rs == EPAYMENT_RESULT.ServerOrderInitSuccess)
             {
                 order.State = EPAYMENTORDER_STATE.ServerRequest_Wait;
             }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
+using UnityFramework;
 
 /// <summary>
 /// Lets the user pick a phone brand and then swipe through that brand's permission setup images,

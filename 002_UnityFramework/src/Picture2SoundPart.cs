@@ -570,7 +570,7 @@ public class Picture2SoundPart : PartBase
 			.SetHotUpdate(true)
 			.SetFinishCallBack(delegate (AssetItem asset)
 			{
-				if (asset.AssetStage == EASSETSTAGE.NONE)
+				if (asset.AssetStage == EASSETSTAGE.LOAD_DONE)
 				{
 					// Clips are read by list position, so the order of the names above must stay
 					// fixed.

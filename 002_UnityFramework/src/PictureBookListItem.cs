@@ -77,7 +77,7 @@ public class PictureBookListItem : MonoBehaviour
 			this.catHead.gameObject.SetActive(false);
 			this.imgCover.texture = this._pbItemInfo.TextureCache;
 		}
-		if (this._pbItemInfo.ErecommendType == EUIPICBOOK_RECOMMEND_TYPE.NONE)
+		if (this._pbItemInfo.ErecommendType == RecommendInfo.ERECOMMENDTYPE.None)
 		{
 			this.imgTag.gameObject.SetActive(false);
 		}

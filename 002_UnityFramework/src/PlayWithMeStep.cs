@@ -788,7 +788,7 @@ public class PlayWithMeStep : StepBase
         AssetItem item = new AssetItem("audio/steptip", nameList.ToArray()).SetHotUpdate(true).SetFinishCallBack(
             (asset) =>
             {
-                if (asset.AssetStage == EASSETSTAGE.READY)
+                if (asset.AssetStage == EASSETSTAGE.LOAD_DONE)
                 {
                     // The clips are read by list position, so these indices must match the order
                     // in which names were added above.

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TinyTeam;
 
 /// <summary>
 /// Plays an animation, timed object activations and sounds once the two transforms come within

@@ -67,7 +67,7 @@ public class ProxyCoupon : ProxyBase
             Hashtable hashtable = new Hashtable();
             string body = CmdRequestData.Decode(http.Result);
             Debug.Log($"优惠券列表服务端数据->{body}");
-            if (http.State == EHTTPHANDLESTATE.FINISHED)
+            if (http.State == EHTTPHANDLESTATE.success)
             {
                 hashtable = MiniJSON.jsonDecode(body) as Hashtable ?? new Hashtable();
             }

@@ -4,7 +4,6 @@ using System.Collections;
 using UnityFramework;
 using UnityEngine;
 using DG.Tweening;
-using DG.Tweening.Core;
 
 public class ProxyPictureBook : ProxyBase
 {

@@ -686,7 +686,7 @@ public class ProxyPlayer : ProxyBase
     private void GetPrivacyPushValue(HttpHandle httpHandle)
     {
         XMDebug.Log("设置隐私推送开关回调", httpHandle.Result);
-        if (httpHandle.State == EHTTPHANDLESTATE.EHANDLE_DONE)
+        if (httpHandle.State == EHTTPHANDLESTATE.success)
         {
             Hashtable table = MiniJSON.jsonDecode(httpHandle.Result) as Hashtable;
             if (table != null)
@@ -1025,7 +1025,7 @@ public class ProxyPlayer : ProxyBase
             // With no network, this reports NetError and then still goes on to the login check
             // below. Only the first report for the id reaches the callbacks, because the entry is
             // removed on the first report.
-            if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.NoNet)
+            if (DeviceManager.Instance.NetworkState == ENETWORKTYPE.None)
             {
                 OnCheckPayedCallback(levelId, GetUserInfoResultCode.NetError, false);
             }

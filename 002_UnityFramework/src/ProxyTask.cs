@@ -44,7 +44,7 @@ public class ProxyTask : ProxyBase
     public void OnGetTaskList(HttpHandle handle)
     {
         Debug.Log(handle.Result);
-        if (handle.State != EHTTPHANDLESTATE.Success)
+        if (handle.State != EHTTPHANDLESTATE.success)
         {
             // Any state other than Success re-requests straight away with the same callback, and
             // this repeats on each failure.

@@ -2,8 +2,6 @@ using System.Collections;
 using UnityEngine;
 using DG.Tweening;
 using System;
-using CatLib;
-using Spine.Unity;
 using UnityFramework;
 using XLua;
 using UnityEngine.UI;

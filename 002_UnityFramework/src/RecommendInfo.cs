@@ -113,7 +113,7 @@ public class RecommendInfo
                 {
                     _loadPicCallBack.Add(fileName, callBack);
                     Debug.Log("下载图片："+url);
-                    HttpHandle handle = new HttpHandle(url, RequestPic, EHTTPACTIONHANDLETYPE.SL_DOWNLOAD);
+                    HttpHandle handle = new HttpHandle(url, RequestPic, EHTTPACTIONHANDLETYPE.LoadFile);
                     handle.FileName = fileName;
                     handle.Path = Define_Path.NetPicSavePath;
                     NetworkManager.Instance.HttpAction(handle);
@@ -124,7 +124,7 @@ public class RecommendInfo
                 // With no callback nothing is registered, so the download only fills the cache; if
                 // a request for the same file is already pending, a second one is still sent.
                 Debug.Log("下载图片：" + url);
-                HttpHandle handle = new HttpHandle(url, RequestPic, EHTTPACTIONHANDLETYPE.SL_DOWNLOAD);
+                HttpHandle handle = new HttpHandle(url, RequestPic, EHTTPACTIONHANDLETYPE.LoadFile);
                 handle.FileName = fileName;
                 handle.Path = Define_Path.NetPicSavePath;
                 NetworkManager.Instance.HttpAction(handle);
@@ -138,7 +138,7 @@ public class RecommendInfo
     /// </summary>
     private void RequestPic(HttpHandle handle)
     {
-        if (handle != null && handle.State == EHTTPHANDLESTATE.SL_SUCCESS)
+        if (handle != null && handle.State == EHTTPHANDLESTATE.success)
         {
             // The texture is read back from the saved file rather than from the response, and may
             // be null if loading fails; callers still get that null.

@@ -2,8 +2,6 @@ using System.Collections;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
-using CatLib;
-using Spine.Unity;
 using UnityFramework;
 using XLua;
 

@@ -805,9 +805,9 @@ public class SayPart : PartBase
                     UnityFramework.BroadcastManager.Broadcast(EventNames.GameStateChange, true);
                 }
             },false)
-            },onCloseCB:()=>
+            },closeHandler:()=>
             {
                 Time.timeScale = 0;
-            },maskClose:false);
+            },closeable:false);
     }
 }

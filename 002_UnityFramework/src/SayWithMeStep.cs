@@ -471,7 +471,7 @@ public class SayWithMeStep : StepBase
         // 如果有播放权限
         if (PlaySoundAble())
         {
-            if (stepType == STEP_TYPE.Ordinary || stepType == STEP_TYPE.Experience)
+            if (stepType == STEP_TYPE.Normal || stepType == STEP_TYPE.Experience)
             { UIIntent uiIntent = new UIIntent(EUITYPE.GameOver);
                 uiIntent.PutExtra("starBeforeSub", this.StarBeforeSub);
                 uiIntent.PutExtra("score", stepScore);

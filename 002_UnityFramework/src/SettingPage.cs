@@ -304,7 +304,7 @@ public class SettingPage : SettingSubPage
         var topicData = courseData.Topics;
         for (var i = 0; i < topicData.Length; i++)
         {
-            if (topicData[i].StepType == TopicStepType.StepWords)
+            if (topicData[i].StepType == STEP_TYPE.Normal)
             {
                 names.Add(topicData[i].StepDatas[0].Id.ToLower());
             }

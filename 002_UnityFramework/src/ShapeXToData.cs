@@ -76,7 +76,7 @@ public class ShapeXToData : UnityFramework.DataBasicXml
         _list = new List<Shapedata>();
 
         // Loads the file on construction; each child node is passed to DataToMyClass.
-        GetXmlFromPath("data", "shape", false);
+        GetXmlFromPath("shape");
     }
 
     protected override void DataToMyClass(XmlNode childxml)

@@ -6,7 +6,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityFramework;
 using XLua;
-using OptionTransform = OptionButton.OptionTransform;
 
 /// <summary>
 /// 声音 选 图部件
@@ -116,8 +115,8 @@ public class Sound2PicturePart : PartBase
         base.BeginPart(subjectNum);
         // Init must run before IntoScene so the answer, cards and clips are set up before the
         // scene plays.
-        TransState(PartBase.StateType.Init);
-        TransState(PartBase.StateType.IntoScene);
+        TransState(StateType.Init);
+        TransState(StateType.IntoScene);
     }
 
     /// <summary>
@@ -141,35 +140,35 @@ public class Sound2PicturePart : PartBase
         base.Init();
     }
 
-    public override void TransState(PartBase.StateType stateType, params object[] param)
+    public override void TransState(StateType stateType, params object[] param)
     {
         base.TransState(stateType, param);
 
         XMDebug.Log("切换状态", stateType);
         switch (stateType)
         {
-            case PartBase.StateType.Init:
+            case StateType.Init:
                 Init();
                 break;
-            case PartBase.StateType.IntoScene:
+            case StateType.IntoScene:
                 IntoScene();
                 break;
-            case PartBase.StateType.OutofScene:
+            case StateType.OutofScene:
                 OutofScene();
                 break;
-            case PartBase.StateType.Answer:
+            case StateType.Answer:
                 // Answer expects the answer string as the first parameter; a missing or non-string
                 // parameter throws here.
                 string ans = (string) param[0];
                 AnswerTolua(ans);
                 break;
-            case PartBase.StateType.Switch:
+            case StateType.Switch:
                 Switch();
                 break;
-            case PartBase.StateType.Finish:
+            case StateType.Finish:
                 Finish();
                 break;
-            case PartBase.StateType.Result:
+            case StateType.Result:
                 // Result expects a bool as the first parameter.
                 bool isRight = (bool) param[0];
                 Result(isRight);

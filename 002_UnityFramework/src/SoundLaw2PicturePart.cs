@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
 using XLua;
-using OptionTransform = OptionButton.OptionTransform;
 using Random = UnityEngine.Random;
 
 /// <summary>

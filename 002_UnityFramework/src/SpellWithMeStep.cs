@@ -8,8 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
 using XLua;
-using LitJson;
-using GameFramework;
 
 [System.Serializable]
 public class FloatEvent : UnityEvent<float> { }
@@ -1007,7 +1005,7 @@ public class SpellWithMeStep : StepBase
                                  assetNames.ToArray()
                              ).SetHotUpdate(true).SetFinishCallBack((asset) =>
                              {
-                                 if (asset.AssetStage == EASSETSTAGE.LOAD_COMPLETE)
+                                 if (asset.AssetStage == EASSETSTAGE.LOAD_DONE)
                                  {
                                      // Clips are read by position in AssetNameList, so the order
                                      // of assetNames above must stay correct, error,

@@ -520,6 +520,7 @@ public abstract class StepBase : StepBehaviour,IGuide
 public enum StateType
 {
     CENTER_START, TITLE, VIDEO, QUIZ, END, BOOM, TUTORIAL, MOVEOPTION,
+    Init, IntoScene, OutofScene, Switch, Answer, Result, Grade, LetterResult, WordResult, Finish,
 }
 
 /// <summary>

@@ -28,7 +28,7 @@ public class StepItem : UnityEngine.MonoBehaviour
     {
 
         enterBtn.onClick.AddListener(OnClick);
-        BroadcastManager.AddListener(Constants.UI_HANDLEABLE, SetHandleAble);
+        BroadcastManager.AddListener<bool>(Constants.UI_HANDLEABLE, SetHandleAble);
 
     }
 
@@ -47,7 +47,7 @@ public class StepItem : UnityEngine.MonoBehaviour
         SpriteRess = null;
         StepDatas = null;
         enterBtn.onClick.RemoveListener(OnClick);
-        BroadcastManager.RemoveListener(Constants.UI_HANDLEABLE, SetHandleAble);
+        BroadcastManager.RemoveListener<bool>(Constants.UI_HANDLEABLE, SetHandleAble);
     }
 
     protected virtual void SetState(ItemState state) {

@@ -1,4 +1,3 @@
-using GameBase;
 using System;
 using System.Collections.Generic;
 using System.Linq;

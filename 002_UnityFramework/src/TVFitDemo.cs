@@ -35,7 +35,7 @@ public class TVFitDemo : MonoBehaviour
 
     void LoadTVFitModuleDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.LOADDONE)
+        if (loadItem.AssetStage == EASSETSTAGE.LOAD_DONE)
         {
             // The instance is a copy of the prefab, so the loaded asset can be unloaded below.
             GameObject tvfitGo = Instantiate(loadItem.AssetObjectDic["TVFit"] as GameObject);

@@ -133,9 +133,8 @@ public class TaskLevelBonusItemData
         Status = isValid ? (RewardStatus)status : RewardStatus.Unknown;
         int rewardType;
         int.TryParse(hash["reward"].ToString(), out rewardType);
-        // This checks the reward number against RewardStatus, not RewardItemType, so only 0, 1, 2
-        // and -1 are taken as valid.
-        var isRewardValid = System.Enum.IsDefined(typeof(RewardStatus), rewardType);
+        // Values outside RewardItemType become Unknown.
+        var isRewardValid = System.Enum.IsDefined(typeof(RewardItemType), rewardType);
         RewardType = isRewardValid ? (RewardItemType)rewardType : RewardItemType.Unknown;
         int coinNum;
         int.TryParse(hash["coin"].ToString(), out coinNum);

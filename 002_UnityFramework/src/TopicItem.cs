@@ -81,16 +81,16 @@ public class TopicItem : MonoBehaviour
                 _state2Sprite.Add(stateSprites[i].state, stateSprites[i].sprite);
             }
         }
-        BroadcastManager.AddListener(Constants.UI_HANDLEABLE, SetHandleAble);
-        BroadcastManager.AddListener(EGameEvent.eGameEvent_Game_View, GetCustomEvent);
+        BroadcastManager.AddListener<bool>(Constants.UI_HANDLEABLE, SetHandleAble);
+        BroadcastManager.AddListener<string, object, object>(EGameEvent.eGameEvent_Game_View, GetCustomEvent);
     }
     /// <summary>
     /// 销毁通用组件
     /// </summary>
     private void OnDestroy()
     {
-        BroadcastManager.RemoveListener(Constants.UI_HANDLEABLE, SetHandleAble);
-        BroadcastManager.RemoveListener(EGameEvent.eGameEvent_Game_View, GetCustomEvent);
+        BroadcastManager.RemoveListener<bool>(Constants.UI_HANDLEABLE, SetHandleAble);
+        BroadcastManager.RemoveListener<string, object, object>(EGameEvent.eGameEvent_Game_View, GetCustomEvent);
         _state2Sprite = null;
 
         intoBtn.onClick.RemoveListener(OnClick);

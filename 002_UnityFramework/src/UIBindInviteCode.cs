@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityFramework;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using UnityFramework.Module;
 using System;
 
 /// <summary>
@@ -93,8 +92,8 @@ public class UIBindInviteCode : UIBase
 		UIManager.Instance.OpenUI(EUITYPE.TipWindow, delegate (UIBase ui) {
 			UITipWindow tipWindow = ui as UITipWindow;
 			if (tipWindow == null) return;
-			tipWindow.SetTipType(TipBgType.Normal);
-			tipWindow.SetContent(msg, cFontSize: 40);
+			tipWindow.SetTipType(TipBgType.tip_bg_3_3);
+			tipWindow.SetContent(msg, size: 40);
 			if (success) {
 				tipWindow.SetOkBtnClick(BindSuccessClick, "确定", 34);
 				tipWindow.SetCloseBtnClick(BindSuccessClick);

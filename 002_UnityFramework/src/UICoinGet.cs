@@ -3,7 +3,6 @@ using System.Collections;
 using UnityFramework;
 using UnityEngine.UI;
 using DG.Tweening;
-using UnityFramework.Module;
 
 /// <summary>
 /// Reward screen: six coins fly from a start point through a middle point to the counter, then the

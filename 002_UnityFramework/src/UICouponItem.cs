@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityFramework.Module;
 
 /// <summary>
 /// One coupon card; cards compare by their numeric value so a list can pick the largest.

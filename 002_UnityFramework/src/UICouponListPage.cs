@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
-using UnityFramework.Module;
 
 /// <summary>
 /// Where the coupon list was opened from; selects header art and whether cards show the use button.

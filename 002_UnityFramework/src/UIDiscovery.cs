@@ -386,7 +386,7 @@ public class UIDiscovery : UIBase
             return;
         }
 
-        tip.SetTipType(TipBgType.Normal);
+        tip.SetTipType(TipBgType.tip_bg_3_3);
         tip.SetContent("请升级您的安卓系统至5.0以上，\r\n才可参与活动哦", 40, TextAnchor.MiddleCenter);
         tip.SetOkBtnClick(() =>
         {

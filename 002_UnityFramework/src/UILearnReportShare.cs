@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UnityFramework;
-using Utility;
 
 /// <summary>
 /// Share block at the bottom of the report: shows the test date and, for logged-in users whose

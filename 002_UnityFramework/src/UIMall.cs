@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using OBVEVO.JSON;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;

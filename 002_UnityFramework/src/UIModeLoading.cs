@@ -182,52 +182,52 @@ public class UIModeLoading : UIBase
 			ReviewPage.SetActive(true);
 			TitleText.text = "Review 复习巩固";
 			// audioClip needs at least eight entries, since indices 0 to 7 are used.
-			AudioManager.Instance.PlaySound(audioClip[5], isLoop: false);
+			AudioManager.Instance.PlaySound(audioClip[5], playTimes: 1);
 			return;
 		}
-		// Step types other than Teach and Experience, and unmatched topics, leave all pages hidden
+		// Step types other than Normal and Experience, and unmatched topics, leave all pages hidden
 		// and the title empty.
 		switch (stepType)
 		{
-		case STEP_TYPE.Teach:
+		case STEP_TYPE.Normal:
 		case STEP_TYPE.Experience:
 			switch (topicStepType)
 			{
 			case ETOPICSTEP_TYPE.FunAnimation:
 				FunAnimationPage.SetActive(true);
 				TitleText.text = "Story 情景动画";
-				AudioManager.Instance.PlaySound(audioClip[0], isLoop: false);
+				AudioManager.Instance.PlaySound(audioClip[0], playTimes: 1);
 				break;
 			case ETOPICSTEP_TYPE.Classroom:
 				ClassroomPage.SetActive(true);
 				TitleText.text = "Video 互动课堂";
-				AudioManager.Instance.PlaySound(audioClip[1], isLoop: false);
+				AudioManager.Instance.PlaySound(audioClip[1], playTimes: 1);
 				break;
 			case ETOPICSTEP_TYPE.PlayWithMe:
 			case ETOPICSTEP_TYPE.PracticeStep:
 				PlayWithMePage.SetActive(true);
 				TitleText.text = "Practice 趣味练习";
-				AudioManager.Instance.PlaySound(audioClip[2], isLoop: false);
+				AudioManager.Instance.PlaySound(audioClip[2], playTimes: 1);
 				break;
 			case ETOPICSTEP_TYPE.SayWithMe:
 				SayWithMePage.SetActive(true);
 				TitleText.text = "Speaking 口语趣读";
-				AudioManager.Instance.PlaySound(audioClip[3], isLoop: false);
+				AudioManager.Instance.PlaySound(audioClip[3], playTimes: 1);
 				break;
 			case ETOPICSTEP_TYPE.WriteWithMe:
 				WriteWithMePage.SetActive(true);
 				TitleText.text = "Writing 书写练习";
-				AudioManager.Instance.PlaySound(audioClip[4], isLoop: false);
+				AudioManager.Instance.PlaySound(audioClip[4], playTimes: 1);
 				break;
 			case ETOPICSTEP_TYPE.SpellWithMe:
 				SpellWithMePage.SetActive(true);
 				TitleText.text = "Spelling 拼读练习";
-				AudioManager.Instance.PlaySound(audioClip[6], isLoop: false);
+				AudioManager.Instance.PlaySound(audioClip[6], playTimes: 1);
 				break;
 			case ETOPICSTEP_TYPE.ReStudy:
 				ReStudyPage.SetActive(true);
 				TitleText.text = "Warm up 磨耳朵";
-				AudioManager.Instance.PlaySound(audioClip[7], isLoop: false);
+				AudioManager.Instance.PlaySound(audioClip[7], playTimes: 1);
 				break;
 			}
 			break;

@@ -1,9 +1,8 @@
-using com.selnotec.dravonia.UnityFramework;
-using com.selnotec.dravonia.UnityFramework.NetData;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityFramework;
 
 /// <summary>
 /// 我的头像装扮

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using com.selnotec.dravonia.UnityFramework;
+using UnityFramework;
 using System;
 
 public class UIParentLock : UIBase

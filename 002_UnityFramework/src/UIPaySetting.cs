@@ -5,7 +5,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
-using XMSDK.Algorithms.Cryptography;
 using ZXing.QrCode;
 
 /// <summary>
@@ -186,7 +185,7 @@ public class UIPaySetting : UIBase
         {
             // Only the best coupon is considered; if it is not valid, no coupon is applied even if
             // a lower one is.
-            if (selected.status == CouponState.Valid)
+            if (selected.status == CouponStatusType.Usable)
             {
                 _curUseCoupon = selected;
             }
@@ -329,7 +328,7 @@ public class UIPaySetting : UIBase
             return;
         }
 
-        OnPayBtnClick(EPAYMENT_CHANNEL.LiaInter);
+        OnPayBtnClick(EPAYMENT_CHANNEL.AliPayInter);
     }
     void OnWxInterClick()
     {
@@ -405,7 +404,7 @@ public class UIPaySetting : UIBase
         string umengEvent = "";
         switch (channel)
         {
-            case EPAYMENT_CHANNEL.LiaInter:
+            case EPAYMENT_CHANNEL.AliPayInter:
                 umengEvent = "zfbInter";
                 break;
             case EPAYMENT_CHANNEL.WXInter:
@@ -497,7 +496,7 @@ public class UIPaySetting : UIBase
         Debug.Log("优惠券界面关闭->" + coupon);
         // A non-valid choice, such as choosing no coupon, clears the coupon and shows the full
         // present price.
-        if (coupon.status == CouponState.Valid)
+        if (coupon.status == CouponStatusType.Usable)
         {
             _curUseCoupon = coupon;
             couponNone.gameObject.SetActive(false);

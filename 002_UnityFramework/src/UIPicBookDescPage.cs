@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using UnityFramework;
 
 public class UIPicBookDescPage : UIBase

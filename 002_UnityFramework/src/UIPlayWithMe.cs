@@ -138,7 +138,7 @@ public class UIPlayWithMe : UIBase
                 AssetItem asset = new AssetItem("ui/playwithme", "uipartprogress").SetHotUpdate(true).SetFinishCallBack(
                     (AssetItem item) =>
                     {
-                        if (item.AssetStage == EASSETSTAGE.FINISH)
+                        if (item.AssetStage == EASSETSTAGE.LOAD_DONE)
                         {
                             Instantiate(item.AssetObjectDic[item.AssetNameList[0]] as GameObject,this.transform).GetComponent<UIPartProgress>().Init(ETOPICSTEP_TYPE.PlayWithMe, (string[])stepgroup);
                             ResourcesManager.Instance.UnLoad(item);

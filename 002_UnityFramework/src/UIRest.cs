@@ -171,7 +171,7 @@ public class UIRest : UIBase, IPointerClickHandler
         {
             return;
         }
-        if (item.AssetStage == EASSETSTAGE.ASSETOBJRCT_LOADED)
+        if (item.AssetStage == EASSETSTAGE.LOAD_DONE)
         {
             UnityEngine.Object bgmObject;
             if (item.AssetObjectDic.TryGetValue("BGM_Rest", out bgmObject))

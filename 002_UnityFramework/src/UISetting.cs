@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using EldaTo.UILayouter;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -298,7 +297,7 @@ public class UISetting : UIBase
             if (!ProxyPlayer.Instance.IsLogin)
             {
                 _pageObjects[_currentDisplayIndex]?.SetActive(false);
-                ShowLoginPage(index == 0 ? LoginPageEnterType.MyAccount : LoginPageEnterType.UserReport);
+                ShowLoginPage(index == 0 ? LoginPageEnterType.MyAccountBtn : LoginPageEnterType.ReportBtn);
                 _currentDisplayIndex = index;
                 return;
             }

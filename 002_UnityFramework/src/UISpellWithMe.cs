@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
-using Spine;
-using UnityFramework.Runtime.Extension;
 
 /// <summary>
 /// Spelling practice page; the shared step bar (exit, next, progress) lives in uiStepCommon, and

@@ -93,7 +93,7 @@ public class UIStoryLineVideo : UIBase
 
     private void LoadStoryLineDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.LOAD)
+        if (loadItem.AssetStage == EASSETSTAGE.LOAD_DONE)
         {
             // Takes the first asset name only; the bundle is unloaded right after, with the clip
             // reference already held.

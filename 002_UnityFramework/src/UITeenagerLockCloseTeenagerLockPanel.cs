@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityFramework;
-using PelvaLio;
 
 /// <summary>
 /// Panel for when youth mode is on: from the main menu the user either turns it off with the

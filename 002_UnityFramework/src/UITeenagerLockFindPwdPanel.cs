@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityFramework;
-using PelvaLio;
 
 public class UITeenagerLockFindPwdPanel : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityFramework;
-using PelvaLio;
 
 /// <summary>
 /// Panel for when youth mode is off: main menu, then set a four-digit password and confirm it to

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SimpleJson;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -141,7 +140,7 @@ public class UITitleBonus : UIBase
 
         BroadcastManager.AddListener(CustomEvent.TaskLevelInfoUpdate, OnTaskLevelInfoUpdate);
         BroadcastManager.AddListener(CustomEvent.TaskLevelBonusInfoUpdate, OnTaskLevelBonusInfoUpdate);
-        BroadcastManager.AddListener<string, object, object>(CustomEvent.CustomEvent, OnCustomEvent);
+        BroadcastManager.AddListener<string, object, object>(1308, OnCustomEvent);
         BroadcastManager.AddListener<bool>(CustomEvent.LoginDone, OnLoginDone);
         BroadcastManager.AddListener<bool>(CustomEvent.UpdateArchiveResult, OnUpdateArchiveResult);
     }
@@ -153,7 +152,7 @@ public class UITitleBonus : UIBase
         
         BroadcastManager.RemoveListener(CustomEvent.TaskLevelInfoUpdate, OnTaskLevelInfoUpdate);
         BroadcastManager.RemoveListener(CustomEvent.TaskLevelBonusInfoUpdate, OnTaskLevelBonusInfoUpdate);
-        BroadcastManager.RemoveListener<string, object, object>(CustomEvent.CustomEvent, OnCustomEvent);
+        BroadcastManager.RemoveListener<string, object, object>(1308, OnCustomEvent);
         BroadcastManager.RemoveListener<bool>(CustomEvent.LoginDone, OnLoginDone);
         BroadcastManager.RemoveListener<bool>(CustomEvent.UpdateArchiveResult, OnUpdateArchiveResult);
     }

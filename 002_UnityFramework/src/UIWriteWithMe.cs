@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
-using Spine.Unity;
-using UnityFramework.Runtime.Extension;
 
 /// <summary>
 /// Writing practice page. It sets no progress, group or card type, so its analytics labels never

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Tcp;
 using System;
 using UnityEngine.Networking;
 using UnityFramework;

@@ -105,7 +105,7 @@ public class WordCastleWord : RecommendInfo
                         else
                         {
                             _loadAudioCallBack.Add(voicename, callback);
-                            audioHttpHandle = new HttpHandle(VoiceUrl, LoadDoneCallback, EHTTPACTIONHANDLETYPE.GET);
+                            audioHttpHandle = new HttpHandle(VoiceUrl, LoadDoneCallback, EHTTPACTIONHANDLETYPE.LoadFile);
                             audioHttpHandle.FileName = voicename;
                             audioHttpHandle.Path = ProxyWordCastle.NetAudioSavePath;
                             NetworkManager.Instance.HttpAction(audioHttpHandle);
@@ -115,7 +115,7 @@ public class WordCastleWord : RecommendInfo
                     {
                         // Without a callback nothing is registered, so a completed download here
                         // reports to no one.
-                        audioHttpHandle = new HttpHandle(VoiceUrl, LoadDoneCallback, EHTTPACTIONHANDLETYPE.GET);
+                        audioHttpHandle = new HttpHandle(VoiceUrl, LoadDoneCallback, EHTTPACTIONHANDLETYPE.LoadFile);
                         audioHttpHandle.FileName = voicename;
                         audioHttpHandle.Path = ProxyWordCastle.NetAudioSavePath;
                         NetworkManager.Instance.HttpAction(audioHttpHandle);
@@ -136,7 +136,7 @@ public class WordCastleWord : RecommendInfo
     /// </summary>
     void LoadDoneCallback(HttpHandle handle)
     {
-        if (handle != null && handle.State == EHTTPHANDLESTATE.DONE)
+        if (handle != null && handle.State == EHTTPHANDLESTATE.success)
         {
             if (_loadAudioCallBack.ContainsKey(handle.FileName))
             {

@@ -163,7 +163,7 @@ public class WordData : System.IDisposable
                  delegate (AssetItem asset)
                  {
                      Object obj;
-                     if (asset.AssetStage == EASSETSTAGE.ASSETSTAGE_LOADED &&
+                     if (asset.AssetStage == EASSETSTAGE.LOAD_DONE &&
                          asset.AssetObjectDic.TryGetValue(Audio2Name.ToLower(), out obj) &&
                          obj != null)
                      {
@@ -219,7 +219,7 @@ public class WordData : System.IDisposable
             type = (int)item.CurrentCustomParameter1();
         }
 
-        if (item.AssetStage == EASSETSTAGE.ASSETSTAGE_LOADED)
+        if (item.AssetStage == EASSETSTAGE.LOAD_DONE)
         {
             Object obj = null;
             if (type == 1)

@@ -230,7 +230,7 @@ public class WriteLetterControl
 
     private IEnumerator InitStrokeState(WriteLetterStrokeItem strokeItem)
     {
-        if (strokeItem.Type == StrokeType.Point)
+        if (strokeItem.Type == WriteStrokeType.Point)
         {
             moveTargetIcon.transform.localPosition = strokeItem.pathList[0];
             moveTargetIcon.transform.eulerAngles = new Vector3(0, 0, 0);

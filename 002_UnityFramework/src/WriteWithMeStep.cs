@@ -303,7 +303,7 @@ public class WriteWithMeStep : StepBase
         {
             // The count only drops on a loaded asset, so a failed load keeps the loop below
             // waiting.
-            if (asset.AssetStage == EASSETSTAGE.ASSET_RES_INITED)
+            if (asset.AssetStage == EASSETSTAGE.LOAD_DONE)
             {
                 tipAudioClip = (AudioClip)asset.AssetObjectDic["Trace_the_letter"];
                 _needLoadResCount--;

@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Text content for one controller state. isTween is not used.
+/// </summary>
+[Serializable]
+public class TextValueControllerValue
+{
+    [SerializeField]
+    public string text;
+
+    public bool CopyFromComponent(Component target)
+    {
+        text = ((Text)target).text;
+        return true;
+    }
+
+    public bool PasteToComponent(Component target, bool isTween)
+    {
+        ((Text)target).text = text;
+        return true;
+    }
+}

@@ -1,0 +1,35 @@
+// Stands in for the game's server: one stored account, guest or signed in.
+using System.Collections.Generic;
+
+namespace GameServer
+{
+    /// <summary>
+    /// Records are kept as the game sent them: a step record under its step id with the fields of
+    /// info/setRecord, a topic record under its topic id with the fields of info/setTopicRecord.
+    /// There is no paid flag: nothing here can make an account paid.
+    /// </summary>
+    public class Account
+    {
+        public string Uid;
+        public bool Guest;
+        public string DeviceId = "";
+        public string LoginMode = "";
+        public string LoginName = "";
+        public string PAuth = "";
+        public string Nick = "";
+        public string Birthday = "";
+        public string Sex = "1";
+        public string UserIcon = "1";
+        public string HeadDress = "1";
+        public int Privacy = 1;
+        public int Coins;
+        public int WordNum;
+        public int SentenceNum;
+        public bool FirstShareBonusGot;
+        public List<string> BonusTopics = new List<string>();
+        public Dictionary<string, Dictionary<string, string>> Steps = new Dictionary<string, Dictionary<string, string>>();
+        public Dictionary<string, Dictionary<string, string>> Topics = new Dictionary<string, Dictionary<string, string>>();
+        /// <summary>Uploaded answer recordings, base64 by file name.</summary>
+        public Dictionary<string, string> Audio = new Dictionary<string, string>();
+    }
+}

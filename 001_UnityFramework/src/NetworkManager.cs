@@ -108,7 +108,9 @@ namespace UnityFramework
                     {
                         thread.Abort();
                     }
-                    catch (ThreadAbortException ex)
+                    // .NET has no Thread.Abort and throws PlatformNotSupportedException; the
+                    // thread has finished its handle by now, so it is only logged.
+                    catch (Exception ex) when (ex is ThreadAbortException || ex is PlatformNotSupportedException)
                     {
                         Debug.Log(ex.Message);
                     }

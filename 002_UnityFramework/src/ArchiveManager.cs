@@ -917,7 +917,8 @@ public class ArchiveManager : ISingleton
             nextThreadAble = false;
             // The previous thread has already signalled completion by this point, so this only
             // stops a thread that is still unwinding after its callback.
-            aliveThread?.Abort();
+            // .NET has no Thread.Abort (PlatformNotSupportedException), so there it is skipped.
+            try { aliveThread?.Abort(); } catch (PlatformNotSupportedException) { }
             ThreadData  thread = threadDatas.Dequeue();                       //1.开启分线程
             Thread t = new Thread(StartThread);
             aliveThread = t;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: VideoPlayer and VideoClip as plain state. Nothing decodes or
-// draws: a played video is playing until its clip's length has passed on game time (a URL video
+// draws: a played video is playing until its clip's length has passed on unscaled game time, as a video
+// plays on while timeScale is 0 (a URL video
 // until the next frame), then it stops and raises loopPointReached. VideoPlayer is a Behaviour in
 // Unity; here it is a MonoBehaviour so that the player loop gives it the frames that end playback.
 using System;
@@ -42,13 +43,13 @@ namespace UnityEngine.Video
         {
             if (_paused)
             {
-                _startTime += Time.time - _pausedAt;
+                _startTime += Time.unscaledTime - _pausedAt;
                 _paused = false;
                 return;
             }
             if (_playing) return;
             _playing = true;
-            _startTime = Time.time;
+            _startTime = Time.unscaledTime;
             _startFrame = Time.frameCount;
         }
 
@@ -56,7 +57,7 @@ namespace UnityEngine.Video
         {
             if (!_playing || _paused) return;
             _paused = true;
-            _pausedAt = Time.time;
+            _pausedAt = Time.unscaledTime;
         }
 
         public void Stop()
@@ -68,7 +69,7 @@ namespace UnityEngine.Video
         private void Update()
         {
             if (!_playing || _paused || Time.frameCount <= _startFrame) return;
-            if (Time.time - _startTime < Length - 1e-5) return;
+            if (Time.unscaledTime - _startTime < Length - 1e-5) return;
             _playing = false;
             loopPointReached?.Invoke(this);
         }

@@ -6,8 +6,9 @@ namespace UnityFramework
 {
     /// <summary>
     /// Listeners keyed by a ushort code, with none to three typed arguments. A broadcast reaches the
-    /// listeners registered under its code with the same argument types; one registered with other
-    /// types is reported and skipped.
+    /// listeners registered under its code; where their argument types differ from the broadcast's,
+    /// the arguments are handed on when the listeners' parameters take them (missing trailing ones
+    /// as their defaults), else the broadcast is reported and skipped.
     /// </summary>
     public static class BroadcastManager
     {
@@ -93,7 +94,7 @@ namespace UnityFramework
             if (callback != null)
                 callback();
             else
-                LogMismatch(code, d);
+                Dispatch(code, d, new object[0]);
         }
 
         public static void Broadcast<T>(ushort code, T arg1)
@@ -105,7 +106,7 @@ namespace UnityFramework
             if (callback != null)
                 callback(arg1);
             else
-                LogMismatch(code, d);
+                Dispatch(code, d, new object[] { arg1 });
         }
 
         public static void Broadcast<T, U>(ushort code, T arg1, U arg2)
@@ -117,7 +118,7 @@ namespace UnityFramework
             if (callback != null)
                 callback(arg1, arg2);
             else
-                LogMismatch(code, d);
+                Dispatch(code, d, new object[] { arg1, arg2 });
         }
 
         public static void Broadcast<T, U, V>(ushort code, T arg1, U arg2, V arg3 = default(V))
@@ -129,7 +130,7 @@ namespace UnityFramework
             if (callback != null)
                 callback(arg1, arg2, arg3);
             else
-                LogMismatch(code, d);
+                Dispatch(code, d, new object[] { arg1, arg2, arg3 });
         }
 
         /// <summary>
@@ -141,7 +142,46 @@ namespace UnityFramework
             Broadcast<string, object, object>(code, eventName, param1, param2);
         }
 
+        /// <summary>
+        /// A broadcast with its arguments in an array (none, for example).
+        /// </summary>
+        public static void Broadcast(ushort code, params object[] args)
+        {
+            Delegate d = Get(code);
+            if (d != null)
+                Dispatch(code, d, args);
+        }
+
         #endregion
+
+        private static void Dispatch(ushort code, Delegate d, object[] args)
+        {
+            System.Reflection.ParameterInfo[] ps = d.GetType().GetMethod("Invoke").GetParameters();
+            if (args.Length > ps.Length)
+            {
+                LogMismatch(code, d);
+                return;
+            }
+            object[] values = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++)
+            {
+                Type type = ps[i].ParameterType;
+                values[i] = i < args.Length ? args[i] : (type.IsValueType ? Activator.CreateInstance(type) : null);
+                if (values[i] == null ? type.IsValueType : !type.IsInstanceOfType(values[i]))
+                {
+                    LogMismatch(code, d);
+                    return;
+                }
+            }
+            try
+            {
+                d.DynamicInvoke(values);
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+        }
 
         private static void Add(ushort code, Delegate handler)
         {

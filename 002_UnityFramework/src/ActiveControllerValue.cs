@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 [Serializable]
-public class ActiveControllerValue
+public class ActiveControllerValue : ControllerValue
 {
     [SerializeField]
     public bool isActive;
@@ -11,7 +11,7 @@ public class ActiveControllerValue
     /// <summary>
     /// Uses activeSelf, so an object hidden only by an inactive parent still records true.
     /// </summary>
-    public bool CopyFromComponent(Component target)
+    public override bool CopyFromComponent(Component target)
     {
         isActive = target.transform.gameObject.activeSelf;
         return true;
@@ -21,7 +21,7 @@ public class ActiveControllerValue
     /// isTween is not used, and the change applies at once. The exception is printed and then
     /// rethrown to the caller.
     /// </summary>
-    public bool PasteToComponent(Component target, bool isTween)
+    public override bool PasteToComponent(Component target, bool isTween)
     {
         try
         {

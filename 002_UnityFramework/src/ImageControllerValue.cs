@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Image sprite and colour for one controller state. isTween is not used.
 /// </summary>
 [Serializable]
-public class ImageControllerValue
+public class ImageControllerValue : ControllerValue
 {
     [SerializeField]
     public Sprite sprite;
@@ -14,7 +14,7 @@ public class ImageControllerValue
     [SerializeField]
     public Color color;
 
-    public bool CopyFromComponent(Component target)
+    public override bool CopyFromComponent(Component target)
     {
         Image image = (Image)target;
         sprite = image.sprite;
@@ -22,7 +22,7 @@ public class ImageControllerValue
         return true;
     }
 
-    public bool PasteToComponent(Component target, bool isTween)
+    public override bool PasteToComponent(Component target, bool isTween)
     {
         Image image = (Image)target;
         image.sprite = sprite;

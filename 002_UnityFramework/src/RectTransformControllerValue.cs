@@ -6,7 +6,7 @@ using UnityEngine;
 /// change applies at once.
 /// </summary>
 [Serializable]
-public class RectTransformControllerValue
+public class RectTransformControllerValue : ControllerValue
 {
     [SerializeField]
     public Vector2 anchoredPosition;
@@ -20,7 +20,7 @@ public class RectTransformControllerValue
     [SerializeField]
     public Vector3 localScale;
 
-    public bool CopyFromComponent(Component target)
+    public override bool CopyFromComponent(Component target)
     {
         RectTransform rect = (RectTransform)target;
         anchoredPosition = rect.anchoredPosition;
@@ -30,7 +30,7 @@ public class RectTransformControllerValue
         return true;
     }
 
-    public bool PasteToComponent(Component target, bool isTween)
+    public override bool PasteToComponent(Component target, bool isTween)
     {
         RectTransform rect = (RectTransform)target;
         rect.anchoredPosition = anchoredPosition;

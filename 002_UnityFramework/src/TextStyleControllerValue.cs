@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Text look for one controller state: colour, size and style. isTween is not used.
 /// </summary>
 [Serializable]
-public class TextStyleControllerValue
+public class TextStyleControllerValue : ControllerValue
 {
     [SerializeField]
     public Color color;
@@ -17,7 +17,7 @@ public class TextStyleControllerValue
     [SerializeField]
     public FontStyle fontStyle;
 
-    public bool CopyFromComponent(Component target)
+    public override bool CopyFromComponent(Component target)
     {
         Text text = (Text)target;
         color = text.color;
@@ -26,7 +26,7 @@ public class TextStyleControllerValue
         return true;
     }
 
-    public bool PasteToComponent(Component target, bool isTween)
+    public override bool PasteToComponent(Component target, bool isTween)
     {
         Text text = (Text)target;
         text.color = color;

@@ -6,18 +6,18 @@ using UnityEngine.UI;
 /// Text content for one controller state. isTween is not used.
 /// </summary>
 [Serializable]
-public class TextValueControllerValue
+public class TextValueControllerValue : ControllerValue
 {
     [SerializeField]
     public string text;
 
-    public bool CopyFromComponent(Component target)
+    public override bool CopyFromComponent(Component target)
     {
         text = ((Text)target).text;
         return true;
     }
 
-    public bool PasteToComponent(Component target, bool isTween)
+    public override bool PasteToComponent(Component target, bool isTween)
     {
         ((Text)target).text = text;
         return true;

@@ -7,18 +7,18 @@ using UnityEngine.UI;
 /// change. isTween is not used.
 /// </summary>
 [Serializable]
-public class ToggleOnControllerValue
+public class ToggleOnControllerValue : ControllerValue
 {
     [SerializeField]
     public bool isOn;
 
-    public bool CopyFromComponent(Component target)
+    public override bool CopyFromComponent(Component target)
     {
         isOn = ((Toggle)target).isOn;
         return true;
     }
 
-    public bool PasteToComponent(Component target, bool isTween)
+    public override bool PasteToComponent(Component target, bool isTween)
     {
         ((Toggle)target).isOn = isOn;
         return true;

@@ -94,7 +94,8 @@ public enum EProtocol : ushort
     OnNetWorkStateChanged = (ushort)UnityFramework.ENotifyID.network_state_change,
     DeviceWebViewClose = (ushort)UnityFramework.ENotifyID.system_event_webview_closed,
     RefreshCoin = (ushort)EventID.GameInfo_CoinTotal,
-    FirstChange = 1324,
+    // The bind prompt's dismissal ends GameManager.IBindAccount's wait for the bind-login result.
+    FirstChange = XMMiniSdkManager.STR_CallBackBindLogin,
 }
 
 public enum EHomeUIEvent : ushort

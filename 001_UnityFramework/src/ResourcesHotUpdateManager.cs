@@ -140,7 +140,7 @@ public class ResourcesHotUpdateManager : ISingleton
     public ResourcesHotUpdateDownloadItem DownloadLocalHotResources(string fileName, string relativePath, string savePath)
     {
         string folder = relativePath.Substring(0, relativePath.LastIndexOf('/') + 1);
-        return new ResourcesHotUpdateDownloadItem(_loadPath + folder + fileName, savePath);
+        return new ResourcesHotUpdateDownloadItem(_loadPath + folder + Path.GetFileName(fileName), savePath);
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ namespace UnityFramework
 {
     /// <summary>
     /// Base of every screen. UIManager calls: OnCreate once when the screen is loaded; on opening
-    /// GetIntentHandle with the intent, OnVisible, then AppearAnimation runs; OnPause when another
+    /// OnVisible, GetIntentHandle with the intent, then AppearAnimation runs; OnPause when another
     /// screen opens over it and OnResume when that one closes; on closing DisappearAnimation, then
     /// OnStop; OnDestroy when its object is destroyed; OnBackPressed on the back key while it is
     /// on top. Input handlers check _handelAble, which is on again each time the screen opens.
@@ -68,8 +68,13 @@ namespace UnityFramework
         internal void Open(UIIntent intent)
         {
             _handelAble = true;
-            GetIntentHandle(intent);
+            // Screens add their listeners in OnVisible, and reading the intent may fire them (a
+            // tab switched on), so the intent comes second.
             OnVisible();
+            GetIntentHandle(intent);
+            // A screen that closed itself on reading the intent doesn't animate.
+            if (!gameObject.activeSelf)
+                return;
             _apperaAnima = StartCoroutine(AppearAnimation());
         }
 

@@ -7,9 +7,9 @@ using UnityEngine.UI;
 namespace UnityFramework
 {
     /// <summary>
-    /// Loads, opens and closes the screens. A loaded screen stays under the UI root, hidden while
-    /// closed, until DestroyUI. Open screens form a stack; the top one is CurrentUI and gets the
-    /// back key.
+    /// Loads, opens and closes the screens. A loaded screen waits hidden under the UI root until
+    /// it is opened; closing or DestroyUI destroys it. Open screens form a stack; the top one is
+    /// CurrentUI and gets the back key.
     /// </summary>
     [MonoSingletonPath("[UI]/UIManager")]
     public class UIManager : ManagerBase, ISingleton
@@ -167,12 +167,29 @@ namespace UnityFramework
         }
 
         /// <summary>
-        /// Loads the screen if needed and puts it on top. A screen already open only gets the new
-        /// intent. The one below is paused. The intent's LoadDoneCallback runs last.
+        /// Puts the screen on top; one not loaded yet is loaded and opened at the end of the frame,
+        /// as a bundle loads in the background. A screen already open only gets the new intent.
+        /// The one below is paused. The intent's LoadDoneCallback runs last.
         /// </summary>
         public void OpenUI(UIIntent intent)
         {
+            if (GetLoadedUI(intent.UIType) == null)
+            {
+                StartCoroutine(OpenWhenLoaded(intent));
+                return;
+            }
+            Show(intent);
+        }
+
+        private IEnumerator OpenWhenLoaded(UIIntent intent)
+        {
+            yield return new WaitForEndOfFrame();
             LoadUI(intent.UIType);
+            Show(intent);
+        }
+
+        private void Show(UIIntent intent)
+        {
             UIBase ui = GetLoadedUI(intent.UIType);
             if (ui == null)
                 return;
@@ -213,7 +230,8 @@ namespace UnityFramework
 
         /// <summary>
         /// Closes an open screen: it leaves the stack at once, then hides after its
-        /// DisappearAnimation (OnStop, then closeDone). The screen that comes on top is resumed.
+        /// DisappearAnimation (OnStop, then closeDone) and is destroyed (OnDestroy). The screen
+        /// that comes on top is resumed.
         /// </summary>
         public void CloseUI(UIBase ui, Callback closeDone = null)
         {
@@ -269,10 +287,12 @@ namespace UnityFramework
 
         private void Hide(UIBase ui, Callback closeDone)
         {
+            _loadedUIs.Remove(ui.UIType);
             ui.DisappearAnimation(() =>
             {
                 ui.OnStop();
                 ui.gameObject.SetActive(false);
+                Destroy(ui.gameObject);
                 if (closeDone != null)
                 {
                     closeDone();

@@ -1236,6 +1236,7 @@ public class GameController : MonoBehaviour
                 GameObjectTool.ReplaceNameWithoutClone(topicStepGO);
                 topicStepGO.transform.SetParent(this.transform);
                 StepBase stepCom = topicStepGO.GetComponent<StepBase>();
+                if (stepCom == null) stepCom = (StepBase)topicStepGO.AddComponent(Type.GetType(intent.StepData.PrefabName));
 
                 intent.StepRoot = topicStepGO;
                 intent.StepComponent = stepCom;

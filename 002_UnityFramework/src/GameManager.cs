@@ -971,6 +971,7 @@ public class GameManager : ManagerBase, ISingleton
         {
             GameObject GameRoot = GameObject.Instantiate(loadItem.AssetObjectDic["GameController"] as GameObject);
             GameObjectTool.ReplaceNameWithoutClone(GameRoot);//去掉名称后面所带的(Clone)
+            if (!GameRoot.TryGetComponent<GameController>(out _)) GameRoot.AddComponent<GameController>();
             GameRoot.transform.SetParent(this.transform);
             // The count is only decremented on success. On a failed load, LoadGameRoot keeps
             // waiting forever, and only the error log is written.

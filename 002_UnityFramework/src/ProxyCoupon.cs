@@ -76,7 +76,7 @@ public class ProxyCoupon : ProxyBase
             int.TryParse(hashtable["status"]?.ToString(), out int status);
             if (status == 1)
             {
-                List<CouponInfo> list = (hashtable["data"] as ArrayList)?.ToArray().DefaultIfEmpty(CouponList)
+                List<CouponInfo> list = (hashtable["data"] as ArrayList)?.ToArray()
                                                                          .Select(obj => new CouponInfo(obj as Hashtable))
                                                                          .ToList();
                 // A null list, from data that is not an array, keeps the already-cleared list.

@@ -26,6 +26,13 @@ namespace GameServer
         public int WordNum;
         public int SentenceNum;
         public bool FirstShareBonusGot;
+        /// <summary>Head wear owned: bought with coins or given with a level.</summary>
+        public List<string> HaveHeadDress = new List<string>();
+        /// <summary>The day the daily tasks below were done and claimed on ("yyyy-MM-dd").</summary>
+        public string TaskDay = "";
+        public List<string> TasksDone = new List<string>();
+        public List<string> TasksClaimed = new List<string>();
+        public List<int> LevelsClaimed = new List<int>();
         public List<string> BonusTopics = new List<string>();
         public Dictionary<string, Dictionary<string, string>> Steps = new Dictionary<string, Dictionary<string, string>>();
         public Dictionary<string, Dictionary<string, string>> Topics = new Dictionary<string, Dictionary<string, string>>();

@@ -46,7 +46,8 @@ namespace GameServer
                 ["info/setUserInfo"] = SetUserInfo,
                 ["info/setUserGameInfo"] = SetUserGameInfo,
                 ["info/updatePrivacy"] = SetPrivacy,
-                ["order/interface1"] = r => ApiReply.Ok(new { result = new { pay_type = new[] { 2, 3 } } }),
+                // Alipay, WeChat in the app and WeChat by QR code (UIPaySetting's codes 2, 3, 4).
+                ["order/interface1"] = r => ApiReply.Ok(new { result = new { pay_type = new[] { 2, 3, 4 } } }),
                 ["order/getProductInfo"] = r => ApiReply.Ok(Products()),
                 ["order/IsPayThisSection"] = r => WithAccount(r, a => NotBought()),
                 ["order/TempUserIsPayThisSection"] = r => NotBought(),
@@ -71,10 +72,21 @@ namespace GameServer
                 ["info/commitAudioFile"] = SetAudio,
                 ["info/getCourseBonus"] = GetCourseBonus,
                 ["info/getFirstShareBonus"] = GetFirstShareBonus,
-                ["exchange/index"] = r => WithAccount(r, a => ApiReply.Ok(new { uid = a.Uid, coin_total = a.Coins, head_dress = a.HeadDress, head_ad = new object[0], list = new object[0] })),
-                // No picture book is held: an empty theme list and empty book lists.
-                ["pictureBook/getTheme"] = r => ApiReply.Ok(new object[0]),
-                ["pictureBook/list"] = r => ApiReply.Ok(new { theme = new { id = ToInt(r.Secret("theme_id")) }, list = new object[0] }),
+                ["exchange/index"] = r => WithAccount(r, a => ApiReply.Ok(new { uid = a.Uid, coin_total = a.Coins, head_dress = a.HeadDress, head_ad = new object[0], list = StoreList(a) })),
+                ["exchange/getHeadDress"] = r => WithAccount(r, a => ExchangeHeadDress(a, r.Secret("head_dress"))),
+                ["exchange/useHeadDress"] = r => WithAccount(r, a => UseHeadDress(a, r.Secret("head_dress"))),
+                ["task/index"] = r => WithAccount(r, a => ApiReply.Ok(TaskBoard(a))),
+                ["task/completeTask"] = r => WithAccount(r, a => CompleteTask(a, r.Secret("type"))),
+                ["task/getReward"] = r => WithAccount(r, a => ClaimTask(a, r.Secret("type"))),
+                ["task/levelReward"] = r => WithAccount(r, a => ApiReply.Ok(LevelRewards(a))),
+                ["task/getLevelReward"] = r => WithAccount(r, a => ClaimLevel(a, ToInt(r.Secret("level")))),
+                // No text message is sent and no invite code is known: binding always fails.
+                ["SMS/SendBindCode"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "本地测试服务器不发送短信" })),
+                ["user/BindMobile"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "验证码错误" })),
+                ["user/UnbindMobile"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "验证码错误" })),
+                ["invite/use_invite_code"] = r => ApiReply.Ok(new { code = false, msg = "邀请码无效" }),
+                ["pictureBook/getTheme"] = r => ApiReply.Ok(new[] { new { theme_id = "1", title = "动物" } }),
+                ["pictureBook/list"] = PictureBooks,
             };
         }
 
@@ -87,6 +99,10 @@ namespace GameServer
             if (r.Path.Contains("/audio/"))
             {
                 return GetAudio(r);
+            }
+            if (r.Path.Contains("/pic/"))
+            {
+                return ApiReply.Bytes(Picture, "image/png");
             }
             Func<ApiRequest, ApiReply> handler;
             if (_handlers.TryGetValue(r.Name, out handler))
@@ -126,28 +142,42 @@ namespace GameServer
             return ApiReply.Ok(new { is_popup = 1, privacy_url = head + "privacy", protocol_url = head + "protocol", version = "1" });
         }
 
-        /// <summary>The version the client reports is the current one, so no update is offered.</summary>
+        /// <summary>
+        /// The version the store offers (with its page), else the one the client reports, so no
+        /// update is offered.
+        /// </summary>
         private ApiReply GetVersion(ApiRequest r)
         {
+            if (_store.AppVersion != null)
+            {
+                return ApiReply.Ok(new { url = "http://" + r.Host + "/xyyApp/apk", version = _store.AppVersion, force = 0, desp = "新版本" });
+            }
             return ApiReply.Ok(new { url = "", version = r.AppVersion ?? "", force = 0, desp = "" });
         }
 
+        /// <summary>The one picture the server holds (a white pixel, PNG): the share pictures and the book covers.</summary>
+        private static readonly byte[] Picture = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
+
         /// <summary>
         /// Every switch off, so the start goes straight on as a guest (visitorLogin 0 skips the
-        /// login page) and the coupon list is asked for (couponCheckShow 0).
+        /// login page) and the coupon list is asked for (couponCheckShow 0); on are the buy entry,
+        /// its page being the device's web view of "buy" here (the device answers for it), the
+        /// cartoon city (a web view too) and the two report shares with the server's picture.
         /// </summary>
         private ApiReply GetNavigation(ApiRequest r)
         {
             object off = new { @switch = 0 };
+            string pic = "http://" + r.Host + "/xyyApp/pic/share.png";
             return ApiReply.Ok(new Dictionary<string, object>
             {
-                ["indexCartoon"] = off,
+                ["indexCartoon"] = new { @switch = 1, title = "动画城", link = "", type = "" },
                 ["indexActivity"] = off,
-                ["indexBuy"] = new { @switch = 0, link = "" },
-                ["studyShare"] = off,
+                ["indexBuy"] = new { @switch = 1, link = "http://" + r.Host + "/xyyApp/buy" },
+                ["studyShare"] = new { @switch = 1, title = "{nickname}的学习报告", share_desc = "", pic = pic, link = "http://" + r.Host + "/xyyApp/report?" },
                 ["parkGameLink"] = off,
                 ["parkCartoonLink"] = off,
-                ["parentShareRecord"] = off,
+                ["parentShareRecord"] = new { @switch = 1, share_desc = "", pic = pic },
                 ["parentShareFriends"] = new { @switch = 0, title = "" },
                 ["iosGoodEnter"] = off,
                 ["parentMore"] = off,
@@ -194,7 +224,9 @@ namespace GameServer
                 account.PAuth = Guid.NewGuid().ToString("N");
             }
             account.DeviceId = r.Plain("device_id");
-            return ApiReply.Ok(new { code = "ok", pauth = account.PAuth, uid = account.Uid, userinfo = UserInfo(account) });
+            // LoginManager reads pauth, uid, nick and how the guest's purchases went to the
+            // account: a guest never has any, so there is never anything to move ("no_need").
+            return ApiReply.Ok(new { code = "ok", pauth = account.PAuth, uid = account.Uid, nick = account.Nick, permission_sync = "no_need", userinfo = UserInfo(account) });
         }
 
         private ApiReply SetUserInfo(ApiRequest r)
@@ -273,7 +305,7 @@ namespace GameServer
                     topic_id = a.Topics.Keys.ToArray(),
                     head_dress = a.HeadDress,
                     house_dress = "1",
-                    have_head_dress = new string[0],
+                    have_head_dress = a.HaveHeadDress.ToArray(),
                     have_house_dress = new string[0],
                     play_days = playDays,
                     privacy = a.Privacy,
@@ -352,14 +384,15 @@ namespace GameServer
                 CouponId = r.Secret("couponid"),
             };
             _store.Orders.Add(order);
-            var info = new { orderid = order.OrderId, productid = productId, price = 99 };
+            // An order's price is in cents (UIPaySetting shows 9900 as ¥99), the product's in yuan.
+            var info = new { orderid = order.OrderId, productid = productId, price = 9900 };
             switch (order.Method)
             {
                 case "interface3":
                     // Signed as MD5Translation.EncodeWXCodeInterUrl checks it: MD5 of the code
                     // URL followed by the signing key, in lowercase hex.
                     string sign = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(order.OrderId + "xmWxCodeInterSignKey")));
-                    return ApiReply.Ok(new { code = "ok", orderid = order.OrderId, code_url = order.OrderId, sign = sign, price = 99 });
+                    return ApiReply.Ok(new { code = "ok", orderid = order.OrderId, code_url = order.OrderId, sign = sign, price = 9900 });
                 case "interface4":
                 case "interface6":
                     return ApiReply.Ok(new { code = "ok", orderid = order.OrderId, payinfo = "orderid=" + order.OrderId });
@@ -499,6 +532,26 @@ namespace GameServer
 
         #endregion
 
+        #region picture books
+
+        /// <summary>
+        /// Two books of the one theme: a free one and one to unlock. The recommended list (theme 0)
+        /// holds them all; every list is one page.
+        /// </summary>
+        private ApiReply PictureBooks(ApiRequest r)
+        {
+            int themeId = ToInt(r.Secret("theme_id"));
+            string head = "http://" + r.Host + "/xyyApp/";
+            object[] books =
+            {
+                new { theme_id = "1", id = "1", title = "The Cat", pic = head + "pic/book1.png", url = head + "book/1", free = "1", type = "new" },
+                new { theme_id = "1", id = "2", title = "The Dog", pic = head + "pic/book2.png", url = head + "book/2", free = "0", type = "hot" },
+            };
+            return ApiReply.Ok(new { theme = new { id = themeId }, list = themeId == 0 || themeId == 1 ? books : new object[0] });
+        }
+
+        #endregion
+
         #region coins
 
         private ApiReply GetCourseBonus(ApiRequest r)
@@ -526,6 +579,185 @@ namespace GameServer
                 a.Coins += coins;
                 return ApiReply.Ok(new { status = coins > 0 ? 1 : 0, uid = a.Uid, coin_total = a.Coins, get_coin = coins });
             });
+        }
+
+        #endregion
+
+        #region head wear, daily tasks and levels
+
+        /// <summary>Head wear sold for coins, as StreamingAssets/data/headwear.json prices it; the other ids come with levels.</summary>
+        private static readonly Dictionary<string, int> HeadDressCoins = new Dictionary<string, int> { ["5"] = 50, ["6"] = 80, ["7"] = 120 };
+
+        /// <summary>The game's levels (StreamingAssets/data/level.json): id, name, stars needed, coin reward, head wear reward.</summary>
+        private static readonly (int Id, string Name, int Star, int Coin, int HeadDress)[] Levels =
+        {
+            (1, "见习骑士", 0, 0, 0),
+            (2, "初级骑士", 10, 0, 2),
+            (3, "初级骑士二阶", 20, 20, 0),
+            (4, "中级骑士", 40, 0, 3),
+            (5, "中级骑士二阶", 60, 30, 0),
+            (6, "高级骑士", 90, 0, 4),
+        };
+
+        /// <summary>Daily tasks (TaskItem's types): 1 and 2 are done by a step of course A or B saved today, 7 and 8 by the game's report.</summary>
+        private static readonly (string Type, string Desc, string Course, int Coin)[] DailyTasks =
+        {
+            ("1", "学习1个主题英语步骤", "A", 10),
+            ("2", "学习1个自然拼读步骤", "B", 10),
+            ("7", "玩1次益智游戏", "", 5),
+            ("8", "看1次动画城", "", 5),
+        };
+
+        private static object[] StoreList(Account a)
+        {
+            return HeadDressCoins.Select(p => (object)new { dress = ToInt(p.Key), status = a.HaveHeadDress.Contains(p.Key) ? 1 : 0, coin = p.Value }).ToArray();
+        }
+
+        /// <summary>The reply's "coin" is the price paid; unknown, owned or unaffordable head wear fails.</summary>
+        private ApiReply ExchangeHeadDress(Account a, string id)
+        {
+            int coin;
+            if (!HeadDressCoins.TryGetValue(id, out coin) || a.HaveHeadDress.Contains(id) || a.Coins < coin)
+            {
+                return ApiReply.Fail("head dress " + id + " cannot be exchanged");
+            }
+            a.Coins -= coin;
+            a.HaveHeadDress.Insert(0, id);
+            return ApiReply.Ok(new { uid = a.Uid, head_dress = ToInt(id), coin = coin, coin_total = a.Coins });
+        }
+
+        private ApiReply UseHeadDress(Account a, string id)
+        {
+            if (id != "1" && !a.HaveHeadDress.Contains(id))
+            {
+                return ApiReply.Fail("head dress " + id + " not owned");
+            }
+            a.HeadDress = id;
+            return ApiReply.Ok(new { uid = a.Uid, head_dress = ToInt(id) });
+        }
+
+        private static int Stars(Account a)
+        {
+            return a.Steps.Values.Sum(s => ToInt(s.GetValueOrDefault("history_star_score")));
+        }
+
+        /// <summary>0 not reached, 1 reached and not claimed, 2 claimed (TaskLevelBonusItemData.RewardStatus).</summary>
+        private static int LevelStatus(Account a, (int Id, string Name, int Star, int Coin, int HeadDress) level)
+        {
+            return a.LevelsClaimed.Contains(level.Id) ? 2 : Stars(a) >= level.Star ? 1 : 0;
+        }
+
+        /// <summary>The tasks done and claimed are kept for one day.</summary>
+        private static void NewDay(Account a)
+        {
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            if (a.TaskDay != today)
+            {
+                a.TaskDay = today;
+                a.TasksDone.Clear();
+                a.TasksClaimed.Clear();
+            }
+        }
+
+        private static bool TaskDone(Account a, (string Type, string Desc, string Course, int Coin) task)
+        {
+            if (task.Course == "")
+            {
+                return a.TasksDone.Contains(task.Type);
+            }
+            return a.Steps.Values.Any(s => s["id"].StartsWith(task.Course)
+                && DateTimeOffset.FromUnixTimeSeconds(ToInt(s.GetValueOrDefault("save_time"))).LocalDateTime.Date == DateTime.Today);
+        }
+
+        /// <summary>The board TaskData.ParseFromJson reads; task status 0 to do, 1 to claim, 2 claimed.</summary>
+        private static object TaskBoard(Account a)
+        {
+            NewDay(a);
+            int stars = Stars(a);
+            var level = Levels.Last(l => stars >= l.Star);
+            var next = Levels.FirstOrDefault(l => l.Star > stars);
+            return new
+            {
+                uid = a.Uid,
+                nick = a.Nick,
+                sex = a.Sex,
+                usericon = a.UserIcon,
+                coin_total = a.Coins,
+                star_total = stars,
+                level = level.Id,
+                level_title = level.Name,
+                next_star = next.Id == 0 ? level.Star : next.Star,
+                reward_num = Levels.Count(l => (l.Coin > 0 || l.HeadDress > 0) && LevelStatus(a, l) == 1),
+                task_list = DailyTasks.Select(t => new
+                {
+                    desc = t.Desc,
+                    type = ToInt(t.Type),
+                    course = t.Course,
+                    topic = t.Course == "" ? "" : t.Course + "1",
+                    step_id = t.Course == "" ? "" : t.Course + "1-1",
+                    step_type = 0,
+                    status = a.TasksClaimed.Contains(t.Type) ? 2 : TaskDone(a, t) ? 1 : 0,
+                    coin = t.Coin,
+                    progress = TaskDone(a, t) ? 1 : 0,
+                    complete = 1,
+                }).ToArray(),
+            };
+        }
+
+        private ApiReply CompleteTask(Account a, string type)
+        {
+            NewDay(a);
+            if (!a.TasksDone.Contains(type))
+            {
+                a.TasksDone.Add(type);
+            }
+            return ApiReply.Ok(new { type = ToInt(type) });
+        }
+
+        /// <summary>A task not done, or claimed already, fails; the reply's "coin" is the reward.</summary>
+        private ApiReply ClaimTask(Account a, string type)
+        {
+            NewDay(a);
+            var task = DailyTasks.FirstOrDefault(t => t.Type == type);
+            if (task.Type == null || a.TasksClaimed.Contains(type) || !TaskDone(a, task))
+            {
+                return ApiReply.Fail("task " + type + " cannot be claimed");
+            }
+            a.TasksClaimed.Add(type);
+            a.Coins += task.Coin;
+            return ApiReply.Ok(new { type = ToInt(type), coin = task.Coin, coin_total = a.Coins });
+        }
+
+        /// <summary>The levels with a reward, as TaskLevelBonusItemData reads them ("reward": 1 or 2 coins, 3 head wear).</summary>
+        private static object[] LevelRewards(Account a)
+        {
+            return Levels.Where(l => l.Coin > 0 || l.HeadDress > 0).Select(l => (object)new
+            {
+                level = l.Id,
+                title = l.Name,
+                status = LevelStatus(a, l),
+                reward = l.Coin >= 30 ? 2 : l.Coin > 0 ? 1 : 3,
+                coin = l.Coin,
+                reward_id = l.HeadDress,
+            }).ToArray();
+        }
+
+        /// <summary>A level reached and not claimed gives its coins or head wear; anything else fails.</summary>
+        private ApiReply ClaimLevel(Account a, int id)
+        {
+            var level = Levels.FirstOrDefault(l => l.Id == id);
+            if (level.Id == 0 || (level.Coin == 0 && level.HeadDress == 0) || LevelStatus(a, level) != 1)
+            {
+                return ApiReply.Fail("level " + id + " reward cannot be claimed");
+            }
+            a.LevelsClaimed.Add(id);
+            a.Coins += level.Coin;
+            if (level.HeadDress > 0 && !a.HaveHeadDress.Contains(level.HeadDress.ToString()))
+            {
+                a.HaveHeadDress.Insert(0, level.HeadDress.ToString());
+            }
+            int stars = Stars(a);
+            return ApiReply.Ok(new { uid = a.Uid, get_level = id, level = Levels.Last(l => stars >= l.Star).Id });
         }
 
         #endregion

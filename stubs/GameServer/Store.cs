@@ -15,6 +15,8 @@ namespace GameServer
         public int NextOrder = 1;
         public List<Account> Accounts = new List<Account>();
         public List<Order> Orders = new List<Order>();
+        /// <summary>The app version offered as an update; null offers none.</summary>
+        public string AppVersion;
 
         private string _file;
 

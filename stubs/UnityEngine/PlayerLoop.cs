@@ -79,7 +79,7 @@ namespace UnityEngine
             foreach (GameObject go in _objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
         }
 
-        /// <summary>Destroys every object and clears time, queues and the quit flag (between tests).</summary>
+        /// <summary>Destroys every object and clears time, queues, input and the quit flag (between tests).</summary>
         public static void Reset()
         {
             foreach (GameObject go in _objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
@@ -87,8 +87,24 @@ namespace UnityEngine
             _coroutines.Clear();
             _invokes.Clear();
             _destroyQueue.Clear();
+            _prefabContent.Clear();
+            HostInput.Clear();
             QuitRequested = false;
             Time.Reset();
+        }
+
+        private static readonly Dictionary<string, Action<GameObject>> _prefabContent = new Dictionary<string, Action<GameObject>>();
+
+        /// <summary>
+        /// Gives each placeholder prefab of that asset name the content the prefab has and the
+        /// checkout doesn't hold (its script, children, lists); the build runs on the prefab when it
+        /// is made. Cleared by Reset.
+        /// </summary>
+        public static void SetPrefabContent(string assetName, Action<GameObject> build) { _prefabContent[assetName] = build; }
+
+        internal static void BuildPrefab(GameObject prefab)
+        {
+            if (_prefabContent.TryGetValue(prefab.name, out Action<GameObject> build)) build(prefab);
         }
 
         internal static IEnumerable<GameObject> AllGameObjects() { return _objects.ToArray(); }
@@ -215,8 +231,10 @@ namespace UnityEngine
             if (obj == null) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+                // The object's scripts get OnDestroy before its children are destroyed, so they
+                // can still reach them (as screens unhook their buttons).
                 foreach (Component c in go.components.ToArray()) DestroyComponent(c, true);
+                foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 go.destroyed = true;
                 _objects.Remove(go);

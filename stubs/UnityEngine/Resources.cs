@@ -110,7 +110,7 @@ namespace UnityEngine
             {
                 switch (part)
                 {
-                    case "audio": return typeof(AudioClip);
+                    case "audio": case "wordcard_rp": return typeof(AudioClip);
                     case "asidevideo": case "video": return typeof(VideoClip);
                     case "materials": return typeof(Material);
                     case "texture": case "wordcard": return typeof(Texture2D);
@@ -174,6 +174,7 @@ namespace UnityEngine
             }
             GameObject go = PlayerLoop.NewPlaceholder(name);
             go.transform.SetParent(_prefabRoot.transform, false);
+            PlayerLoop.BuildPrefab(go);
             return go;
         }
     }

@@ -3,27 +3,39 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
+using UnityFramework;
 using Xunit;
 
 // The engine stand-in and the game's singletons are process-wide, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test runs on a fresh engine stand-in under a player root of its own, and sees the log.
+/// Each test runs on a fresh engine stand-in under a player root of its own, as a new process of
+/// the game, and sees the log. The server stand-in is one for all tests unless a test starts its
+/// own; the prefabs the checkout doesn't hold get the content the screens read.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
     protected readonly string Root;
     protected readonly List<string> Log = new List<string>();
     protected readonly List<string> Errors = new List<string>();
+    /// <summary>The port of the server the config copy names: the shared one, or the test's own.</summary>
+    protected int Port;
+    /// <summary>The test's own server, if it started one.</summary>
+    protected HttpListener Server;
+
+    private static int _sharedPort;
 
     protected GameTest()
     {
         Root = Path.Combine(Path.GetTempPath(), "unityframework-tests", Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PLAYER_ROOT", Root);
-        PlayerLoop.Reset();
+        UsePlayerRoot(Root);
         Application.logMessageReceived += OnLog;
     }
 
@@ -31,6 +43,7 @@ public abstract class GameTest : IDisposable
     {
         Application.logMessageReceived -= OnLog;
         PlayerLoop.Reset();
+        if (Server != null) Server.Stop();
         try { Directory.Delete(Root, true); } catch (IOException) { }
     }
 
@@ -40,20 +53,66 @@ public abstract class GameTest : IDisposable
         if (type == LogType.Error || type == LogType.Exception) Errors.Add(condition);
     }
 
-    /// <summary>Runs frames at the engine's pace, so real requests can finish, until the condition holds.</summary>
+    /// <summary>
+    /// A fresh engine on that player root, as a new process: the game's plain singletons, which
+    /// outlive the engine, are made anew. The proxies end as the game ends them (their listeners
+    /// go, and the net proxy's server address is read again).
+    /// </summary>
+    protected void UsePlayerRoot(string root)
+    {
+        PlayerLoop.Reset();
+        Log.Clear();
+        Environment.SetEnvironmentVariable("UNITY_PLAYER_ROOT", root);
+        BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
+        foreach (Type proxy in new[] { typeof(ProxyPlayer), typeof(ProxyNetData) })
+        {
+            object instance = proxy.GetField("_instance", statics).GetValue(null);
+            if (instance != null) proxy.GetMethod("End", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(instance, null);
+        }
+        typeof(GameRest).GetField("_instance", statics).SetValue(null, null);
+        typeof(ArchiveManager).GetField("_instance", statics).SetValue(null, null);
+    }
+
+    #region frames
+
+    /// <summary>
+    /// Runs frames until the condition holds or that much game time has passed. Frames run twenty
+    /// times faster than the engine's pace, but while a request of NetworkManager's is under way a
+    /// frame waits for its reply up to a frame's time, so replies come in the game time they take.
+    /// </summary>
     protected static bool RunUntil(Func<bool> condition, double seconds)
     {
+        return Run(condition, seconds, PlayerLoop.FrameStep / 20);
+    }
+
+    /// <summary>Runs frames for that much game time, at once unless a request is under way.</summary>
+    protected static void Wait(double seconds)
+    {
+        Run(() => false, seconds, 0);
+    }
+
+    private static bool Run(Func<bool> condition, double seconds, double idleStep)
+    {
+        NetworkManager network = UnityEngine.Object.FindObjectOfType<NetworkManager>();
         Stopwatch clock = Stopwatch.StartNew();
-        int frames = 0;
-        while (!condition())
+        for (int frame = 0; !condition(); frame++)
         {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            if (frame * PlayerLoop.FrameStep >= seconds) return false;
+            double start = clock.Elapsed.TotalSeconds;
             PlayerLoop.Frame();
-            frames++;
-            double ahead = frames * PlayerLoop.FrameStep - clock.Elapsed.TotalSeconds;
-            if (ahead > 0) Thread.Sleep((int)(ahead * 1000));
+            if (network == null) network = UnityEngine.Object.FindObjectOfType<NetworkManager>();
+            while (clock.Elapsed.TotalSeconds - start < (RequestUnderWay(network) ? PlayerLoop.FrameStep : idleStep))
+            {
+                Thread.Sleep(1);
+            }
         }
         return true;
+    }
+
+    /// <summary>A request of NetworkManager's started and not yet back.</summary>
+    private static bool RequestUnderWay(NetworkManager network)
+    {
+        return network != null && Field<ICollection>(network, "_aliveThread").Count > 0 && Field<ICollection>(network, "_finishHttpHandle").Count == 0;
     }
 
     /// <summary>Runs a coroutine of the game's on a scene object until it ends.</summary>
@@ -70,11 +129,332 @@ public abstract class GameTest : IDisposable
         after();
     }
 
+    private class CoroutineHost : MonoBehaviour { }
+
+    #endregion
+
+    #region the start
+
+    /// <summary>A free port on 127.0.0.1.</summary>
+    protected static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    /// <summary>A server of the test's own, on the port it had before if any; with a data folder its store outlives it.</summary>
+    protected void StartServer(string dataFolder)
+    {
+        if (Server == null) Port = FreePort();
+        Server = GameServer.Program.Start(Port, dataFolder);
+    }
+
+    /// <summary>
+    /// Starts the game, as in a new process, to the end of its start, agreeing to the privacy
+    /// notice; duringStart runs every frame, as a user who answers what the start shows.
+    /// </summary>
+    protected void StartToMainMenu(Action duringStart = null)
+    {
+        if (Port == 0)
+        {
+            if (_sharedPort == 0)
+            {
+                int port = FreePort();
+                GameServer.Program.Start(port, null);
+                _sharedPort = port;
+            }
+            Port = _sharedPort;
+        }
+        // The copy under persistent data wins over the shipped config: it names the test's server.
+        string dir = Path.Combine(Application.persistentDataPath, Define_Path.Platform);
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, Define_Path.config_name),
+            "{\"buildWidth\":\"1920\",\"buildHeight\":\"1080\",\"HttpURLHead\":\"http://127.0.0.1:" + Port + "/xyyApp/?\",\"pingIPAddress\":\"127.0.0.1\"}");
+        SharedPrefabContent();
+        PrefabContent();
+        int mark = Log.Count;
+        new GameObject("Client").AddComponent<Client>();
+        bool agreed = false;
+        Assert.True(RunUntil(() =>
+        {
+            GameObject agree = agreed ? null : GameObject.Find("AgreeBtn");
+            if (agree != null)
+            {
+                agree.GetComponent<Button>().onClick.Invoke();
+                agreed = true;
+            }
+            if (duringStart != null) duringStart();
+            return Log.FindIndex(mark, line => line.Contains("启动流程完毕")) >= 0;
+        }, 120), "the start did not finish: " + string.Join(" | ", Log));
+    }
+
+    /// <summary>What the prefabs of a test class's own screens hold; set before each start.</summary>
+    protected virtual void PrefabContent()
+    {
+    }
+
+    /// <summary>
+    /// Signs in with WeChat. Off the device the sign-in page never answers and the device has no
+    /// id, so this does what LoginManager does with the page's answer, with a device's id; the
+    /// server makes or finds the account, LoginManager reads its reply, syncs the account and
+    /// then the records.
+    /// </summary>
+    protected void SignIn(string code)
+    {
+        bool? done = null;
+        Callback<bool> onFinish = ok => done = ok;
+        int mark = Log.Count;
+        BroadcastManager.AddListener((ushort)BroadcastManager.EVENT.Unity_OnLoginFinish, onFinish);
+        SetField(LoginManager.Instance, "_loginType", LoginManager.LoginType.WeChat);
+        BroadcastManager.AddListener((ushort)EBROADCAST.LOGIN_DONE,
+            (Callback<string>)Delegate.CreateDelegate(typeof(Callback<string>), LoginManager.Instance, "OnLoginServerDone"));
+        ProxyNetData.Instance.LoginServer("weixin", "test-device", code, null, null);
+        Assert.True(RunUntil(() => done != null, 20), "no login result");
+        BroadcastManager.RemoveListener((ushort)BroadcastManager.EVENT.Unity_OnLoginFinish, onFinish);
+        Assert.True(done, "the login failed");
+        Assert.True(RunUntil(() => Log.FindIndex(mark, line => line.Contains("同步数据结果:True")) >= 0, 20), "no sync");
+    }
+
+    #endregion
+
+    #region screens
+
+    protected static UIBase Current
+    {
+        get { return UIManager.Instance.CurrentUI; }
+    }
+
+    /// <summary>Runs frames until the screen is open (one not loaded yet opens a frame later) and gives it.</summary>
+    protected static T Opened<T>(EUITYPE type, double seconds = 1) where T : UIBase
+    {
+        Assert.True(RunUntil(() => UIManager.Instance.IsOpen(type), seconds), type + " did not open");
+        return (T)UIManager.Instance.GetLoadedUI(type);
+    }
+
+    protected static T Field<T>(object owner, string name)
+    {
+        for (Type type = owner.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (field != null) return (T)field.GetValue(owner);
+        }
+        throw new MissingFieldException(owner.GetType().Name, name);
+    }
+
+    protected static void SetField(object owner, string name, object value)
+    {
+        for (Type type = owner.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (field != null)
+            {
+                field.SetValue(owner, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(owner.GetType().Name, name);
+    }
+
+    protected static void Click(object owner, string buttonField)
+    {
+        Field<Button>(owner, buttonField).onClick.Invoke();
+    }
+
+    /// <summary>After a frame (an alert not loaded yet opens on the next), the open alert's title, content and button names, or null.</summary>
+    protected static string AlertText()
+    {
+        PlayerLoop.Frame();
+        if (!UIManager.Instance.IsOpen(EUITYPE.Alert)) return null;
+        UIAlert alert = (UIAlert)UIManager.Instance.GetLoadedUI(EUITYPE.Alert);
+        List<AlertBtnInfo> buttons = Field<List<AlertBtnInfo>>(alert, "_btnInfos") ?? new List<AlertBtnInfo>();
+        return Field<string>(alert, "_title") + "|" + Field<string>(alert, "_content") + "|" + string.Join("/", buttons.ConvertAll(b => b.Name));
+    }
+
+    /// <summary>Clicks the button of that name on the alert, once it is open.</summary>
+    protected static void ClickAlert(string name)
+    {
+        UIAlert alert = Opened<UIAlert>(EUITYPE.Alert);
+        int index = Field<List<AlertBtnInfo>>(alert, "_btnInfos").FindIndex(info => info.Name == name);
+        Field<List<Button>>(alert, "_btns")[index].onClick.Invoke();
+    }
+
+    /// <summary>Taps, once the parent lock is open, the choice its question names, or another one.</summary>
+    protected static void AnswerParentLock(bool right)
+    {
+        UIParentLock parentLock = Opened<UIParentLock>(EUITYPE.ParentLock);
+        Shapedata asked = XmlManager.Instance.ShapeData.List.Find(shape => shape.Shape == parentLock.QuestionT.text);
+        Image choice = parentLock.ImageList.Find(image => (image.name == asked.Id.ToString()) == right);
+        parentLock.OnClick(choice.gameObject);
+    }
+
+    /// <summary>From the main menu through the parent lock to the settings screen, on the tab of that index.</summary>
+    protected static UISetting OpenSettings(int tab)
+    {
+        Click(UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu), "parentCenterBtn");
+        AnswerParentLock(true);
+        UISetting setting = Opened<UISetting>(EUITYPE.Setting);
+        Field<ToggleGroup>(setting, "_toggleGroup").transform.GetChild(tab).GetComponent<Toggle>().isOn = true;
+        Wait(0.1);
+        return setting;
+    }
+
+    #endregion
+
+    #region prefab content
+
     /// <summary>A copy of a prefab that the checkout doesn't hold: a blank placeholder.</summary>
     protected static GameObject NewPrefabCopy(string name)
     {
         return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/" + name));
     }
 
-    private class CoroutineHost : MonoBehaviour { }
+    /// <summary>A prefab the checkout doesn't hold, with its script: a placeholder kept inactive as prefabs are.</summary>
+    protected static T Prefab<T>(string name) where T : Component
+    {
+        return Resources.Load<GameObject>("prefabs/" + name).AddComponent<T>();
+    }
+
+    /// <summary>Children carrying a T each, as a prefab lays them out.</summary>
+    protected static T[] Children<T>(Component parent, int count) where T : Component
+    {
+        T[] children = new T[count];
+        for (int i = 0; i < count; i++)
+        {
+            GameObject child = new GameObject(typeof(T).Name + i);
+            child.transform.SetParent(parent.transform, false);
+            children[i] = child.AddComponent<T>();
+        }
+        return children;
+    }
+
+    /// <summary>A state controller of the project's UI, named as the scripts look it up.</summary>
+    protected static Controller AddController(Component target, string name, params string[] states)
+    {
+        Controller controller = target.gameObject.AddComponent<Controller>();
+        controller.UpdateByValue(name, states);
+        return controller;
+    }
+
+    /// <summary>Blank sprites, as a prefab's lists of pictures hold them.</summary>
+    protected static Sprite[] Sprites(int count)
+    {
+        Sprite[] sprites = new Sprite[count];
+        for (int i = 0; i < count; i++) sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        return sprites;
+    }
+
+    /// <summary>A head's pictures: its heads and head wear.</summary>
+    protected static void DressHead(UserHead head)
+    {
+        head._headSprites = Sprites(8);
+        head._dressSprites = Sprites(8);
+    }
+
+    /// <summary>
+    /// The screens more than one test class opens: the alert (its button item with a label and
+    /// the "btnIndex" controller), the parent lock (three choice images and a sprite per shape),
+    /// the settings screen, the task board and the topic course's list.
+    /// </summary>
+    private static void SharedPrefabContent()
+    {
+        PlayerLoop.SetPrefabContent("UIAlert", prefab =>
+        {
+            UIAlert alert = prefab.AddComponent<UIAlert>();
+            Button item = Prefab<Button>("AlertBtnItem");
+            Children<Text>(item, 1);
+            AddController(item, "btnIndex", "0", "1");
+            SetField(alert, "PrefabBtnItem", item.gameObject);
+        });
+        PlayerLoop.SetPrefabContent("UIParentLock", prefab =>
+        {
+            UIParentLock parentLock = prefab.AddComponent<UIParentLock>();
+            parentLock.ImageList.AddRange(Children<Image>(parentLock, 3));
+            foreach (Shapedata shape in XmlManager.Instance.ShapeData.List)
+            {
+                SpriteRenderer sprite = Children<SpriteRenderer>(parentLock, 1)[0];
+                sprite.name = shape.Path;
+                parentLock.SpriteList.Add(sprite.gameObject);
+            }
+        });
+        PlayerLoop.SetPrefabContent("UISetting", SettingPrefab);
+        PlayerLoop.SetPrefabContent("UITask", prefab =>
+        {
+            UITask task = prefab.AddComponent<UITask>();
+            AddController(task, "isLogin");
+            TaskItem row = Field<GameObject>(Field<UIWarpContent>(task, "_taskListView"), "goItemPrefab").AddComponent<TaskItem>();
+            SetField(row, "_taskSprites", Sprites(8));
+        });
+        PlayerLoop.SetPrefabContent("MainTopicItem", prefab => prefab.AddComponent<MainTopicItem>());
+        PlayerLoop.SetPrefabContent("UITopicLessonChoose", prefab =>
+        {
+            LessonTopicChoose choose = prefab.AddComponent<LessonTopicChoose>();
+            GameObject topicItem = Resources.Load<GameObject>("prefabs/MainTopicItem");
+            choose.courseType = ECOURSES_TYPE.Main;
+            choose.experienceClassPfb = choose.reviewClassPfb = choose.developingPlatePfb = topicItem;
+            choose.normalClassPfb = new[] { topicItem, topicItem, topicItem, topicItem, topicItem };
+        });
+    }
+
+    /// <summary>
+    /// The settings screen: a tab toggle and a page prefab per tab, its overlays hidden, the bind
+    /// dialog's controllers. The account page's head; the report page's head, skill bars, course
+    /// progress items and share picture (the report drawn again, with the screenshot script); the
+    /// settings page's time and lesson toggles, a help icon and its tip's direction controller.
+    /// </summary>
+    private static void SettingPrefab(GameObject prefab)
+    {
+        UISetting setting = prefab.AddComponent<UISetting>();
+        Children<Toggle>(Field<ToggleGroup>(setting, "_toggleGroup"), 6);
+        Field<SubmittingTip>(setting, "_submittingTip").gameObject.SetActive(false);
+        Field<Button>(setting, "_forbidSp").gameObject.SetActive(false);
+        UIBindMobile bind = Field<UIBindMobile>(setting, "_uiBindMobile");
+        AddController(bind, "status");
+        AddController(bind, "verifyStatus");
+
+        MyAccountPage account = Prefab<MyAccountPage>("MyAccountPage");
+        DressHead(Field<UserHead>(Field<MyAccountDisplayPage>(account, "_DisplayPage"), "_userHead"));
+
+        ReportPage report = Prefab<ReportPage>("ReportPage");
+        DressHead(Field<UserHead>(report, "_head"));
+        PerformanceSliders(report);
+        AddController(Field<LessonProgressItem>(report, "_mainLessonProgress"), "haveData", "true", "false");
+        LessonProgressItem nature = Field<LessonProgressItem>(report, "_natureLessonProgress");
+        AddController(nature, "haveData", "true", "false");
+        SetField(nature, "_courseType", ECOURSES_TYPE.Spell);
+        ReportShare share = Prefab<ReportShare>("ReportScreenShot");
+        share.gameObject.AddComponent<ScreenShot>();
+        PerformanceSliders(share);
+        SetField(report, "PrefabScreenShot", share.gameObject);
+
+        SettingPage settingPage = Prefab<SettingPage>("SettingPage");
+        SetField(settingPage, "_useTimeToggles", Children<Toggle>(settingPage, 4));
+        SetField(settingPage, "_useRateToggles", Children<Toggle>(settingPage, 4));
+        AddController(Field<SettingTip>(settingPage, "_settingTip"), "direct", "bottom", "top");
+        HelpIcon help = Children<HelpIcon>(settingPage, 1)[0];
+        SetField(help, "_selfBtn", help.gameObject.AddComponent<Button>());
+        SetField(help, "_tipContent", "每天可以学习的时长");
+
+        SetField(setting, "PrefabPages", new[]
+        {
+            account.gameObject, report.gameObject, settingPage.gameObject, Prefab<DiscoverPage>("DiscoverPage").gameObject,
+            Prefab<AboutUsPage>("AboutUsPage").gameObject, Prefab<SuggestPage>("SuggestPage").gameObject,
+        });
+    }
+
+    /// <summary>The report's skill bars: their type, result and no-data states.</summary>
+    private static void PerformanceSliders(Component owner)
+    {
+        foreach (string field in new[] { "_listenSlider", "_speakSlider", "_readSlider", "_writeSlider" })
+        {
+            PerformanceSlider slider = Field<PerformanceSlider>(owner, field);
+            AddController(slider, "type", "listening", "speaking", "reading", "writing");
+            AddController(slider, "result", "S", "A", "B");
+            AddController(slider, "noData", "true", "false");
+        }
+    }
+
+    #endregion
 }

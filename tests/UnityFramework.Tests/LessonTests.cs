@@ -1,0 +1,338 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityFramework;
+using Xunit;
+
+/// <summary>
+/// Plays the lessons from the main menu: the course lists, the step choosers and each kind of
+/// step, as a child plays them.
+/// </summary>
+public class LessonTests : GameTest
+{
+    /// <summary>The step GameController is running, or null.</summary>
+    private static StepBase CurrentStep()
+    {
+        object intent = Field<object>(GameController.Instance, "CurrentGameIntent");
+        return intent == null ? null : Field<StepBase>(intent, "StepComponent");
+    }
+
+    private static AudioClip[] Clips(int count)
+    {
+        return Enumerable.Range(0, count).Select(i => AudioClip.Create("clip" + i, 1600, 1, 16000, false)).ToArray();
+    }
+
+    /// <summary>
+    /// What the prefabs of the lesson screens hold and the checkout doesn't: the steps' scene
+    /// scripts, the screens' lists of clips and stars, the trial list's topic item and the step
+    /// chooser's item and styles.
+    /// </summary>
+    protected override void PrefabContent()
+    {
+        // The say-with-me prefab's scene script: the guide of each card opens the recorder, and a
+        // graded card moves on.
+        PlayerLoop.SetPrefabContent("SayWithMeStep", prefab => prefab.AddComponent<SayWithMeStep>().luaScript =
+            new TextAsset("function IntoScene() self:OpenGuideTip(true) end\nfunction Grade(grade) self:SwitchReady() end"));
+        // Spelling moves on once a word is spelt; re-study's songs end at once.
+        PlayerLoop.SetPrefabContent("SpellWithMeStep", prefab => prefab.AddComponent<SpellWithMeStep>().luaScript =
+            new TextAsset("function WordResult(right) self:SwitchReady() end"));
+        PlayerLoop.SetPrefabContent("ReStudyStep", prefab =>
+        {
+            // Its type is serialized: the step's Start sets it only after the base has read it.
+            ReStudyStep reStudy = prefab.AddComponent<ReStudyStep>();
+            reStudy.gameType = ETOPICSTEP_TYPE.ReStudy;
+            reStudy.luaScript = new TextAsset("function Init() self:Finish() end");
+        });
+        PlayerLoop.SetPrefabContent("ReviewStep", prefab =>
+            prefab.transform.Find("Part").gameObject.AddComponent<Picture2SoundPart>().optionType = OptionType.ClickAndSound);
+        PlayerLoop.SetPrefabContent("UIModeLoading", prefab => SetField(prefab.AddComponent<UIModeLoading>(), "audioClip", Clips(8)));
+        PlayerLoop.SetPrefabContent("UIGameOver", prefab =>
+        {
+            UIGameover ui = prefab.AddComponent<UIGameover>();
+            SetField(ui, "animClips", Enumerable.Range(0, 5).Select(i => ui.transform.Find("Star" + i).gameObject.AddComponent<AnimClip>()).ToList());
+            SetField(ui, "animClipsFly", Enumerable.Range(0, 5).Select(i => ui.transform.Find("FlyStar" + i).gameObject.AddComponent<AnimClip>()).ToList());
+        });
+        PlayerLoop.SetPrefabContent("UISayWithMe", prefab => SetField(prefab.AddComponent<UISayWithMe>(), "ScoreMeAudioClips",
+            Enumerable.Range(0, 3).Select(i => new SayWithMeScoreAudioClip { ScoreAudioClip = Clips(2) }).ToArray()));
+        PlayerLoop.SetPrefabContent("UITopicExperienceChoose", prefab =>
+            prefab.AddComponent<FreeLessonChoose>().normalClassPfb = new[] { Resources.Load<GameObject>("prefabs/MainTopicItem") });
+        PlayerLoop.SetPrefabContent("MainStepItem", prefab => prefab.AddComponent<MainStepItem>());
+        PlayerLoop.SetPrefabContent("UITopicStepChoose", prefab =>
+        {
+            LessonStepChoose choose = prefab.AddComponent<LessonStepChoose>();
+            choose.stepItemPfb = Resources.Load<GameObject>("prefabs/MainStepItem");
+            choose.scrollContent.AddComponent<ScrollRect>();
+            choose.uiElementReses = Enumerable.Range(0, 6).Select(i => new UIElementRes()).ToArray();
+            choose.topicStepRess = Enum.GetValues(typeof(ETOPICSTEP_TYPE)).Cast<ETOPICSTEP_TYPE>()
+                .Select(t => new StepTypeRes { stepType = t, title = t.ToString(), iconSprite = Sprites(2) }).ToArray();
+            choose.stepGroupTypeRess = Enum.GetValues(typeof(WordCardType)).Cast<WordCardType>()
+                .Select(t => new StepGroupTypeRes { stepGroupType = t, title = t.ToString(), iconSprite = Sprites(1)[0] }).ToArray();
+        });
+    }
+
+    /// <summary>Runs frames until the condition holds, playing the current step meanwhile.</summary>
+    private bool Play(Func<bool> condition, double gameSeconds)
+    {
+        return RunUntil(() =>
+        {
+            DriveStep();
+            return condition();
+        }, gameSeconds);
+    }
+
+    /// <summary>Begins a step as the step chooser does, once its screen has sent the click.</summary>
+    private static void BeginStep(string topicId, string stepId)
+    {
+        TopicData topic = ProxyLesson.Instance.GetTopicById(topicId);
+        GameController.Instance.BeginStep(topic, topic.StepDatas.First(s => s.Id == stepId));
+    }
+
+    private static bool StepIs(string stepId)
+    {
+        StepBase step = CurrentStep();
+        return step != null && step && step.StepId == stepId;
+    }
+
+    /// <summary>The step as saved in its topic's archive, or null.</summary>
+    private static ArchiveTopicStep Saved(string topicId, string stepId)
+    {
+        ArchiveTopic topic = ArchiveManager.Instance.GetArchiveTopic(topicId);
+        return topic == null ? null : topic.GetArchiveStepById(stepId);
+    }
+
+    private int _answered = -1;
+    private Picture2SoundPart _part;
+    private int _intoScenes;
+    /// <summary>PlayWithMe: the subject answered wrong until the step moves on.</summary>
+    private int WrongSubject = -1;
+    private StepBase _driven;
+
+    /// <summary>
+    /// Plays the current step as a child does: picks the right answer (or a wrong one on
+    /// WrongSubject), taps the say-with-me ball, drops the key letter on a spelling. The review
+    /// step runs no scene script of its own, so its part is started here as the prefab does.
+    /// </summary>
+    private void DriveStep()
+    {
+        StepBase step = CurrentStep();
+        if (step == null || !step) return;
+        if (step != _driven) { _driven = step; _answered = -1; _part = null; }
+        if (step is PlayWithMeStep play)
+        {
+            bool wrong = play.CurSubject == WrongSubject;
+            if (play.stateType == StateType.IntoScene && _answered != play.CurSubject || wrong && play.GetHandelAble())
+            {
+                _answered = play.CurSubject;
+                string answer = wrong ? play.questionDatas[play.CurSubject].Options.First(o => o.Word != play.Answer).Word : play.Answer;
+                BroadcastManager.Broadcast<string>((ushort)LocalMessage.PLAY_SELECTANSWER, answer);
+                BroadcastManager.Broadcast((ushort)LocalMessage.PLAY_SUBMIT);
+            }
+        }
+        else if (step is SayWithMeStep say)
+        {
+            UISayWithMe ui = (UISayWithMe)UIManager.Instance.GetLoadedUI(EUITYPE.SayWithMe);
+            if (ui == null) return;
+            Button ball = Field<Button>(ui, "FillBallBtn");
+            if (ball.gameObject.activeSelf && Field<bool>(ui, "handelAble") && !Field<bool>(ui, "isOnClickBall"))
+                ball.onClick.Invoke();
+        }
+        else if (step is ReviewStep review)
+        {
+            if (review.questionDatas.Length > 0 && _part == null)
+            {
+                // The review prefab's part, started and answered into the step as the prefab's
+                // scene script does.
+                _part = review.GetComponentInChildren<Picture2SoundPart>();
+                _part.gameType = ETOPICSTEP_TYPE.ReviewStep;
+                _part.questionDatas = review.questionDatas;
+                _part.StepId = review.StepId;
+                _part.SetSaveAnswerHandle(review.SaveAnswer);
+                _part.SetOperationHandel(review.SetHandelAble);
+                _part.SetQuitHandel(review.SaveArchive);
+                _intoScenes = Log.Count(l => l == "切换状态 IntoScene");
+                _part.BeginPart(review.questionDatas.Length);
+            }
+            else if (_part != null && Log.Count(l => l == "切换状态 IntoScene") > _intoScenes)
+            {
+                _intoScenes++;
+                BroadcastManager.Broadcast<string>(EEVENT_TYPE.EEVENT_RECEIVE_ANSWER_FROM_POOL, _part.Answer);
+                BroadcastManager.Broadcast(EEVENT_TYPE.EEVENT_SUBMIT_ANSWER);
+            }
+        }
+        else if (step is SpellWithMeStep spell)
+        {
+            if (spell.stateType == StateType.IntoScene && _answered != spell.CurSubject)
+            {
+                _answered = spell.CurSubject;
+                WordCardData word = spell.answerWordData.Data;
+                OptionButton option = spell.transform.Find("Option" + spell.CurSubject).gameObject.AddComponent<OptionButton>();
+                spell.ReceiveAnswer(option, word.KeyLetter[word.KeyLetterIndex], null);
+            }
+        }
+    }
+
+    [Fact]
+    public void TheTopicCourseListsTheMainCourseAndOpensATrialTopicsSteps()
+    {
+        StartToMainMenu();
+        Click(UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu), "topicCourseBtn");
+        LessonTopicChoose topics = Opened<LessonTopicChoose>(EUITYPE.TopicLessonChoose);
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.MainMenu));
+        Assert.Equal(ProxyLesson.Instance.GetCoursesById("A").Topics, Field<TopicData[]>(topics, "_topicDatas"));
+
+        // The course's own topics are bought: a guest is asked to sign in. The first item is the
+        // trial lessons.
+        topics.GetComponentsInChildren<TopicItem>().First(item => item.listIndex == 1).intoBtn.onClick.Invoke();
+        Field<List<Button>>(Opened<UIAlert>(EUITYPE.Alert), "_btns")[0].onClick.Invoke();
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose));
+        topics.GetComponentsInChildren<TopicItem>().First(item => item.listIndex == 0).intoBtn.onClick.Invoke();
+        FreeLessonChoose trial = Opened<FreeLessonChoose>(EUITYPE.TopicExperienceChoose);
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TopicLessonChoose));
+        TopicItem trialTopic = trial.GetComponentsInChildren<TopicItem>().Single();
+        trialTopic.intoBtn.onClick.Invoke();
+
+        LessonStepChoose steps = Opened<LessonStepChoose>(EUITYPE.TopicStepChoose);
+        StepItem[] items = steps.GetComponentsInChildren<StepItem>();
+        Assert.Equal(new[] { "C1-1-1", "C1-1-2", "C1-1-3" }, items.Select(item => item.GetStepDatas().Single().Id));
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TopicExperienceChoose));
+
+        // The steps take taps: the first one begins.
+        items[0].enterBtn.onClick.Invoke();
+        Assert.True(Play(() => StepIs("C1-1-1"), 10), "the tapped step did not begin");
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void AStoryVideoPlaysToItsEndIsSavedAndTheNextStepBegins()
+    {
+        StartToMainMenu();
+        BeginStep("C1-1", "C1-1-1");
+        Assert.True(Play(() => StepIs("C1-1-2"), 30), "the next step did not begin");
+
+        ArchiveTopicStep saved = Saved("C1-1", "C1-1-1");
+        Assert.True(saved.Passed);
+        Assert.IsType<PlayWithMeStep>(CurrentStep());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void PlayWithMeScoresItsRightAnswersShowsGameOverAndGoesOn()
+    {
+        StartToMainMenu();
+        WrongSubject = 0;
+        BeginStep("C1-1", "C1-1-2");
+        bool gameOver = false;
+        Assert.True(Play(() =>
+        {
+            gameOver |= UIManager.Instance.IsOpen(EUITYPE.GameOver);
+            return StepIs("C1-1-3");
+        }, 90), "the next step did not begin");
+
+        // Three wrong answers end the first subject; the other two are right: 2 of 3 is 66-98.
+        ArchiveTopicStep saved = Saved("C1-1", "C1-1-2");
+        Assert.True(saved.Passed);
+        Assert.InRange(saved.StepScore, 66, 98);
+        Assert.True(gameOver);
+        Assert.Contains(Log, line => line.StartsWith("得分：" + saved.StepScore + " "));
+        Assert.Equal(new[] { false, true, true }, saved.ArchiveAnswerList.Select(a => a.AnswerCorrect));
+        Assert.Equal(3, saved.ArchiveAnswerList[0].MistakeTimes);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void SayWithMeRecordsEachCardIsGradedAndTheTopicsLastStepReturnsToTheSteps()
+    {
+        StartToMainMenu();
+        BeginStep("C1-1", "C1-1-3");
+        Assert.True(Play(() => StepIs("C1-1-3"), 10));
+        Assert.True(Play(() => CurrentStep() == null && UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose), 300), "the step chooser did not return");
+
+        // The microphone records silence and no evaluator answers off the device: each card gets
+        // the timeout's grade.
+        ArchiveTopicStep saved = Saved("C1-1", "C1-1-3");
+        Assert.True(saved.Passed);
+        Assert.Equal(SayWithMeStep.OutTimeSayScoreConst, saved.StepScore);
+        Assert.Equal(new[] { "cat", "dog", "pig" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
+        Assert.All(saved.ArchiveAnswerList, a => Assert.Equal(SayWithMeStep.OutTimeSayScoreConst, a.AnswerScore));
+        Assert.Equal(new[] { "评分超时", "评分超时", "评分超时" }, Errors);
+    }
+
+    [Fact]
+    public void SpellWithMeSpellsEachWordAndGoesOnToPractice()
+    {
+        StartToMainMenu();
+        BeginStep("C2-1", "C2-1-1");
+        Assert.True(Play(() => StepIs("C2-1-2"), 60), "the next step did not begin");
+
+        ArchiveTopicStep saved = Saved("C2-1", "C2-1-1");
+        Assert.True(saved.Passed);
+        Assert.Equal(100, saved.StepScore);
+        Assert.Equal(new[] { "sun", "pig", "bed" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
+        Assert.IsType<PlayWithMeStep>(CurrentStep());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void AReviewTopicsStepWaitsForTheLastStepAndLeavingDropsIt()
+    {
+        StartToMainMenu();
+        BeginStep("A3", "A3-1");
+        bool waiting = false;
+        Assert.True(Play(() => StepIs("A3-1"), 10));
+        Assert.True(Play(() =>
+        {
+            waiting |= ArchiveManager.Instance.GetWaitSaveTopic("A3") != null;
+            return CurrentStep() == null;
+        }, 60), "the step did not end");
+
+        // Re-study passes, but a review topic is saved only with its last step; the next step
+        // needs the course bought, so the review is left and what waited is dropped.
+        Assert.True(waiting);
+        Assert.Null(Saved("A3", "A3-1"));
+        Assert.Null(ArchiveManager.Instance.GetWaitSaveTopic("A3"));
+        Opened<LessonTopicChoose>(EUITYPE.TopicLessonChoose);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void AReviewStepPlaysItsPartAndTheTopicsLastStepReturnsToTheSteps()
+    {
+        StartToMainMenu();
+        BeginStep("A2", "A2-4");
+        Assert.True(Play(() => StepIs("A2-4"), 10));
+        Assert.True(Play(() => CurrentStep() == null && UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose), 60), "the step chooser did not return");
+
+        ArchiveTopicStep saved = Saved("A2", "A2-4");
+        Assert.True(saved.Passed);
+        Assert.Equal(new[] { "apple", "bread", "milk" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
+        Assert.All(saved.ArchiveAnswerList, a => Assert.True(a.AnswerCorrect));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void LeavingAStepSavesNothingAndItsChooserBeginsTheStepTapped()
+    {
+        StartToMainMenu();
+        BeginStep("C1-1", "C1-1-2");
+        Assert.True(RunUntil(() => StepIs("C1-1-2") && CurrentStep().stateType == StateType.IntoScene, 30));
+        UIStepCommon bar = Field<UIStepCommon>(Opened<UIBase>(EUITYPE.PlayWithMe), "uiStepCommon");
+        Field<Button>(bar, "ExitStepBtn").onClick.Invoke();
+        Field<List<Button>>(Opened<UIAlert>(EUITYPE.Alert), "_btns")[0].onClick.Invoke();
+        Assert.True(Play(() => CurrentStep() == null, 5));
+
+        Assert.Null(Saved("C1-1", "C1-1-2"));
+        LessonStepChoose steps = Opened<LessonStepChoose>(EUITYPE.TopicStepChoose);
+        StepItem[] items = steps.GetComponentsInChildren<StepItem>();
+        // A step after one not passed stays locked; the first step begins.
+        items[1].enterBtn.onClick.Invoke();
+        Wait(1);
+        Assert.Null(CurrentStep());
+        Assert.True(UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose));
+        items[0].enterBtn.onClick.Invoke();
+        Assert.True(Play(() => StepIs("C1-1-1"), 10), "the tapped step did not begin");
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose));
+        Assert.Empty(Errors);
+    }
+}

@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityFramework;
+using Xunit;
+
+public class ShopTests : GameTest
+{
+    /// <summary>
+    /// The coupon list's pictures; the title bonus's level icons and reward head; the store's
+    /// scroll list with its line and item prefabs (each item's status controller and head); the
+    /// exchange alert's type controller and head; my head wear's three tabs, its pages hidden
+    /// until shown, the owned page's head and item prefab.
+    /// </summary>
+    protected override void PrefabContent()
+    {
+        PlayerLoop.SetPrefabContent("UICouponListPage", prefab =>
+        {
+            UICouponListPage coupons = prefab.AddComponent<UICouponListPage>();
+            SetField(coupons, "_titleSprites", Sprites(3).ToList());
+            SetField(coupons, "_BgSprites", Sprites(2).ToList());
+        });
+        PlayerLoop.SetPrefabContent("UITitleBonus", prefab =>
+        {
+            UITitleBonus bonus = prefab.AddComponent<UITitleBonus>();
+            SetField(bonus, "ActivateIcons", Sprites(6).ToList());
+            SetField(bonus, "UnActivatedIcons", Sprites(6).ToList());
+            DressHead(Field<UserHead>(Field<RewardShowing>(Field<TitleItem>(bonus, "ItemDataObj"), "Showing"), "AvatarItem"));
+        });
+        PlayerLoop.SetPrefabContent("UIMall", prefab =>
+        {
+            UIMall mall = prefab.AddComponent<UIMall>();
+            ScrollRect scroll = Field<ScrollRect>(mall, "_contentScrollView");
+            scroll.content = (RectTransform)Field<Transform>(mall, "_listContainer");
+            SetField(mall, "_childrenFilter", scroll.gameObject.AddComponent<ScrollRectChildrenFilter>());
+            Field<GameObject>(mall, "PrefabMallLineContainer").AddComponent<MallLineContainer>();
+            MallLineItem line = Field<GameObject>(mall, "PrefabMallLineItem").AddComponent<MallLineItem>();
+            foreach (string cell in new[] { "_MallItem1", "_MallItem2", "_MallItem3", "_MallItem4" })
+            {
+                MallItem item = Field<MallItem>(line, cell);
+                AddController(item, "status", "haveGot", "notEnough", "enough");
+                DressHead(Field<UserHead>(item, "_mallItemImg"));
+            }
+        });
+        PlayerLoop.SetPrefabContent("UIStoreAlert", prefab =>
+        {
+            UIStoreAlert alert = prefab.AddComponent<UIStoreAlert>();
+            AddController(alert, "alertType", "confirm", "success", "coinNotEnough", "getSuccess");
+            DressHead(Field<UserHead>(alert, "_itemImg"));
+        });
+        PlayerLoop.SetPrefabContent("UIMyHeadDress", prefab =>
+        {
+            UIMyHeadDress headDress = prefab.AddComponent<UIMyHeadDress>();
+            Toggle[] tabs = Children<Toggle>(Field<ToggleGroup>(headDress, "_toggleGroup"), 3);
+            foreach (Toggle tab in tabs) Children<Text>(tab, 1);
+            SetField(headDress, "_toggles", tabs);
+            foreach (string page in new[] { "_headView", "_dressStoreView", "_dressView" })
+            {
+                Field<Component>(headDress, page).gameObject.SetActive(false);
+            }
+            MHDDressView mine = Field<MHDDressView>(headDress, "_dressView");
+            DressHead(Field<UserHead>(mine, "_userHead"));
+            MHDDressItem item = Field<GameObject>(Field<UIWarpContent>(mine, "_dressListScroll"), "goItemPrefab").AddComponent<MHDDressItem>();
+            DressHead(Field<UserHead>(item, "_dressIcon"));
+        });
+    }
+
+    private static PaymentOrder CurrentOrder
+    {
+        get { return Field<PaymentOrder>(PaymentManager.Instance, "_currentEvent"); }
+    }
+
+    [Fact]
+    public void BuyingByQRCodeShowsTheCodeAndTheOrderStaysUnpaid()
+    {
+        StartToMainMenu();
+        SignIn("wx-pay");
+        Click(Current, "upgradeBtn");
+        AnswerParentLock(true);
+        // The device's web view shows the buy page; choosing the first product answers back.
+        Assert.True(RunUntil(() => Log.Exists(line => line.StartsWith("打开购买页面")), 1));
+        BroadcastManager.Broadcast<string>(9, "{\"msg_type\":\"buyh5\",\"buy_result\":\"Buy\",\"productid\":\"1\"}");
+        UIPaySetting pay = Opened<UIPaySetting>(EUITYPE.PaySetting, 10);
+
+        // WeChat in the app needs the app, which no device here has.
+        Click(pay, "wxInterPayBtn");
+        Assert.Null(CurrentOrder);
+
+        Click(pay, "wxInterSweepBtn");
+        Assert.True(RunUntil(() => Field<GameObject>(pay, "wxInterSweepPanel").activeSelf, 10));
+        Texture2D code = (Texture2D)Field<RawImage>(pay, "wxInterSweepImg").texture;
+        Assert.Equal(256, code.width);
+        Assert.NotEqual(new Texture2D(256, 256).EncodeToPNG(), code.EncodeToPNG());
+        Assert.EndsWith("¥</color>99", Field<Text>(pay, "moneyTxt").text);
+
+        // The server is asked every 3 seconds and answers unpaid: the order keeps waiting.
+        Assert.True(RunUntil(() => Log.Count(l => l.StartsWith("验证订单回调") && l.Contains("\"unpaid\"")) >= 2, 15));
+        Assert.Equal(EPAYMENTORDER_STATE.PaymentServerCheck_Wait, CurrentOrder.State);
+        Assert.Equal(UserProductPermissionType.None, ProxyPlayer.Instance.ProductPermission);
+
+        Click(pay, "wxInterSweepCloseBtn");
+        Assert.False(Field<GameObject>(pay, "wxInterSweepPanel").activeSelf);
+        Assert.Null(CurrentOrder);
+        Assert.False(PayUIControler.Instance.IsPaying);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void AFailedPaymentEndsTheOrderFailedAndSaysSo()
+    {
+        StartToMainMenu();
+        SignIn("wx-fail");
+        var results = new List<string>();
+        Callback<EPAYMENT_RESULT, PaymentOrder> handle = (result, order) =>
+        {
+            results.Add(result + "/" + order?.State);
+            PayUIControler.Instance.PaymentResultHandle(result, order);
+        };
+
+        PaymentManager.Instance.RequestPaymentToServer(PaymentManager.Instance.GetProductInfoByID("1"), null, EPAYMENT_CHANNEL.WXInter, handle);
+        Assert.Equal(new[] { "ServerOrderInitSuccess/ServerRequest_Wait" }, results);
+        // The server made the order: WeChat is asked to pay it.
+        Assert.True(RunUntil(() => CurrentOrder.State == EPAYMENTORDER_STATE.WaitPaymentRequest, 10));
+        Assert.StartsWith("S", CurrentOrder.PlatformPaymentId);
+        // WeChat answers that the payment failed.
+        BroadcastManager.Broadcast<string>(9, "{\"msg_type\":\"pay\",\"channel\":\"interface2\",\"resultStatus\":\"-1\"}");
+        Assert.Equal("ClientPayFail/ClientPay_Fail", results.Last());
+        Assert.Equal("支付失败||确 定", AlertText());
+        ClickAlert("确 定");
+        Assert.Null(CurrentOrder);
+
+        // A product the server doesn't sell: the order fails at the server.
+        PaymentManager.Instance.RequestPaymentToServer(new PaymentProductInfo(3), null, EPAYMENT_CHANNEL.WXInter, handle);
+        Assert.True(RunUntil(() => results.Last() == "ServerOrderErr/ServerRequest_Fail", 10));
+        Assert.Equal("支付失败||确 定", AlertText());
+        Assert.Equal(UserProductPermissionType.None, ProxyPlayer.Instance.ProductPermission);
+    }
+
+    [Fact]
+    public void ALockedLessonStaysLockedForAnUnpaidAccount()
+    {
+        StartToMainMenu();
+        SignIn("wx-lock");
+        Assert.Equal(UserProductPermissionType.None, ProxyPlayer.Instance.ProductPermission);
+        Assert.False(ProxyPlayer.Instance.CheckSectionPayed("A1"));
+        Click(Current, "topicCourseBtn");
+        LessonTopicChoose lessons = Opened<LessonTopicChoose>(EUITYPE.TopicLessonChoose);
+        MainTopicItem first = lessons.GetComponentsInChildren<MainTopicItem>().Single(t => t.listIndex == 1);
+        Assert.Equal(ItemState.Lock, Field<ItemState>(first, "CurTopicState"));
+
+        // The server is asked whether the course is bought: it is not, so the upgrade dialog
+        // opens instead of the lesson.
+        first.intoBtn.onClick.Invoke();
+        Assert.Equal(EPAYMENTENTERWAY.BuyLessonChoose_Upgrade, Opened<UIUpgradeDialog>(EUITYPE.UpgradeDialog, 10).ENTERWAY);
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose));
+        Assert.Equal(UserProductPermissionType.None, ProxyPlayer.Instance.ProductPermission);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheCouponListShowsThatTheServerHasNone()
+    {
+        StartToMainMenu();
+        UISetting parentCenter = OpenSettings(0);
+        SignIn("wx-coupon");
+        Click(parentCenter.GetComponentInChildren<MyAccountDisplayPage>(), "_yhqBtn");
+        UICouponListPage coupons = Opened<UICouponListPage>(EUITYPE.CouponListPage);
+        Assert.True(RunUntil(() => Field<List<UICouponItem>>(coupons, "_couponItemList") != null, 10));
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.LoadingSimple));
+        Assert.True(Field<GameObject>(coupons, "_noneImg").activeSelf);
+        Assert.Empty(Field<List<UICouponItem>>(coupons, "_couponItemList"));
+        Assert.Empty(ProxyCoupon.Instance.CouponList);
+        Click(coupons, "_backBtn");
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.CouponListPage));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ClaimingADailyTaskRewardAddsItsCoins()
+    {
+        StartToMainMenu();
+        SignIn("wx-task");
+        // Entering the games room reports that task done.
+        ProxyTask.Instance.CompleteGamesRoomTask();
+        Wait(0.3);
+        Click(Current, "userInfoBarBtn");
+        UITask board = Opened<UITask>(EUITYPE.Task);
+        UIWarpContent list = Field<UIWarpContent>(board, "_taskListView");
+        Assert.True(RunUntil(() => Field<ScrollRect>(list, "scrollRect").content.childCount == 4, 10));
+        TaskItem[] rows = Field<ScrollRect>(list, "scrollRect").content.GetComponentsInChildren<TaskItem>();
+        TaskItem[] claimable = rows.Where(r => Field<Button>(r, "_finishBtn").gameObject.activeSelf).ToArray();
+        Assert.Equal("玩1次益智游戏", Field<Text>(Assert.Single(claimable), "_descLabel").text);
+        // The rows hook their buttons in Start, on their first frame.
+        Wait(0.1);
+
+        Click(claimable[0], "_finishBtn");
+        Assert.True(RunUntil(() => UIManager.Instance.IsOpen(EUITYPE.CoinGet), 10));
+        Assert.Equal(5, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);
+        // The board comes back with the task claimed; claiming again gets nothing.
+        Assert.True(RunUntil(() => Field<Image>(claimable[0], "_haveFinishedIcon").gameObject.activeSelf, 10));
+        ProxyTask.Instance.GetTaskReward("7");
+        Wait(0.5);
+        Assert.Equal(5, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ClaimingALevelBonusGivesItsCoinsOnce()
+    {
+        StartToMainMenu();
+        SignIn("wx-level");
+        // A step learned with 20 stars, as the archive uploads it: level 3 is reached.
+        ProxyNetData.Instance.SubmitLearnRecord(ProxyPlayer.Instance.UserAccountInfo.PAuth, "[]", "20", "A1-1", "0", "false", "true",
+            DateTimeOffset.Now.ToUnixTimeSeconds().ToString(), "100", "0");
+        Wait(0.3);
+        Click(Current, "userInfoBarBtn");
+        UITask board = Opened<UITask>(EUITYPE.Task);
+        Assert.True(RunUntil(() => Field<Text>(board, "_titleLabel").text == "初级骑士二阶", 10));
+        Assert.True(Field<Image>(board, "_giftCanGet").gameObject.activeSelf);
+
+        Click(board, "_giftBtn");
+        var titles = Field<List<TitleItem>>(Opened<UITitleBonus>(EUITYPE.TitleBonus, 10), "_titleItems");
+        // Levels 2 and 3 are reached and not claimed, the others not reached.
+        Assert.Equal(new[] { true, true, false, false, false }, titles.Select(t => Field<Button>(t, "GetBtn").gameObject.activeSelf));
+        Wait(0.1);
+        Click(titles[1], "GetBtn");
+        Assert.True(RunUntil(() => UIManager.Instance.IsOpen(EUITYPE.CoinGet), 10));
+        Assert.Equal(20, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);
+        Assert.True(RunUntil(() => Field<Image>(titles[1], "ReceivedImg").gameObject.activeSelf, 10));
+        Assert.False(Field<Button>(titles[1], "GetBtn").gameObject.activeSelf);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ExchangingHeadWearForCoinsAndWearingIt()
+    {
+        StartToMainMenu();
+        SignIn("wx-store");
+        // Three topics' bonuses: 60 coins.
+        foreach (string topic in new[] { "A1", "A2", "B1" })
+        {
+            ProxyNetData.Instance.GetCourseBonus(ProxyPlayer.Instance.UserAccountInfo.PAuth, topic);
+        }
+        Wait(0.5);
+        bool synced = false;
+        ProxyPlayer.Instance.GetUserInfoFromServer(code => synced = true);
+        Assert.True(RunUntil(() => synced, 10));
+        Assert.Equal(60, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);
+
+        Click(Current, "userInfoBarBtn");
+        Click(Opened<UITask>(EUITYPE.Task), "_storeBtn");
+        Opened<UIMall>(EUITYPE.Mall, 10);
+        Wait(0.1);
+        MallItem[] goods = Opened<UIMall>(EUITYPE.Mall).GetComponentsInChildren<MallItem>().Where(m => Field<Text>(m, "_costLabel").text != "").ToArray();
+        // 50 coins is affordable, 80 and 120 are not.
+        Assert.Equal(new[] { "X 50:enough", "X 80:notEnough", "X 120:notEnough" },
+            goods.Select(m => Field<Text>(m, "_costLabel").text + ":" + Field<Controller>(m, "_statusController").stateValues[Field<Controller>(m, "_statusController").selectedIndex]));
+
+        Click(goods[0], "_mallBtn");
+        UIStoreAlert exchange = Opened<UIStoreAlert>(EUITYPE.StoreAlert);
+        Click(exchange, "_confirmBtn");
+        Assert.True(RunUntil(() => ProxyPlayer.Instance.UserAccountInfo.GameInfo.HaveHeadDress.Contains("5"), 10));
+        Assert.Equal(10, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);
+        UIStoreAlert success = Opened<UIStoreAlert>(EUITYPE.StoreAlert);
+        Assert.Equal("success", Field<string>(success, "_type"));
+
+        // Trying it on opens my head wear on the owned page; wearing it is saved.
+        Click(success, "_successBtn");
+        UIMyHeadDress mine = Opened<UIMyHeadDress>(EUITYPE.MyHeadDress, 10);
+        MHDDressView owned = Field<MHDDressView>(mine, "_dressView");
+        MHDDressItem dress5 = owned.GetComponentsInChildren<MHDDressItem>().Single(d => Field<int>(d, "_dressId") == 5);
+        Wait(0.1);
+        Click(dress5, "_dressBtn");
+        Click(owned, "_confirmBtn");
+        // The server's answer to wearing it saves the account's info again.
+        Assert.True(RunUntil(() => Log.Exists(l => l.StartsWith("上传通用数据回调")), 10));
+        synced = false;
+        ProxyPlayer.Instance.GetUserInfoFromServer(code => synced = true);
+        Assert.True(RunUntil(() => synced, 10));
+        Assert.Equal(5, ProxyPlayer.Instance.UserAccountInfo.GameInfo.HeadDress);
+        Assert.Equal(10, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);
+        Assert.Empty(Errors);
+    }
+}

@@ -151,19 +151,34 @@ namespace UnityEngine
             }
         }
 
-        private static object Remap(object value, Dictionary<Object, Object> map)
+        /// <summary>
+        /// The copy's value of a serialized field: references into the copied tree point at the
+        /// copies, and arrays, lists and serializable class instances are the copy's own, as
+        /// Unity's deserialized copy has them.
+        /// </summary>
+        private static object Remap(object value, Dictionary<Object, Object> map, int depth = 0)
         {
             if (value is Object o) return map.TryGetValue(o, out Object m) ? m : value;
-            if (value is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+            if (value == null || depth > 8) return value;
+            Type type = value.GetType();
+            if (value is Array arr)
             {
                 Array copy = (Array)arr.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
+            if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
-                IList copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (object item in list) copy.Add(Remap(item, map));
+                IList copy = (IList)Activator.CreateInstance(type);
+                foreach (object item in list) copy.Add(Remap(item, map, depth + 1));
+                return copy;
+            }
+            if (type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute)) && !typeof(Delegate).IsAssignableFrom(type))
+            {
+                object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
+                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsInitOnly) f.SetValue(copy, Remap(f.GetValue(copy), map, depth + 1));
                 return copy;
             }
             return value;

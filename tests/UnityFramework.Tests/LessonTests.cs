@@ -45,6 +45,12 @@ public class LessonTests : GameTest
             reStudy.gameType = ETOPICSTEP_TYPE.ReStudy;
             reStudy.luaScript = new TextAsset("function Init() self:Finish() end");
         });
+        // Writing: the skin's guide, and each letter's strokes as curves in the step's space
+        // (c: one; d: the bowl, then the stem).
+        PlayerLoop.SetPrefabContent("writeskin_a1", prefab => prefab.AddComponent<WriteSkinAsset>().guideClip = Clips(1)[0]);
+        PlayerLoop.SetPrefabContent("letter_c", prefab => Letter(prefab, new Vector3(2, 2), new Vector3(-3, 4), new Vector3(-3, -4), new Vector3(2, -2)));
+        PlayerLoop.SetPrefabContent("letter_d", prefab => Letter(prefab, new Vector3(1, 1), new Vector3(-3, 2), new Vector3(-3, -2), new Vector3(1, -1),
+            new Vector3(1, 3), new Vector3(1, 1), new Vector3(1, -1), new Vector3(1, -3)));
         PlayerLoop.SetPrefabContent("ReviewStep", prefab =>
             prefab.transform.Find("Part").gameObject.AddComponent<Picture2SoundPart>().optionType = OptionType.ClickAndSound);
         PlayerLoop.SetPrefabContent("UIModeLoading", prefab => SetField(prefab.AddComponent<UIModeLoading>(), "audioClip", Clips(8)));
@@ -70,6 +76,19 @@ public class LessonTests : GameTest
             choose.stepGroupTypeRess = Enum.GetValues(typeof(WordCardType)).Cast<WordCardType>()
                 .Select(t => new StepGroupTypeRes { stepGroupType = t, title = t.ToString(), iconSprite = Sprites(1)[0] }).ToArray();
         });
+    }
+
+    /// <summary>A letter prefab: a stroke (one Bezier curve) for each four control points.</summary>
+    private static void Letter(GameObject prefab, params Vector3[] points)
+    {
+        WriteLetterItem letter = prefab.AddComponent<WriteLetterItem>();
+        letter.strokeItems = Enumerable.Range(0, points.Length / 4).Select(i =>
+        {
+            WriteLetterStrokeItem stroke = prefab.transform.Find("stroke" + i).gameObject.AddComponent<WriteLetterStrokeItem>();
+            stroke.curveCount = 1;
+            stroke.posArray = points.Skip(4 * i).Take(4).ToArray();
+            return stroke;
+        }).ToArray();
     }
 
     /// <summary>Runs frames until the condition holds, playing the current step meanwhile.</summary>
@@ -108,10 +127,15 @@ public class LessonTests : GameTest
     /// <summary>PlayWithMe: the subject answered wrong until the step moves on.</summary>
     private int WrongSubject = -1;
     private StepBase _driven;
+    /// <summary>WriteWithMe: the screen points of the stroke being traced, how far the finger is, and how many times it lifts half way.</summary>
+    private List<Vector2> _trace;
+    private int _traced;
+    private int EarlyLifts;
 
     /// <summary>
     /// Plays the current step as a child does: picks the right answer (or a wrong one on
-    /// WrongSubject), taps the say-with-me ball, drops the key letter on a spelling. The review
+    /// WrongSubject), taps the say-with-me ball, drops the key letter on a spelling, traces each
+    /// stroke of a letter with a finger (lifting it half way EarlyLifts times). The review
     /// step runs no scene script of its own, so its part is started here as the prefab does.
     /// </summary>
     private void DriveStep()
@@ -159,6 +183,32 @@ public class LessonTests : GameTest
                 _intoScenes++;
                 BroadcastManager.Broadcast<string>(EEVENT_TYPE.EEVENT_RECEIVE_ANSWER_FROM_POOL, _part.Answer);
                 BroadcastManager.Broadcast(EEVENT_TYPE.EEVENT_SUBMIT_ANSWER);
+            }
+        }
+        else if (step is WriteWithMeStep write)
+        {
+            if (_trace == null)
+            {
+                // A stroke is ready once its start shows and the letter has been said: the finger
+                // goes down on the stroke's start, at the point the game maps it to on screen.
+                WriteLetterControl letters = Field<WriteLetterControl>(write, "letterControl");
+                WriteLetterItem letter = letters == null ? null : Field<WriteLetterItem>(letters, "currentLetterItem");
+                if (letter == null || !Field<bool>(letters, "handelAble") || !letters.moveTargetIcon.activeSelf) return;
+                WriteLetterStrokeItem stroke = letter.strokeItems.First(s => s.paintCanvas.transform.parent != letter.strokeEndLevel);
+                Camera camera = GameController.Instance.GameSceneCamera;
+                _trace = stroke.pathList.Select(p => (Vector2)camera.WorldToScreenPoint((Vector2)write.transform.TransformPoint(p))).ToList();
+                _traced = 0;
+                HostInput.TouchDown(_trace[0]);
+            }
+            else if (++_traced < _trace.Count && !(EarlyLifts > 0 && _traced == _trace.Count / 2))
+            {
+                HostInput.TouchMove(_trace[_traced]);
+            }
+            else
+            {
+                if (_traced < _trace.Count) EarlyLifts--;
+                HostInput.TouchUp();
+                _trace = null;
             }
         }
         else if (step is SpellWithMeStep spell)
@@ -271,6 +321,28 @@ public class LessonTests : GameTest
         Assert.Equal(100, saved.StepScore);
         Assert.Equal(new[] { "sun", "pig", "bed" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
         Assert.IsType<PlayWithMeStep>(CurrentStep());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void WriteWithMeTracesEachLettersStrokesByTouchAndScoresTheLifts()
+    {
+        StartToMainMenu();
+        EarlyLifts = 4;
+        BeginStep("A1", "A1-6");
+        Assert.True(Play(() => StepIs("A1-6"), 10));
+        Assert.True(Play(() => CurrentStep() == null, 60), "the step did not end");
+
+        // Lifting the finger half way through a stroke is an error: the first letter has four
+        // (85-93), the second none (95-99); the step scores their mean.
+        ArchiveTopicStep saved = Saved("A1", "A1-6");
+        Assert.True(saved.Passed);
+        Assert.Equal(new[] { "Cc", "Dd" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
+        Assert.InRange(saved.ArchiveAnswerList[0].AnswerScore, 85, 93);
+        Assert.InRange(saved.ArchiveAnswerList[1].AnswerScore, 95, 99);
+        Assert.Equal(saved.ArchiveAnswerList.Sum(a => a.AnswerScore) / 2, saved.StepScore);
+        // The next step needs the course bought: a guest is back at the steps.
+        Opened<LessonStepChoose>(EUITYPE.TopicStepChoose);
         Assert.Empty(Errors);
     }
 

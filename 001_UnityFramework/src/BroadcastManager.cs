@@ -134,15 +134,6 @@ namespace UnityFramework
         }
 
         /// <summary>
-        /// A custom event: a name and two values for Callback&lt;string, object, object&gt;
-        /// listeners.
-        /// </summary>
-        public static void Broadcast(ushort code, string eventName, object param1, object param2)
-        {
-            Broadcast<string, object, object>(code, eventName, param1, param2);
-        }
-
-        /// <summary>
         /// A broadcast with its arguments in an array (none, for example).
         /// </summary>
         public static void Broadcast(ushort code, params object[] args)

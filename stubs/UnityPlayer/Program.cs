@@ -1,6 +1,6 @@
-// Stands in for the Unity player, the host program: it sets the player root, creates the scene's
-// one object (Client), runs frames at the engine's pace until Application.Quit or a limit from the
-// command line, and prints the log. A --tap stands for a user's touch on a button.
+// Stands in for the Unity player, the host program: it sets the player root, loads the prefabs'
+// and the scene's content, creates the scene's one object (Client), runs frames at the engine's
+// pace until Application.Quit or a limit from the command line, and prints the log. A --tap stands for a user's touch on a button.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -29,6 +29,8 @@ public static class Program
             }
         }
         Console.WriteLine("player root: " + System.IO.Path.GetDirectoryName(Application.persistentDataPath));
+
+        PrefabContent.Load();
 
         Client client = new GameObject("Client").AddComponent<Client>();
         if (mode != null)

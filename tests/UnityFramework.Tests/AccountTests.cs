@@ -9,17 +9,6 @@ using Xunit;
 /// </summary>
 public class AccountTests : GameTest
 {
-    /// <summary>The tip window with its normal tip.</summary>
-    protected override void PrefabContent()
-    {
-        PlayerLoop.SetPrefabContent("UITipWindow", prefab =>
-        {
-            GameObject tip = NewPrefabCopy("TipNormalWindow");
-            tip.transform.SetParent(prefab.transform, false);
-            prefab.AddComponent<UITipWindow>().tipArray = new TipWindowBase[] { tip.AddComponent<TipNormalWindow>() };
-        });
-    }
-
     [Fact]
     public void LoggingInOffTheDeviceEndsAsAHandledFailure()
     {

@@ -7,37 +7,6 @@ using Xunit;
 public class ArchiveTests : GameTest
 {
     /// <summary>
-    /// The topic report's prefab: both head cells with their badges (grades A, B, C) and star
-    /// item, both step cells with their skill pictures (listen, speak, read, write), stars and
-    /// score rule.
-    /// </summary>
-    protected override void PrefabContent()
-    {
-        PlayerLoop.SetPrefabContent("UILearnReport", prefab =>
-        {
-            UILearnReport report = prefab.AddComponent<UILearnReport>();
-            foreach (string head in new[] { "_comReportHead", "_reViewReportHead" })
-            {
-                UILearnReportHeadCell headCell = Field<GameObject>(report, head).AddComponent<UILearnReportHeadCell>();
-                SetField(headCell, "_goldSprites", Sprites(3));
-                GameObject starItem = Field<GameObject>(headCell, "_stepStarItem");
-                SetField(starItem.AddComponent<UIStepStarItem>(), "_headImgs", Sprites(4));
-                SetField(starItem.AddComponent<UILearnReportStarLevel>(), "_stars", Children<Image>(starItem.transform, 3));
-            }
-            foreach (string cell in new[] { "_comReportCell", "_reViewReportCell" })
-            {
-                UILearnReportStepCell stepCell = Field<GameObject>(report, cell).AddComponent<UILearnReportStepCell>();
-                SetField(stepCell, "_headImgs", Sprites(4));
-                GameObject starLevel = Field<GameObject>(stepCell, "_starLevel");
-                SetField(starLevel.AddComponent<UILearnReportStarLevel>(), "_stars", Children<Image>(starLevel.transform, 3));
-                UILearnScoreRule rule = Field<GameObject>(stepCell, "_scoreRuleObj").AddComponent<UILearnScoreRule>();
-                SetField(rule, "_stepImgs", Sprites(4));
-                SetField(rule, "_mxsForms", Sprites(4));
-            }
-        });
-    }
-
-    /// <summary>
     /// Passed steps of topic A1 with their stars and one right listening answer each, recorded
     /// and saved as GameController does during and after a step.
     /// </summary>

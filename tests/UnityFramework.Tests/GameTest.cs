@@ -173,8 +173,7 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, Define_Path.config_name),
             "{\"buildWidth\":\"1920\",\"buildHeight\":\"1080\",\"HttpURLHead\":\"http://127.0.0.1:" + Port + "/xyyApp/?\",\"pingIPAddress\":\"127.0.0.1\"}");
-        SharedPrefabContent();
-        PrefabContent();
+        PrefabContent.Load();
         int mark = Log.Count;
         new GameObject("Client").AddComponent<Client>();
         bool agreed = false;
@@ -189,11 +188,6 @@ public abstract class GameTest : IDisposable
             if (duringStart != null) duringStart();
             return Log.FindIndex(mark, line => line.Contains("启动流程完毕")) >= 0;
         }, 120), "the start did not finish: " + string.Join(" | ", Log));
-    }
-
-    /// <summary>What the prefabs of a test class's own screens hold; set before each start.</summary>
-    protected virtual void PrefabContent()
-    {
     }
 
     /// <summary>
@@ -236,26 +230,18 @@ public abstract class GameTest : IDisposable
 
     protected static T Field<T>(object owner, string name)
     {
-        for (Type type = owner.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (field != null) return (T)field.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
+        return PrefabContent.Field<T>(owner, name);
     }
 
     protected static void SetField(object owner, string name, object value)
     {
-        for (Type type = owner.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (field != null)
-            {
-                field.SetValue(owner, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
+        PrefabContent.SetField(owner, name, value);
+    }
+
+    /// <summary>A copy of a prefab that the checkout doesn't hold: a blank placeholder.</summary>
+    protected static GameObject NewPrefabCopy(string name)
+    {
+        return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/" + name));
     }
 
     protected static void Click(object owner, string buttonField)
@@ -299,161 +285,6 @@ public abstract class GameTest : IDisposable
         Field<ToggleGroup>(setting, "_toggleGroup").transform.GetChild(tab).GetComponent<Toggle>().isOn = true;
         Wait(0.1);
         return setting;
-    }
-
-    #endregion
-
-    #region prefab content
-
-    /// <summary>A copy of a prefab that the checkout doesn't hold: a blank placeholder.</summary>
-    protected static GameObject NewPrefabCopy(string name)
-    {
-        return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/" + name));
-    }
-
-    /// <summary>A prefab the checkout doesn't hold, with its script: a placeholder kept inactive as prefabs are.</summary>
-    protected static T Prefab<T>(string name) where T : Component
-    {
-        return Resources.Load<GameObject>("prefabs/" + name).AddComponent<T>();
-    }
-
-    /// <summary>Children carrying a T each, as a prefab lays them out.</summary>
-    protected static T[] Children<T>(Component parent, int count) where T : Component
-    {
-        T[] children = new T[count];
-        for (int i = 0; i < count; i++)
-        {
-            GameObject child = new GameObject(typeof(T).Name + i);
-            child.transform.SetParent(parent.transform, false);
-            children[i] = child.AddComponent<T>();
-        }
-        return children;
-    }
-
-    /// <summary>A state controller of the project's UI, named as the scripts look it up.</summary>
-    protected static Controller AddController(Component target, string name, params string[] states)
-    {
-        Controller controller = target.gameObject.AddComponent<Controller>();
-        controller.UpdateByValue(name, states);
-        return controller;
-    }
-
-    /// <summary>Blank sprites, as a prefab's lists of pictures hold them.</summary>
-    protected static Sprite[] Sprites(int count)
-    {
-        Sprite[] sprites = new Sprite[count];
-        for (int i = 0; i < count; i++) sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        return sprites;
-    }
-
-    /// <summary>A head's pictures: its heads and head wear.</summary>
-    protected static void DressHead(UserHead head)
-    {
-        head._headSprites = Sprites(8);
-        head._dressSprites = Sprites(8);
-    }
-
-    /// <summary>
-    /// The screens more than one test class opens: the alert (its button item with a label and
-    /// the "btnIndex" controller), the parent lock (three choice images and a sprite per shape),
-    /// the settings screen, the task board and the topic course's list.
-    /// </summary>
-    private static void SharedPrefabContent()
-    {
-        PlayerLoop.SetPrefabContent("UIAlert", prefab =>
-        {
-            UIAlert alert = prefab.AddComponent<UIAlert>();
-            Button item = Prefab<Button>("AlertBtnItem");
-            Children<Text>(item, 1);
-            AddController(item, "btnIndex", "0", "1");
-            SetField(alert, "PrefabBtnItem", item.gameObject);
-        });
-        PlayerLoop.SetPrefabContent("UIParentLock", prefab =>
-        {
-            UIParentLock parentLock = prefab.AddComponent<UIParentLock>();
-            parentLock.ImageList.AddRange(Children<Image>(parentLock, 3));
-            foreach (Shapedata shape in XmlManager.Instance.ShapeData.List)
-            {
-                SpriteRenderer sprite = Children<SpriteRenderer>(parentLock, 1)[0];
-                sprite.name = shape.Path;
-                parentLock.SpriteList.Add(sprite.gameObject);
-            }
-        });
-        PlayerLoop.SetPrefabContent("UISetting", SettingPrefab);
-        PlayerLoop.SetPrefabContent("UITask", prefab =>
-        {
-            UITask task = prefab.AddComponent<UITask>();
-            AddController(task, "isLogin");
-            TaskItem row = Field<GameObject>(Field<UIWarpContent>(task, "_taskListView"), "goItemPrefab").AddComponent<TaskItem>();
-            SetField(row, "_taskSprites", Sprites(8));
-        });
-        PlayerLoop.SetPrefabContent("MainTopicItem", prefab => prefab.AddComponent<MainTopicItem>());
-        PlayerLoop.SetPrefabContent("UITopicLessonChoose", prefab =>
-        {
-            LessonTopicChoose choose = prefab.AddComponent<LessonTopicChoose>();
-            GameObject topicItem = Resources.Load<GameObject>("prefabs/MainTopicItem");
-            choose.courseType = ECOURSES_TYPE.Main;
-            choose.experienceClassPfb = choose.reviewClassPfb = choose.developingPlatePfb = topicItem;
-            choose.normalClassPfb = new[] { topicItem, topicItem, topicItem, topicItem, topicItem };
-        });
-    }
-
-    /// <summary>
-    /// The settings screen: a tab toggle and a page prefab per tab, its overlays hidden, the bind
-    /// dialog's controllers. The account page's head; the report page's head, skill bars, course
-    /// progress items and share picture (the report drawn again, with the screenshot script); the
-    /// settings page's time and lesson toggles, a help icon and its tip's direction controller.
-    /// </summary>
-    private static void SettingPrefab(GameObject prefab)
-    {
-        UISetting setting = prefab.AddComponent<UISetting>();
-        Children<Toggle>(Field<ToggleGroup>(setting, "_toggleGroup"), 6);
-        Field<SubmittingTip>(setting, "_submittingTip").gameObject.SetActive(false);
-        Field<Button>(setting, "_forbidSp").gameObject.SetActive(false);
-        UIBindMobile bind = Field<UIBindMobile>(setting, "_uiBindMobile");
-        AddController(bind, "status");
-        AddController(bind, "verifyStatus");
-
-        MyAccountPage account = Prefab<MyAccountPage>("MyAccountPage");
-        DressHead(Field<UserHead>(Field<MyAccountDisplayPage>(account, "_DisplayPage"), "_userHead"));
-
-        ReportPage report = Prefab<ReportPage>("ReportPage");
-        DressHead(Field<UserHead>(report, "_head"));
-        PerformanceSliders(report);
-        AddController(Field<LessonProgressItem>(report, "_mainLessonProgress"), "haveData", "true", "false");
-        LessonProgressItem nature = Field<LessonProgressItem>(report, "_natureLessonProgress");
-        AddController(nature, "haveData", "true", "false");
-        SetField(nature, "_courseType", ECOURSES_TYPE.Spell);
-        ReportShare share = Prefab<ReportShare>("ReportScreenShot");
-        share.gameObject.AddComponent<ScreenShot>();
-        PerformanceSliders(share);
-        SetField(report, "PrefabScreenShot", share.gameObject);
-
-        SettingPage settingPage = Prefab<SettingPage>("SettingPage");
-        SetField(settingPage, "_useTimeToggles", Children<Toggle>(settingPage, 4));
-        SetField(settingPage, "_useRateToggles", Children<Toggle>(settingPage, 4));
-        AddController(Field<SettingTip>(settingPage, "_settingTip"), "direct", "bottom", "top");
-        HelpIcon help = Children<HelpIcon>(settingPage, 1)[0];
-        SetField(help, "_selfBtn", help.gameObject.AddComponent<Button>());
-        SetField(help, "_tipContent", "每天可以学习的时长");
-
-        SetField(setting, "PrefabPages", new[]
-        {
-            account.gameObject, report.gameObject, settingPage.gameObject, Prefab<DiscoverPage>("DiscoverPage").gameObject,
-            Prefab<AboutUsPage>("AboutUsPage").gameObject, Prefab<SuggestPage>("SuggestPage").gameObject,
-        });
-    }
-
-    /// <summary>The report's skill bars: their type, result and no-data states.</summary>
-    private static void PerformanceSliders(Component owner)
-    {
-        foreach (string field in new[] { "_listenSlider", "_speakSlider", "_readSlider", "_writeSlider" })
-        {
-            PerformanceSlider slider = Field<PerformanceSlider>(owner, field);
-            AddController(slider, "type", "listening", "speaking", "reading", "writing");
-            AddController(slider, "result", "S", "A", "B");
-            AddController(slider, "noData", "true", "false");
-        }
     }
 
     #endregion

@@ -8,37 +8,6 @@ using Xunit;
 
 public class HomeTests : GameTest
 {
-    /// <summary>
-    /// The teenager lock's panels hidden until shown, the time lock's two tips; the picture book
-    /// list's theme toggle template in its group, the shelf (its items under its first child) and
-    /// the book item with its button.
-    /// </summary>
-    protected override void PrefabContent()
-    {
-        PlayerLoop.SetPrefabContent("UITeenagerLock", prefab =>
-        {
-            UITeenagerLock teenagerLock = prefab.AddComponent<UITeenagerLock>();
-            UITeenagerLockTimeLockPanel timeLock = Field<UITeenagerLockTimeLockPanel>(teenagerLock, "_timeLockPanel");
-            SetField(timeLock, "_tip", Children<Text>(timeLock, 2));
-            foreach (string panel in new[] { "_launchTeenagerPanel", "_CloseTeenagerPanel", "_timeLockPanel", "_shieldFucPanel", "_findPwdPanel" })
-            {
-                Field<Component>(teenagerLock, panel).gameObject.SetActive(false);
-            }
-        });
-        PlayerLoop.SetPrefabContent("UIPictureBookChoose", prefab =>
-        {
-            UIPictureBookChoose choose = prefab.AddComponent<UIPictureBookChoose>();
-            Toggle toggle = Field<GameObject>(choose, "toggleTemplate").AddComponent<Toggle>();
-            toggle.group = Field<ToggleGroup>(choose, "togglesGroup");
-            Children<Text>(toggle, 1);
-            PictureBookShelfItem shelf = Prefab<PictureBookShelfItem>("PictureBookShelf");
-            new GameObject("items").transform.SetParent(shelf.transform, false);
-            shelf.itemPrefab = Prefab<Button>("PictureBookItem").gameObject;
-            shelf.itemPrefab.AddComponent<PictureBookListItem>();
-            SetField(Field<UIPictureBookContent>(choose, "scroller"), "_shelfPrefab", shelf);
-        });
-    }
-
     private static void TypePassword(Component panel, string password)
     {
         Field<InputField>(panel, "_inputField").text = password;
@@ -341,24 +310,8 @@ public class HomeTests : GameTest
     [Fact]
     public void TheHomePagesNpcGreetsWhenTappedAndIdlesAfterItsGreeting()
     {
-        // The main menu's prefab holds the npc: a button, its animated body as first child and
-        // its greeting sounds.
-        HP_WelteToController npc = null;
-        PlayerLoop.SetPrefabContent("UIMainMenu", prefab =>
-        {
-            prefab.AddComponent<UIMainMenu>();
-            GameObject npcObject = new GameObject("npc");
-            npcObject.transform.SetParent(prefab.transform, false);
-            GameObject body = new GameObject("body");
-            body.transform.SetParent(npcObject.transform, false);
-            body.AddComponent<Animator>();
-            body.AddComponent<AnimClip>();
-            npcObject.AddComponent<Button>();
-            HP_WelteToController controller = npcObject.AddComponent<HP_WelteToController>();
-            SetField(controller, "_audioList", new[] { new AudioMember { clip = AudioClip.Create("hello", 16000, 1, 16000, false) } });
-        });
         StartToMainMenu();
-        npc = UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu).GetComponentInChildren<HP_WelteToController>();
+        HP_WelteToController npc = UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu).GetComponentInChildren<HP_WelteToController>();
         Assert.Equal("Idle", npc.currentState.ToString());
 
         npc.GetComponent<Button>().onClick.Invoke();

@@ -8,65 +8,6 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-    /// <summary>
-    /// The coupon list's pictures; the title bonus's level icons and reward head; the store's
-    /// scroll list with its line and item prefabs (each item's status controller and head); the
-    /// exchange alert's type controller and head; my head wear's three tabs, its pages hidden
-    /// until shown, the owned page's head and item prefab.
-    /// </summary>
-    protected override void PrefabContent()
-    {
-        PlayerLoop.SetPrefabContent("UICouponListPage", prefab =>
-        {
-            UICouponListPage coupons = prefab.AddComponent<UICouponListPage>();
-            SetField(coupons, "_titleSprites", Sprites(3).ToList());
-            SetField(coupons, "_BgSprites", Sprites(2).ToList());
-        });
-        PlayerLoop.SetPrefabContent("UITitleBonus", prefab =>
-        {
-            UITitleBonus bonus = prefab.AddComponent<UITitleBonus>();
-            SetField(bonus, "ActivateIcons", Sprites(6).ToList());
-            SetField(bonus, "UnActivatedIcons", Sprites(6).ToList());
-            DressHead(Field<UserHead>(Field<RewardShowing>(Field<TitleItem>(bonus, "ItemDataObj"), "Showing"), "AvatarItem"));
-        });
-        PlayerLoop.SetPrefabContent("UIMall", prefab =>
-        {
-            UIMall mall = prefab.AddComponent<UIMall>();
-            ScrollRect scroll = Field<ScrollRect>(mall, "_contentScrollView");
-            scroll.content = (RectTransform)Field<Transform>(mall, "_listContainer");
-            SetField(mall, "_childrenFilter", scroll.gameObject.AddComponent<ScrollRectChildrenFilter>());
-            Field<GameObject>(mall, "PrefabMallLineContainer").AddComponent<MallLineContainer>();
-            MallLineItem line = Field<GameObject>(mall, "PrefabMallLineItem").AddComponent<MallLineItem>();
-            foreach (string cell in new[] { "_MallItem1", "_MallItem2", "_MallItem3", "_MallItem4" })
-            {
-                MallItem item = Field<MallItem>(line, cell);
-                AddController(item, "status", "haveGot", "notEnough", "enough");
-                DressHead(Field<UserHead>(item, "_mallItemImg"));
-            }
-        });
-        PlayerLoop.SetPrefabContent("UIStoreAlert", prefab =>
-        {
-            UIStoreAlert alert = prefab.AddComponent<UIStoreAlert>();
-            AddController(alert, "alertType", "confirm", "success", "coinNotEnough", "getSuccess");
-            DressHead(Field<UserHead>(alert, "_itemImg"));
-        });
-        PlayerLoop.SetPrefabContent("UIMyHeadDress", prefab =>
-        {
-            UIMyHeadDress headDress = prefab.AddComponent<UIMyHeadDress>();
-            Toggle[] tabs = Children<Toggle>(Field<ToggleGroup>(headDress, "_toggleGroup"), 3);
-            foreach (Toggle tab in tabs) Children<Text>(tab, 1);
-            SetField(headDress, "_toggles", tabs);
-            foreach (string page in new[] { "_headView", "_dressStoreView", "_dressView" })
-            {
-                Field<Component>(headDress, page).gameObject.SetActive(false);
-            }
-            MHDDressView mine = Field<MHDDressView>(headDress, "_dressView");
-            DressHead(Field<UserHead>(mine, "_userHead"));
-            MHDDressItem item = Field<GameObject>(Field<UIWarpContent>(mine, "_dressListScroll"), "goItemPrefab").AddComponent<MHDDressItem>();
-            DressHead(Field<UserHead>(item, "_dressIcon"));
-        });
-    }
-
     private static PaymentOrder CurrentOrder
     {
         get { return Field<PaymentOrder>(PaymentManager.Instance, "_currentEvent"); }

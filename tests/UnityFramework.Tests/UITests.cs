@@ -39,7 +39,7 @@ public class UITests : GameTest
         PlayerLoop.SetPrefabContent("UIAlert", prefab =>
         {
             RecordingAlert alert = prefab.AddComponent<RecordingAlert>();
-            Button item = Prefab<Button>("AlertBtnItem");
+            Button item = Resources.Load<GameObject>("prefabs/AlertBtnItem").AddComponent<Button>();
             item.gameObject.AddComponent<Controller>().UpdateByValue("btnIndex", new[] { "0", "1" });
             SetField(alert, "PrefabBtnItem", item.gameObject);
         });

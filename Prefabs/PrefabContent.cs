@@ -14,6 +14,7 @@ public static partial class PrefabContent
     {
         Screens();
         Lessons();
+        Steps();
     }
 
     #region helpers

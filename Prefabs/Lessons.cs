@@ -1,4 +1,4 @@
-// Stands in for the Unity prefabs that the repository doesn't hold: the lessons' screens and steps.
+// Stands in for the Unity prefabs that the repository doesn't hold: the lessons' screens.
 using System;
 using System.Linq;
 using UnityEngine;

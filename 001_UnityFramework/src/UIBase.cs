@@ -8,7 +8,8 @@ namespace UnityFramework
     /// OnVisible, GetIntentHandle with the intent, then AppearAnimation runs; OnPause when another
     /// screen opens over it and OnResume when that one closes; on closing DisappearAnimation, then
     /// OnStop; OnDestroy when its object is destroyed; OnBackPressed on the back key while it is
-    /// on top. Input handlers check _handelAble, which is on again each time the screen opens.
+    /// on top, which closes the screen unless the screen handles back itself. Input handlers
+    /// check _handelAble, which is on again each time the screen opens.
     /// </summary>
     public class UIBase : MonoBehaviour
     {
@@ -47,6 +48,7 @@ namespace UnityFramework
 
         public virtual void OnBackPressed()
         {
+            UIManager.Instance.CloseUI(this);
         }
 
         protected virtual IEnumerator AppearAnimation()

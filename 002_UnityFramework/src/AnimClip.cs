@@ -250,11 +250,13 @@ public class AnimClip : MonoBehaviour
         {
             yield return WaitSecond(animator.GetCurrentAnimatorStateInfo(0).length);
             // Checked again because another Play may have replaced or cleared Callback during the
-            // wait.
+            // wait. Cleared before the call, so that a Play(name, action) made by the callback
+            // keeps its own.
             if (Callback != null)
             {
-                Callback();
+                Action callback = Callback;
                 Callback = null;
+                callback();
             }
         }
     }

@@ -81,15 +81,13 @@ public class SettingPage : SettingSubPage
 
     private void InitView()
     {
-        // A stored value not in the list gives -1 and no toggle is set. Index 0 (10 minutes) is
-        // also skipped by "> 0", so that toggle is never switched on here.
+        // A stored value not in the list gives -1 and no toggle is set.
         var useTimeIndex = _useTimeList.IndexOf(ProxyPlayer.Instance.RestTime);
-        if (useTimeIndex > 0)
+        if (useTimeIndex >= 0)
             _useTimeToggles[useTimeIndex].isOn = true;
-        // Same rule as above: a count missing from the list, or index 0 (one lesson), leaves the
-        // toggles untouched.
+        // Same rule as above: a count missing from the list leaves the toggles untouched.
         var rateIndex = _lessonNumList.IndexOf(ProxyPlayer.Instance.RestPlayTimes);
-        if (rateIndex > 0)
+        if (rateIndex >= 0)
             _useRateToggles[rateIndex].isOn = true;
         _soundSwitch.isOn = ProxyPlayer.Instance.MusicSwitch;
         _netdataSwitch.isOn = ProxyPlayer.Instance.NetDataSwitch;
@@ -390,19 +388,6 @@ public class SettingPage : SettingSubPage
         XMDebug.Log(XMDebug.COLOR.CYAN, "设置青少年模式回调", "是否成功:" + success, "状态:" + state);
         if (success)
         {
-            // On success the lock is started again with the opposite state; the label then follows
-            // the reported state.
-            if (state)
-            {
-                // 当前是青少年模式，执行该回调则禁用该状态
-                StartCoroutine(UITeenagerLock.SwitchTeenagerLock(false, SwitchTeenagerLockCallBack));
-            }
-            else
-            {
-                // 当前非青少年模式，执行该回调则启用该状态
-                StartCoroutine(UITeenagerLock.SwitchTeenagerLock(true, SwitchTeenagerLockCallBack));
-            }
-
             // 更新「青少年模式设置」的按钮文字
             SetAntiaddictionTxt(state);
         }

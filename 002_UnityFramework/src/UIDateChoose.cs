@@ -258,6 +258,11 @@ public class UIDateChoose : UnityFramework.UIBase
         {
             _monthList = SetList(1, 13, _monthList);
         }
+        // A day past the end of the month now chosen becomes its last day.
+        if (!_dayList.Contains(_day))
+        {
+            _day = _dayList[_dayList.Count - 2];
+        }
 
         // 清呗，重新生成一遍了
         if (DayGrid.transform.childCount != 0)
@@ -365,7 +370,7 @@ public class UIDateChoose : UnityFramework.UIBase
     /// <param name="local"></param> 用于记录每个"元素"的Y坐标
     void Initance(GridLayoutGroup Grid, List<string> datas, List<int> local)
     {
-        if (_textPatten == null)
+        if (_textPatten != null)
         {
             _textPatten.GetComponent<RectTransform>().SetParent(gameObject.GetComponent<RectTransform>());
             _textPatten.name = _textPatten.name.Replace("(Clone)", "");
@@ -384,6 +389,7 @@ public class UIDateChoose : UnityFramework.UIBase
         // Sizes the grid to hold every entry, including the two blank ones, at cell height plus
         // spacing.
         Grid.GetComponent<RectTransform>().sizeDelta = new Vector2(rect.width, (Grid.cellSize.y + Grid.spacing.y) * count);
+        local.Clear();
 
         for (int i = 0; i < datas.Count; i++)
         {
@@ -423,8 +429,7 @@ public class UIDateChoose : UnityFramework.UIBase
                 t.GetComponent<Text>().color = _outofColor;
             }
             // Positions are stored as i * 80, matching the 80-unit step used when scrolling to the
-            // initial date. They are appended on every rebuild, so earlier entries stay first in
-            // the list.
+            // initial date; a rebuild stores them anew.
             int y = (int)t.transform.localPosition.y + (i * 80);    //为年月日的每个"元素"设置Y坐标
 
             // 记录每一个元素的Y坐标

@@ -286,6 +286,12 @@ public class UITeenagerLockCloseTeenagerLockPanel : MonoBehaviour
             if(this.resetRoot)
                 UIRoot.Current.ResetIScale();
             UIManager.Instance.CloseUI(EUITYPE.TeenagerLock);
+            // Reports back as the close flow's Back does, so the caller stops waiting.
+            if (_checkResult != null)
+            {
+                _checkResult(_switchSuccess);
+                _checkResult = null;
+            }
         }
     }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -125,17 +127,33 @@ public class AccountTests : GameTest
         MyAccountEditPage edit = parentCenter.GetComponentInChildren<MyAccountEditPage>();
         Assert.False(account.gameObject.activeSelf);
         Field<InputField>(edit, "_nickInput").text = "小明";
-        // The date picker opens on three years ago today, with nothing set yet.
+        // The date picker opens on three years ago today, with nothing set yet; its text template
+        // stays hidden and a wheel keeps one position per entry.
         Click(edit, "_birthInputBtn");
-        UIBase picker = Opened<UIBase>(EUITYPE.DateChoose);
+        UIDateChoose picker = Opened<UIDateChoose>(EUITYPE.DateChoose);
         Wait(0.1);
+        DateTime threeYearsAgo = DateTime.Now.AddYears(-3);
+        Assert.Equal(threeYearsAgo.Year + "-" + threeYearsAgo.Month + "-" + threeYearsAgo.Day,
+            Field<string>(picker, "_year") + "-" + Field<string>(picker, "_month") + "-" + Field<string>(picker, "_day"));
+        Assert.False(picker._textPatten.activeSelf);
+        Assert.Equal(Field<List<string>>(picker, "_dayList").Count, Field<List<int>>(picker, "_initDayLocal").Count);
+
+        // A day past the end of a shorter month becomes its last day: 2019-1-30, then February.
+        Action<GridLayoutGroup, int> scroll = (wheel, index) =>
+        {
+            wheel.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (index - 1) * 80);
+            Wait(0.1);
+        };
+        scroll(picker.YearGrid, 2019 - picker.StartYear + 1);
+        scroll(picker.MonthGrid, 1);
+        scroll(picker.DayGrid, 30);
+        scroll(picker.MonthGrid, 2);
         Click(picker, "OkBtn");
-        System.DateTime threeYearsAgo = System.DateTime.Now.AddYears(-3);
-        string birthday = threeYearsAgo.Year + "-" + threeYearsAgo.Month + "-" + threeYearsAgo.Day;
+        string birthday = "2019-2-28";
         Assert.Equal(birthday, Field<Text>(edit, "_birthInputLabel").text);
         Click(edit, "_saveBtn");
         Assert.True(RunUntil(() => account.gameObject.activeSelf, 10));
-        Assert.Equal("3岁", Field<Text>(account, "_ageLabel").text);
+        Assert.Matches("^[0-9]+岁", Field<Text>(account, "_ageLabel").text);
 
         // What the server now holds comes back with the account.
         Wait(0.5);

@@ -75,9 +75,9 @@ public class HomeTests : GameTest
         UISetting setting = OpenSettings(2);
         SettingPage page = setting.GetComponentInChildren<SettingPage>();
         Field<Toggle[]>(page, "_useTimeToggles")[0].isOn = true;
-        Field<Toggle[]>(page, "_useRateToggles")[1].isOn = true;
+        Field<Toggle[]>(page, "_useRateToggles")[0].isOn = true;
         Assert.Equal(10, ProxyPlayer.Instance.RestTime);
-        Assert.Equal(2, ProxyPlayer.Instance.RestPlayTimes);
+        Assert.Equal(1, ProxyPlayer.Instance.RestPlayTimes);
         Click(setting, "_closeBtn");
 
         // Ten minutes of play later the rest screen opens and the game nearly stops.
@@ -97,6 +97,11 @@ public class HomeTests : GameTest
         Assert.IsType<UIMainMenu>(Current);
         Assert.False(GameRest.Instance.IsResting);
         Assert.Equal(1f, Time.timeScale);
+
+        // Opened again, the page shows the choices stored.
+        page = OpenSettings(2).GetComponentInChildren<SettingPage>();
+        Assert.True(Field<Toggle[]>(page, "_useTimeToggles")[0].isOn);
+        Assert.True(Field<Toggle[]>(page, "_useRateToggles")[0].isOn);
         Assert.Empty(Errors);
     }
 
@@ -172,20 +177,33 @@ public class HomeTests : GameTest
         Assert.False(launch.gameObject.activeSelf);
         Assert.True(RunUntil(() => Field<Text>(page, "_antiaddictionTxt").text == "点击关闭", 5));
 
-        // The settings page asks at once for the way back (its callback switches again);
-        // a wrong password keeps the mode, the right one ends it. From 22:00 to 6:00 the
-        // night lock, which the mode starts, asks for the password first.
-        teenagerLock = Opened<UITeenagerLock>(EUITYPE.TeenagerLock);
-        UITeenagerLockTimeLockPanel night = Field<UITeenagerLockTimeLockPanel>(teenagerLock, "_timeLockPanel");
-        Assert.Equal(DateTime.Now.Hour >= 22 || DateTime.Now.Hour < 6, night.gameObject.activeSelf);
-        if (night.gameObject.activeSelf)
+        // Nothing more is asked unasked, but from 22:00 to 6:00 the night lock, which the mode
+        // starts, asks for the password.
+        Wait(0.5);
+        bool night = DateTime.Now.Hour >= 22 || DateTime.Now.Hour < 6;
+        Assert.Equal(night, UIManager.Instance.IsOpen(EUITYPE.TeenagerLock));
+        if (night)
         {
+            UITeenagerLockTimeLockPanel nightLock = Field<UITeenagerLockTimeLockPanel>(Current, "_timeLockPanel");
+            Assert.True(nightLock.gameObject.activeSelf);
             Wait(0.1);
-            TypePassword(night, "1234");
-            Assert.False(night.gameObject.activeSelf);
+            TypePassword(nightLock, "1234");
+            Assert.False(UIManager.Instance.IsOpen(EUITYPE.TeenagerLock));
         }
-        UITeenagerLockCloseTeenagerLockPanel close = Field<UITeenagerLockCloseTeenagerLockPanel>(teenagerLock, "_CloseTeenagerPanel");
+
+        // Off: backing out of changing the password reports back and keeps the mode; then a
+        // wrong password keeps it, the right one ends it, reported once.
+        Click(page, "_antiaddictionBtn");
+        UITeenagerLockCloseTeenagerLockPanel close = Field<UITeenagerLockCloseTeenagerLockPanel>(Opened<UITeenagerLock>(EUITYPE.TeenagerLock), "_CloseTeenagerPanel");
         Assert.True(close.gameObject.activeSelf);
+        Wait(0.1);
+        Click(close, "_modifyPwdBtn");
+        Click(close, "_backBtn");
+        Click(close, "_backBtn");
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TeenagerLock));
+        Assert.True(RunUntil(() => Log.Exists(line => line.Contains("是否成功:False 状态:True")), 5));
+        Click(page, "_antiaddictionBtn");
+        close = Field<UITeenagerLockCloseTeenagerLockPanel>(Opened<UITeenagerLock>(EUITYPE.TeenagerLock), "_CloseTeenagerPanel");
         Wait(0.1);
         Click(close, "_findPwdBtn");
         Assert.True(Field<UITeenagerLockFindPwdPanel>(close, "_findPwdPanel").gameObject.activeSelf);
@@ -195,8 +213,12 @@ public class HomeTests : GameTest
         TypePassword(close, "1234");
         Assert.False(ProxyPlayer.Instance.IsEnterTeenagerMode);
         Assert.True(RunUntil(() => Field<Text>(page, "_antiaddictionTxt").text == "点击开启", 5));
+        Wait(0.5);
+        Assert.Single(Log.FindAll(line => line.Contains("状态:False")));
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TeenagerLock));
 
-        // Backing out of the launch panel offered next leaves the mode off.
+        // Backing out of the launch panel leaves the mode off.
+        Click(page, "_antiaddictionBtn");
         launch = Field<UITeenagerLockLaunchTeenagerLockPanel>(Opened<UITeenagerLock>(EUITYPE.TeenagerLock), "_launchTeenagerPanel");
         Wait(0.1);
         Click(launch, "_backBtn");
@@ -304,6 +326,11 @@ public class HomeTests : GameTest
         dog.GetComponent<Button>().onClick.Invoke();
         Opened<UIBase>(EUITYPE.TipPicBookUnlock);
         Assert.Same(dog.GetInfo(), ProxyPictureBook.Instance.CurSelectBookInfo);
+
+        // The offer has no back handler of its own: the back key closes it and gives the list back.
+        HostInput.PressKey(KeyCode.Escape);
+        Wait(0.1);
+        Assert.Same(choose, Current);
         Assert.Empty(Errors);
     }
 
@@ -326,6 +353,40 @@ public class HomeTests : GameTest
         npc.GetComponent<Button>().onClick.Invoke();
         npc.GetComponent<Button>().onClick.Invoke();
         Assert.Equal("Idle", npc.currentState.ToString());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheHomePagesChickenWalksAgainAfterEachWait()
+    {
+        StartToMainMenu();
+        // On the main menu as its prefab holds it: the animator's clip first, then the spine's.
+        GameObject chicken = new GameObject("chicken");
+        chicken.SetActive(false);
+        chicken.transform.SetParent(UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu).transform, false);
+        Animator animator = chicken.AddComponent<Animator>();
+        AnimClip body = chicken.AddComponent<AnimClip>();
+        body.singleAnimClip = true;
+        body.animator = animator;
+        AnimClip spine = chicken.AddComponent<AnimClip>();
+        spine.singleAnimClip = true;
+        spine.skeletonGraphic = chicken.AddComponent<Spine.Unity.SkeletonGraphic>();
+        HomePageChicken walker = chicken.AddComponent<HomePageChicken>();
+        walker.defaultAnim = "Initial";
+        walker.untimeAnim = "Move";
+        walker.SetRange(1, 2);
+        chicken.SetActive(true);
+
+        // Each walk, started as the idle clip ends, starts the next wait when it ends.
+        int walks = 0;
+        bool walking = false;
+        RunUntil(() =>
+        {
+            if (animator.GetBool("Move") && !walking) walks++;
+            walking = animator.GetBool("Move");
+            return walks == 3;
+        }, 8);
+        Assert.Equal(3, walks);
         Assert.Empty(Errors);
     }
 

@@ -2,9 +2,11 @@
 // parsers read (CmdRequestData, HttpHandleParser, ProxyPlayer, PaymentManager, ADVSystem, ...).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 
 namespace GameServer
 {
@@ -19,6 +21,8 @@ namespace GameServer
         private const int BonusCoins = 20;
 
         private readonly Store _store;
+        /// <summary>The operator's catalog as read for the request being answered.</summary>
+        private Catalog _catalog;
         private readonly Dictionary<string, Func<ApiRequest, ApiReply>> _handlers;
 
         public Api(Store store)
@@ -27,18 +31,17 @@ namespace GameServer
             _handlers = new Dictionary<string, Func<ApiRequest, ApiReply>>
             {
                 ["init/getPrivacy"] = GetPrivacy,
-                // No ad is configured: the game reads data null as "no ad" and goes on.
-                ["page/Start_ads"] = r => ApiReply.Ok(null),
-                ["page/Home_pop_ads"] = r => ApiReply.Ok(null),
-                ["page/leadBuyAd"] = r => ApiReply.Ok(null),
-                ["page/expLeadBuyAd"] = r => ApiReply.Ok(null),
+                ["page/Start_ads"] = Page,
+                ["page/Home_pop_ads"] = Page,
+                ["page/leadBuyAd"] = Page,
+                ["page/expLeadBuyAd"] = Page,
                 ["page/versionUpdate"] = GetVersion,
-                ["page/NavigationSwitch"] = GetNavigation,
-                ["page/Discovery"] = r => ApiReply.Ok(new { ad = new object[0], recent = new object[0], recommend = new object[0] }),
-                ["page/DiscoveryList"] = r => ApiReply.Ok(new object[0]),
-                ["page/ParentCenter2"] = r => ApiReply.Ok(new { }),
-                ["page/ParentCenterShare"] = r => ApiReply.Ok(new { title = "", url = "", pic = "", desp = "" }),
-                ["page/AppRecommendPopup"] = r => ApiReply.Ok(new { subtitle = "", daily_show_number = "0", app = new object[0] }),
+                ["page/NavigationSwitch"] = Page,
+                ["page/Discovery"] = Page,
+                ["page/DiscoveryList"] = Page,
+                ["page/ParentCenter2"] = Page,
+                ["page/ParentCenterShare"] = Page,
+                ["page/AppRecommendPopup"] = Page,
                 ["info/setdevice"] = r => ApiReply.Ok(new { code = "ok" }),
                 ["info/getTempUserInfo"] = GetGuestInfo,
                 ["user/Login"] = Login,
@@ -87,11 +90,14 @@ namespace GameServer
                 ["invite/use_invite_code"] = r => ApiReply.Ok(new { code = false, msg = "邀请码无效" }),
                 ["pictureBook/getTheme"] = r => ApiReply.Ok(new[] { new { theme_id = "1", title = "动物" } }),
                 ["pictureBook/list"] = PictureBooks,
+                ["word/themeList"] = r => ApiReply.Ok(new { list = _catalog.WordThemes }),
+                ["word/wordList"] = r => ApiReply.Ok(new { list = Catalog.Where(_catalog.Words, "theme_id", r.Secret("theme_id")) }),
             };
         }
 
         public ApiReply Handle(ApiRequest r)
         {
+            _catalog = _store.ReadCatalog(r.Host);
             if (r.Path.EndsWith("/privacy") || r.Path.EndsWith("/protocol"))
             {
                 return ApiReply.Bytes(Encoding.UTF8.GetBytes("本地测试服务器：不收集任何信息。\nLocal test server: nothing is collected."), "text/plain; charset=utf-8");
@@ -103,6 +109,11 @@ namespace GameServer
             if (r.Path.Contains("/pic/"))
             {
                 return ApiReply.Bytes(Picture, "image/png");
+            }
+            if (r.Path.Contains("/words/"))
+            {
+                byte[] file = _store.DataFile("words/" + Path.GetFileName(r.Path));
+                return file == null ? ApiReply.NotFound(r.Path) : ApiReply.Bytes(file, r.Path.EndsWith(".wav") ? "audio/wav" : "audio/mpeg");
             }
             Func<ApiRequest, ApiReply> handler;
             if (_handlers.TryGetValue(r.Name, out handler))
@@ -160,30 +171,13 @@ namespace GameServer
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
 
         /// <summary>
-        /// Every switch off, so the start goes straight on as a guest (visitorLogin 0 skips the
-        /// login page) and the coupon list is asked for (couponCheckShow 0); on are the buy entry,
-        /// its page being the device's web view of "buy" here (the device answers for it), the
-        /// cartoon city (a web view too) and the two report shares with the server's picture.
+        /// The page module's data as the operator set it; a page not in the catalog answers data
+        /// null, which the game reads as "no ad" and goes on.
         /// </summary>
-        private ApiReply GetNavigation(ApiRequest r)
+        private ApiReply Page(ApiRequest r)
         {
-            object off = new { @switch = 0 };
-            string pic = "http://" + r.Host + "/xyyApp/pic/share.png";
-            return ApiReply.Ok(new Dictionary<string, object>
-            {
-                ["indexCartoon"] = new { @switch = 1, title = "动画城", link = "", type = "" },
-                ["indexActivity"] = off,
-                ["indexBuy"] = new { @switch = 1, link = "http://" + r.Host + "/xyyApp/buy" },
-                ["studyShare"] = new { @switch = 1, title = "{nickname}的学习报告", share_desc = "", pic = pic, link = "http://" + r.Host + "/xyyApp/report?" },
-                ["parkGameLink"] = off,
-                ["parkCartoonLink"] = off,
-                ["parentShareRecord"] = new { @switch = 1, share_desc = "", pic = pic },
-                ["parentShareFriends"] = new { @switch = 0, title = "" },
-                ["iosGoodEnter"] = off,
-                ["parentMore"] = off,
-                ["visitorLogin"] = off,
-                ["couponCheckShow"] = off,
-            });
+            JsonElement data;
+            return ApiReply.Ok(_catalog.Pages.TryGetValue(r.Query["ac"], out data) ? (object)data : null);
         }
 
         #endregion

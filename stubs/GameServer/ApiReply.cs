@@ -14,6 +14,7 @@ namespace GameServer
     {
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
+        public int Status = 200;
         public byte[] Body;
         public string ContentType;
         public string Summary;
@@ -32,6 +33,12 @@ namespace GameServer
         public static ApiReply Json(object value, string summary)
         {
             return new ApiReply { Body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(value, Options)), ContentType = "application/json; charset=utf-8", Summary = summary };
+        }
+
+        /// <summary>A file the server doesn't hold: no body a download could keep.</summary>
+        public static ApiReply NotFound(string path)
+        {
+            return new ApiReply { Status = 404, Body = new byte[0], ContentType = "text/plain", Summary = "not found: " + path };
         }
 
         public static ApiReply Bytes(byte[] body, string contentType)

@@ -7,7 +7,8 @@ namespace GameServer
 {
     /// <summary>
     /// GameServer [port] [data folder]. The port defaults to 18080; with a data folder the stored
-    /// accounts, records and orders are kept in its state.json from run to run, else in memory.
+    /// accounts, records and orders are kept in its state.json from run to run, else in memory,
+    /// and the operator's catalog is its catalog.json (see Store).
     /// </summary>
     public static class Program
     {
@@ -56,7 +57,7 @@ namespace GameServer
                     ApiRequest request = ApiRequest.Read(context.Request);
                     ApiReply reply = api.Handle(request);
                     Console.WriteLine(context.Request.HttpMethod + " " + request.Name + " -> " + reply.Summary);
-                    context.Response.StatusCode = 200;
+                    context.Response.StatusCode = reply.Status;
                     context.Response.ContentType = reply.ContentType;
                     context.Response.ContentLength64 = reply.Body.Length;
                     context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);

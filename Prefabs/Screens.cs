@@ -143,7 +143,7 @@ public static partial class PrefabContent
     }
 
     /// <summary>
-    /// The coupon list's pictures; the title bonus's level icons and reward head; the store's
+    /// The coupon list's pictures and its card's; the title bonus's level icons and reward head; the store's
     /// scroll list with its line and item prefabs (each item's status controller and head); the
     /// exchange alert's type controller and head; my head wear's three tabs, its pages hidden
     /// until shown, the owned page's head and item prefab.
@@ -155,6 +155,9 @@ public static partial class PrefabContent
             UICouponListPage coupons = prefab.AddComponent<UICouponListPage>();
             SetField(coupons, "_titleSprites", Sprites(3).ToList());
             SetField(coupons, "_BgSprites", Sprites(2).ToList());
+            UICouponItem card = Field<GameObject>(coupons, "_couponItem").AddComponent<UICouponItem>();
+            SetField(card, "_leftBGSprites", Sprites(2));
+            SetField(card, "_rightBGSprites", Sprites(2));
         });
         PlayerLoop.SetPrefabContent("UITitleBonus", prefab =>
         {

@@ -51,7 +51,7 @@ namespace GameServer
                 ["info/updatePrivacy"] = SetPrivacy,
                 // Alipay, WeChat in the app and WeChat by QR code (UIPaySetting's codes 2, 3, 4).
                 ["order/interface1"] = r => ApiReply.Ok(new { result = new { pay_type = new[] { 2, 3, 4 } } }),
-                ["order/getProductInfo"] = r => ApiReply.Ok(Products()),
+                ["order/getProductInfo"] = r => ApiReply.Ok(_catalog.Products.Select(p => Catalog.With(p, new Dictionary<string, object> { ["is_buy"] = false })).ToArray()),
                 ["order/IsPayThisSection"] = r => WithAccount(r, a => NotBought()),
                 ["order/TempUserIsPayThisSection"] = r => NotBought(),
                 ["order/interface2"] = CreateOrder,
@@ -65,8 +65,7 @@ namespace GameServer
                 ["order/OrderHasBeenPaid"] = CheckOrder,
                 ["order/ApplePayValidate"] = CheckOrder,
                 ["order/interface12"] = CheckOrder,
-                // No coupon is ever issued by this server.
-                ["coupon/getCouponList"] = r => ApiReply.Ok(new object[0]),
+                ["coupon/getCouponList"] = r => WithAccount(r, a => ApiReply.Ok(Coupons(a, r.Secret("productid")))),
                 ["info/setRecord"] = SetStepRecord,
                 ["info/getRecord"] = GetStepRecords,
                 ["info/setTopicRecord"] = SetTopicRecord,
@@ -78,8 +77,12 @@ namespace GameServer
                 ["exchange/index"] = r => WithAccount(r, a => ApiReply.Ok(new { uid = a.Uid, coin_total = a.Coins, head_dress = a.HeadDress, head_ad = new object[0], list = StoreList(a) })),
                 ["exchange/getHeadDress"] = r => WithAccount(r, a => ExchangeHeadDress(a, r.Secret("head_dress"))),
                 ["exchange/useHeadDress"] = r => WithAccount(r, a => UseHeadDress(a, r.Secret("head_dress"))),
-                ["task/index"] = r => WithAccount(r, a => ApiReply.Ok(TaskBoard(a))),
+                ["task/index"] = r => WithAccount(r, a => ApiReply.Ok(TaskBoard(a, _catalog.Tasks))),
                 ["task/completeTask"] = r => WithAccount(r, a => CompleteTask(a, r.Secret("type"))),
+                // Closing a picture book's page and the word castle's task report do the reading
+                // and the word task (TaskItem's types 5 and 6).
+                ["pictureBook/pictureTask"] = r => WithAccount(r, a => CompleteTask(a, "5")),
+                ["word/wordTask"] = r => WithAccount(r, a => CompleteTask(a, "6")),
                 ["task/getReward"] = r => WithAccount(r, a => ClaimTask(a, r.Secret("type"))),
                 ["task/levelReward"] = r => WithAccount(r, a => ApiReply.Ok(LevelRewards(a))),
                 ["task/getLevelReward"] = r => WithAccount(r, a => ClaimLevel(a, ToInt(r.Secret("level")))),
@@ -88,8 +91,11 @@ namespace GameServer
                 ["user/BindMobile"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "验证码错误" })),
                 ["user/UnbindMobile"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "验证码错误" })),
                 ["invite/use_invite_code"] = r => ApiReply.Ok(new { code = false, msg = "邀请码无效" }),
-                ["pictureBook/getTheme"] = r => ApiReply.Ok(new[] { new { theme_id = "1", title = "动物" } }),
+                ["pictureBook/getTheme"] = r => ApiReply.Ok(_catalog.PictureBookThemes),
                 ["pictureBook/list"] = PictureBooks,
+                ["pictureBook/getDetail"] = PictureBook,
+                ["pictureBook/incPictureView"] = CountView,
+                ["pictureBook/getShare"] = r => ApiReply.Ok(_catalog.PictureBookShare),
                 ["word/themeList"] = r => ApiReply.Ok(new { list = _catalog.WordThemes }),
                 ["word/wordList"] = r => ApiReply.Ok(new { list = Catalog.Where(_catalog.Words, "theme_id", r.Secret("theme_id")) }),
             };
@@ -313,38 +319,6 @@ namespace GameServer
 
         #region products and payment (always unpaid)
 
-        private static object[] Products()
-        {
-            return new object[]
-            {
-                Product(1, "A", 1),
-                Product(2, "B", 2),
-            };
-        }
-
-        private static object Product(int id, string title, int section)
-        {
-            return new
-            {
-                productid = id,
-                title = title,
-                sections = new[] { section },
-                discount = 1,
-                price = 99,
-                present_price = 99,
-                price_label = "¥99",
-                discount_label = "",
-                price_label1 = "",
-                price_label2 = "",
-                desc1 = "",
-                desc2 = "",
-                desc3 = "",
-                is_buy = false,
-                permission_buy = true,
-                is_coupon = false,
-            };
-        }
-
         private static ApiReply NotBought()
         {
             return ApiReply.Ok(new { code = "not_buy", experience = new { is_in_experiencedate = false, experience_due_date = -1 } });
@@ -363,9 +337,19 @@ namespace GameServer
                 return ApiReply.Ok(new { code = "pauth_error" });
             }
             string productId = r.Secret("productid");
-            if (productId != "1" && productId != "2")
+            Dictionary<string, JsonElement> product = _catalog.Products.Find(p => Catalog.Text(p, "productid") == productId);
+            if (product == null)
             {
                 return ApiReply.Ok(new { code = "product_error" });
+            }
+            // In cents (UIPaySetting shows 9900 as ¥99), the product's price in yuan, less a
+            // coupon the account may use on it.
+            decimal price = decimal.Parse(Catalog.Text(product, "present_price"));
+            Dictionary<string, JsonElement> coupon = account == null ? null
+                : AccountCoupons(account).FirstOrDefault(c => Catalog.Text(c, "coupon_id") == r.Secret("couponid") && Usable(c, productId));
+            if (coupon != null)
+            {
+                price = Math.Max(0, price - decimal.Parse(Catalog.Text(coupon, "coupon_value")));
             }
             Order order = new Order
             {
@@ -375,18 +359,18 @@ namespace GameServer
                 ProductId = productId,
                 Method = r.Query["ac"],
                 Channel = r.Secret("channel"),
-                CouponId = r.Secret("couponid"),
+                CouponId = coupon == null ? "" : Catalog.Text(coupon, "coupon_id"),
+                Price = (int)(price * 100),
             };
             _store.Orders.Add(order);
-            // An order's price is in cents (UIPaySetting shows 9900 as ¥99), the product's in yuan.
-            var info = new { orderid = order.OrderId, productid = productId, price = 9900 };
+            var info = new { orderid = order.OrderId, productid = productId, price = order.Price };
             switch (order.Method)
             {
                 case "interface3":
                     // Signed as MD5Translation.EncodeWXCodeInterUrl checks it: MD5 of the code
                     // URL followed by the signing key, in lowercase hex.
                     string sign = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(order.OrderId + "xmWxCodeInterSignKey")));
-                    return ApiReply.Ok(new { code = "ok", orderid = order.OrderId, code_url = order.OrderId, sign = sign, price = 9900 });
+                    return ApiReply.Ok(new { code = "ok", orderid = order.OrderId, code_url = order.OrderId, sign = sign, price = order.Price });
                 case "interface4":
                 case "interface6":
                     return ApiReply.Ok(new { code = "ok", orderid = order.OrderId, payinfo = "orderid=" + order.OrderId });
@@ -526,22 +510,75 @@ namespace GameServer
 
         #endregion
 
+        #region coupons
+
+        /// <summary>The coupons issued to the account ("uid") or to every account ("uid" "").</summary>
+        private IEnumerable<Dictionary<string, JsonElement>> AccountCoupons(Account a)
+        {
+            return _catalog.Coupons.Where(c => Catalog.Text(c, "uid") == "" || Catalog.Text(c, "uid") == a.Uid);
+        }
+
+        /// <summary>
+        /// Usable from its "start" day to its "end" day ("yyyy-MM-dd"), on the product asked about
+        /// if its "products" name it or name none. No order is ever paid, so none is used up.
+        /// </summary>
+        private static bool Usable(Dictionary<string, JsonElement> coupon, string productId)
+        {
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            JsonElement products;
+            bool forProduct = productId == "" || !coupon.TryGetValue("products", out products)
+                || products.GetArrayLength() == 0 || products.EnumerateArray().Any(p => p.ToString() == productId);
+            return forProduct && string.CompareOrdinal(Catalog.Text(coupon, "start"), today) <= 0 && string.CompareOrdinal(today, Catalog.Text(coupon, "end")) <= 0;
+        }
+
+        /// <summary>The list CouponInfo reads: "type" 1 usable, 0 not (CouponStatusType), and the days it holds.</summary>
+        private object[] Coupons(Account a, string productId)
+        {
+            return AccountCoupons(a).Select(c => (object)Catalog.With(c, new Dictionary<string, object>
+            {
+                ["type"] = Usable(c, productId) ? 1 : 0,
+                ["time_str"] = Catalog.Text(c, "start") + " 至 " + Catalog.Text(c, "end"),
+            })).ToArray();
+        }
+
+        #endregion
+
         #region picture books
 
         /// <summary>
-        /// Two books of the one theme: a free one and one to unlock. The recommended list (theme 0)
-        /// holds them all; every list is one page.
+        /// The books of the theme asked for; theme 0, the one the game puts first as "推荐", holds
+        /// the books marked "recommend". Every list is one page.
         /// </summary>
         private ApiReply PictureBooks(ApiRequest r)
         {
-            int themeId = ToInt(r.Secret("theme_id"));
-            string head = "http://" + r.Host + "/xyyApp/";
-            object[] books =
+            string themeId = r.Secret("theme_id");
+            Dictionary<string, JsonElement>[] books = themeId == "0"
+                ? Catalog.Where(_catalog.PictureBooks, "recommend", "1")
+                : Catalog.Where(_catalog.PictureBooks, "theme_id", themeId);
+            return ApiReply.Ok(new { theme = new { id = ToInt(themeId) }, list = books });
+        }
+
+        /// <summary>One book with how often it was viewed; its type is "免费" for a free book (ProxyPictureBook.DecodePictureBookDetails).</summary>
+        private ApiReply PictureBook(ApiRequest r)
+        {
+            string id = r.Secret("id");
+            Dictionary<string, JsonElement> book = _catalog.PictureBooks.Find(b => Catalog.Text(b, "id") == id);
+            if (book == null)
             {
-                new { theme_id = "1", id = "1", title = "The Cat", pic = head + "pic/book1.png", url = head + "book/1", free = "1", type = "new" },
-                new { theme_id = "1", id = "2", title = "The Dog", pic = head + "pic/book2.png", url = head + "book/2", free = "0", type = "hot" },
-            };
-            return ApiReply.Ok(new { theme = new { id = themeId }, list = themeId == 0 || themeId == 1 ? books : new object[0] });
+                return ApiReply.Fail("no picture book " + id);
+            }
+            return ApiReply.Ok(Catalog.With(book, new Dictionary<string, object>
+            {
+                ["view"] = _store.BookViews.GetValueOrDefault(id),
+                ["type"] = Catalog.Text(book, "free") == "1" ? "免费" : Catalog.Text(book, "type"),
+            }));
+        }
+
+        private ApiReply CountView(ApiRequest r)
+        {
+            string id = r.Secret("id");
+            _store.BookViews[id] = _store.BookViews.GetValueOrDefault(id) + 1;
+            return ApiReply.Ok(new { id = id, view = _store.BookViews[id] });
         }
 
         #endregion
@@ -591,15 +628,6 @@ namespace GameServer
             (4, "中级骑士", 40, 0, 3),
             (5, "中级骑士二阶", 60, 30, 0),
             (6, "高级骑士", 90, 0, 4),
-        };
-
-        /// <summary>Daily tasks (TaskItem's types): 1 and 2 are done by a step of course A or B saved today, 7 and 8 by the game's report.</summary>
-        private static readonly (string Type, string Desc, string Course, int Coin)[] DailyTasks =
-        {
-            ("1", "学习1个主题英语步骤", "A", 10),
-            ("2", "学习1个自然拼读步骤", "B", 10),
-            ("7", "玩1次益智游戏", "", 5),
-            ("8", "看1次动画城", "", 5),
         };
 
         private static object[] StoreList(Account a)
@@ -653,18 +681,23 @@ namespace GameServer
             }
         }
 
-        private static bool TaskDone(Account a, (string Type, string Desc, string Course, int Coin) task)
+        /// <summary>
+        /// A daily task with a "course" (A or B) is done by a step of that course saved today, the
+        /// others by the game's report (task/completeTask, pictureBook/pictureTask, word/wordTask).
+        /// </summary>
+        private static bool TaskDone(Account a, Dictionary<string, JsonElement> task)
         {
-            if (task.Course == "")
+            string course = Catalog.Text(task, "course");
+            if (course == "")
             {
-                return a.TasksDone.Contains(task.Type);
+                return a.TasksDone.Contains(Catalog.Text(task, "type"));
             }
-            return a.Steps.Values.Any(s => s["id"].StartsWith(task.Course)
+            return a.Steps.Values.Any(s => s["id"].StartsWith(course)
                 && DateTimeOffset.FromUnixTimeSeconds(ToInt(s.GetValueOrDefault("save_time"))).LocalDateTime.Date == DateTime.Today);
         }
 
         /// <summary>The board TaskData.ParseFromJson reads; task status 0 to do, 1 to claim, 2 claimed.</summary>
-        private static object TaskBoard(Account a)
+        private static object TaskBoard(Account a, List<Dictionary<string, JsonElement>> tasks)
         {
             NewDay(a);
             int stars = Stars(a);
@@ -682,19 +715,15 @@ namespace GameServer
                 level_title = level.Name,
                 next_star = next.Id == 0 ? level.Star : next.Star,
                 reward_num = Levels.Count(l => (l.Coin > 0 || l.HeadDress > 0) && LevelStatus(a, l) == 1),
-                task_list = DailyTasks.Select(t => new
+                task_list = tasks.Select(t => Catalog.With(t, new Dictionary<string, object>
                 {
-                    desc = t.Desc,
-                    type = ToInt(t.Type),
-                    course = t.Course,
-                    topic = t.Course == "" ? "" : t.Course + "1",
-                    step_id = t.Course == "" ? "" : t.Course + "1-1",
-                    step_type = 0,
-                    status = a.TasksClaimed.Contains(t.Type) ? 2 : TaskDone(a, t) ? 1 : 0,
-                    coin = t.Coin,
-                    progress = TaskDone(a, t) ? 1 : 0,
-                    complete = 1,
-                }).ToArray(),
+                    ["topic"] = Catalog.Text(t, "course") == "" ? "" : Catalog.Text(t, "course") + "1",
+                    ["step_id"] = Catalog.Text(t, "course") == "" ? "" : Catalog.Text(t, "course") + "1-1",
+                    ["step_type"] = 0,
+                    ["status"] = a.TasksClaimed.Contains(Catalog.Text(t, "type")) ? 2 : TaskDone(a, t) ? 1 : 0,
+                    ["progress"] = TaskDone(a, t) ? 1 : 0,
+                    ["complete"] = 1,
+                })).ToArray(),
             };
         }
 
@@ -712,14 +741,15 @@ namespace GameServer
         private ApiReply ClaimTask(Account a, string type)
         {
             NewDay(a);
-            var task = DailyTasks.FirstOrDefault(t => t.Type == type);
-            if (task.Type == null || a.TasksClaimed.Contains(type) || !TaskDone(a, task))
+            Dictionary<string, JsonElement> task = _catalog.Tasks.Find(t => Catalog.Text(t, "type") == type);
+            if (task == null || a.TasksClaimed.Contains(type) || !TaskDone(a, task))
             {
                 return ApiReply.Fail("task " + type + " cannot be claimed");
             }
             a.TasksClaimed.Add(type);
-            a.Coins += task.Coin;
-            return ApiReply.Ok(new { type = ToInt(type), coin = task.Coin, coin_total = a.Coins });
+            int coin = ToInt(Catalog.Text(task, "coin"));
+            a.Coins += coin;
+            return ApiReply.Ok(new { type = ToInt(type), coin = coin, coin_total = a.Coins });
         }
 
         /// <summary>The levels with a reward, as TaskLevelBonusItemData reads them ("reward": 1 or 2 coins, 3 head wear).</summary>

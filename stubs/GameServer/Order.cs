@@ -10,5 +10,7 @@ namespace GameServer
         public string Method;
         public string Channel;
         public string CouponId;
+        /// <summary>In cents, less the coupon used.</summary>
+        public int Price;
     }
 }

@@ -20,6 +20,8 @@ namespace GameServer
         public int NextOrder = 1;
         public List<Account> Accounts = new List<Account>();
         public List<Order> Orders = new List<Order>();
+        /// <summary>How often each picture book was viewed, by its id.</summary>
+        public Dictionary<string, int> BookViews = new Dictionary<string, int>();
         /// <summary>The app version offered as an update; null offers none.</summary>
         public string AppVersion;
 

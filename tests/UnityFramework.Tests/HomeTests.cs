@@ -287,7 +287,7 @@ public class HomeTests : GameTest
         UIManager.Instance.OpenUI(EUITYPE.PictureBookChoose);
         UIPictureBookChoose choose = Opened<UIPictureBookChoose>(EUITYPE.PictureBookChoose);
         List<Toggle> themes = Field<List<Toggle>>(choose, "_toggleList");
-        Assert.Equal(new[] { "推荐", "动物" }, themes.ConvertAll(toggle => toggle.name));
+        Assert.Equal(new[] { "推荐", "动物", "生活" }, themes.ConvertAll(toggle => toggle.name));
         Assert.True(themes[0].isOn);
         UIPictureBookContent shelves = Field<UIPictureBookContent>(choose, "scroller");
         Assert.Equal(new[] { "The Cat", "The Dog" }, Books(shelves));

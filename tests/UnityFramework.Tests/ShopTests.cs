@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -24,6 +28,9 @@ public class ShopTests : GameTest
         Assert.True(RunUntil(() => Log.Exists(line => line.StartsWith("打开购买页面")), 1));
         BroadcastManager.Broadcast<string>(9, "{\"msg_type\":\"buyh5\",\"buy_result\":\"Buy\",\"productid\":\"1\"}");
         UIPaySetting pay = Opened<UIPaySetting>(EUITYPE.PaySetting, 10);
+        // The coupons issued to every account come: the best usable one is taken off the price.
+        Assert.True(RunUntil(() => Field<Text>(pay, "couponSome").text == "¥ -20", 10));
+        Assert.True(Field<Text>(pay, "couponSome").gameObject.activeSelf);
 
         // WeChat in the app needs the app, which no device here has.
         Click(pay, "wxInterPayBtn");
@@ -34,7 +41,7 @@ public class ShopTests : GameTest
         Texture2D code = (Texture2D)Field<RawImage>(pay, "wxInterSweepImg").texture;
         Assert.Equal(256, code.width);
         Assert.NotEqual(new Texture2D(256, 256).EncodeToPNG(), code.EncodeToPNG());
-        Assert.EndsWith("¥</color>99", Field<Text>(pay, "moneyTxt").text);
+        Assert.EndsWith("¥</color>79", Field<Text>(pay, "moneyTxt").text);
 
         // The server is asked every 3 seconds and answers unpaid: the order keeps waiting.
         Assert.True(RunUntil(() => Log.Count(l => l.StartsWith("验证订单回调") && l.Contains("\"unpaid\"")) >= 2, 15));
@@ -101,18 +108,31 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void TheCouponListShowsThatTheServerHasNone()
+    public void TheCouponListShowsTheCouponsIssuedToTheAccount()
     {
+        StartServer(Path.Combine(Root, "server"));
         StartToMainMenu();
         UISetting parentCenter = OpenSettings(0);
         SignIn("wx-coupon");
+        // The operator issues a coupon to this account in the server's catalog.
+        string file = Path.Combine(Root, "server", "catalog.json");
+        JsonNode catalog = JsonNode.Parse(File.ReadAllText(file));
+        catalog["Coupons"].AsArray().Add(new JsonObject
+        {
+            ["coupon_id"] = "9", ["uid"] = ProxyPlayer.Instance.UserAccountInfo.Id, ["start"] = "2020-01-01", ["end"] = "2099-12-31",
+            ["title"] = "生日优惠券", ["coupon_value"] = "30", ["desc"] = "",
+        });
+        File.WriteAllText(file, catalog.ToJsonString());
+
         Click(parentCenter.GetComponentInChildren<MyAccountDisplayPage>(), "_yhqBtn");
         UICouponListPage coupons = Opened<UICouponListPage>(EUITYPE.CouponListPage);
         Assert.True(RunUntil(() => Field<List<UICouponItem>>(coupons, "_couponItemList") != null, 10));
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.LoadingSimple));
-        Assert.True(Field<GameObject>(coupons, "_noneImg").activeSelf);
-        Assert.Empty(Field<List<UICouponItem>>(coupons, "_couponItemList"));
-        Assert.Empty(ProxyCoupon.Instance.CouponList);
+        Assert.False(Field<GameObject>(coupons, "_noneImg").activeSelf);
+        // Two for every account (one out of date) and the one issued; the best starts selected.
+        List<UICouponItem> items = Field<List<UICouponItem>>(coupons, "_couponItemList");
+        Assert.Equal(new[] { "新用户优惠券:Usable", "限时优惠券:Unavailable", "生日优惠券:Usable" }, items.Select(i => i.coupon.Name + ":" + i.coupon.status));
+        Assert.True(items[2].GetComponent<Toggle>().isOn);
         Click(coupons, "_backBtn");
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.CouponListPage));
         Assert.Empty(Errors);
@@ -129,7 +149,7 @@ public class ShopTests : GameTest
         Click(Current, "userInfoBarBtn");
         UITask board = Opened<UITask>(EUITYPE.Task);
         UIWarpContent list = Field<UIWarpContent>(board, "_taskListView");
-        Assert.True(RunUntil(() => Field<ScrollRect>(list, "scrollRect").content.childCount == 4, 10));
+        Assert.True(RunUntil(() => Field<ScrollRect>(list, "scrollRect").content.childCount == 6, 10));
         TaskItem[] rows = Field<ScrollRect>(list, "scrollRect").content.GetComponentsInChildren<TaskItem>();
         TaskItem[] claimable = rows.Where(r => Field<Button>(r, "_finishBtn").gameObject.activeSelf).ToArray();
         Assert.Equal("玩1次益智游戏", Field<Text>(Assert.Single(claimable), "_descLabel").text);
@@ -144,6 +164,64 @@ public class ShopTests : GameTest
         ProxyTask.Instance.GetTaskReward("7");
         Wait(0.5);
         Assert.Equal(5, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);
+        Assert.Empty(Errors);
+    }
+
+    /// <summary>The task board's row of that task, once the board has come.</summary>
+    private static TaskItem TaskRow(UITask board, string desc)
+    {
+        ScrollRect rows = Field<ScrollRect>(Field<UIWarpContent>(board, "_taskListView"), "scrollRect");
+        TaskItem row = null;
+        Assert.True(RunUntil(() => (row = Array.Find(rows.content.GetComponentsInChildren<TaskItem>(), r => Field<Text>(r, "_descLabel").text == desc)) != null, 10));
+        // The rows hook their buttons in Start, on their first frame.
+        Wait(0.1);
+        return row;
+    }
+
+    [Fact]
+    public void ReadingAPictureBookFromTheTaskBoardDoesTheReadingTask()
+    {
+        StartToMainMenu();
+        SignIn("wx-read");
+        Click(Current, "userInfoBarBtn");
+        Click(TaskRow(Opened<UITask>(EUITYPE.Task), "阅读1本绘本"), "_goBtn");
+        UIPictureBookChoose books = Opened<UIPictureBookChoose>(EUITYPE.PictureBookChoose, 10);
+        Assert.Equal(new[] { "推荐", "动物", "生活" }, Field<List<Toggle>>(books, "_toggleList").ConvertAll(toggle => toggle.name));
+
+        // A free book opens in the device's web view; closing it reports the reading to the server.
+        PictureBookListItem cat = Array.Find(books.GetComponentsInChildren<PictureBookListItem>(), item => item.GetInfo().Title == "The Cat");
+        cat.GetComponent<Button>().onClick.Invoke();
+        typeof(DeviceEventHandle).GetMethod("DeviceWebViewClosed", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(DeviceEventHandle.Instance, null);
+        Wait(0.3);
+
+        UIManager.Instance.OpenUI(EUITYPE.Task);
+        TaskItem reading = TaskRow(Opened<UITask>(EUITYPE.Task), "阅读1本绘本");
+        Assert.True(RunUntil(() => Field<Button>(reading, "_finishBtn").gameObject.activeSelf, 10));
+        Click(reading, "_finishBtn");
+        Assert.True(RunUntil(() => ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal == 5, 10));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheWordCastleTaskOpensTheCastleWithTheServersThemesAndWords()
+    {
+        StartToMainMenu();
+        SignIn("wx-words");
+        Click(Current, "userInfoBarBtn");
+        Click(TaskRow(Opened<UITask>(EUITYPE.Task), "单词城堡学习5个单词"), "_goBtn");
+        Opened<UIBase>(EUITYPE.WordCastle, 10);
+        Assert.Equal(new[] { "Fruit", "Animals" }, ProxyWordCastle.Instance.ThemeDataList.Select(t => t.ThemeNameEn));
+
+        // As the castle asks for a theme's words, and for a word's sound, which is kept on the device.
+        ProxyWordCastle.Instance.GetWordList(ProxyWordCastle.Instance.ThemeDataList[1].Id);
+        Assert.True(RunUntil(() => ProxyWordCastle.Instance.WordDataList != null, 10));
+        Assert.Equal(new[] { "cat:猫", "dog:狗", "bird:鸟" }, ProxyWordCastle.Instance.WordDataList.Select(w => w.WordEn + ":" + w.WordCh));
+        WordCastleWord cat = ProxyWordCastle.Instance.WordDataList[0];
+        bool? loaded = null;
+        cat.LoadAudio((name, ok) => loaded = ok);
+        Assert.True(RunUntil(() => loaded != null, 10));
+        Assert.True(loaded);
+        Assert.Equal("RIFF", Encoding.ASCII.GetString(File.ReadAllBytes(cat.AudioPath), 0, 4));
         Assert.Empty(Errors);
     }
 

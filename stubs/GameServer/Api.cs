@@ -51,6 +51,7 @@ namespace GameServer
                 ["info/updatePrivacy"] = SetPrivacy,
                 // Alipay, WeChat in the app and WeChat by QR code (UIPaySetting's codes 2, 3, 4).
                 ["order/interface1"] = r => ApiReply.Ok(new { result = new { pay_type = new[] { 2, 3, 4 } } }),
+                // Whatever the catalog says, no product is bought.
                 ["order/getProductInfo"] = r => ApiReply.Ok(_catalog.Products.Select(p => Catalog.With(p, new Dictionary<string, object> { ["is_buy"] = false })).ToArray()),
                 ["order/IsPayThisSection"] = r => WithAccount(r, a => NotBought()),
                 ["order/TempUserIsPayThisSection"] = r => NotBought(),

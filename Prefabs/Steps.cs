@@ -1,25 +1,37 @@
 // Stands in for the Unity prefabs that the repository doesn't hold: the steps and their parts.
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class PrefabContent
 {
     /// <summary>The steps' scene scripts and serialized values, the write step's skin and letters.</summary>
     private static void Steps()
     {
-        // The say-with-me prefab's scene script: the guide of each card opens the recorder, and a
-        // graded card moves on.
-        PlayerLoop.SetPrefabContent("SayWithMeStep", prefab => prefab.AddComponent<SayWithMeStep>().luaScript =
-            new TextAsset("function IntoScene() self:OpenGuideTip(true) end\nfunction Grade(grade) self:SwitchReady() end"));
-        // Spelling moves on once a word is spelt; re-study's songs end at once.
-        PlayerLoop.SetPrefabContent("SpellWithMeStep", prefab => prefab.AddComponent<SpellWithMeStep>().luaScript =
-            new TextAsset("function WordResult(right) self:SwitchReady() end"));
+        // Play with me (the Practice rows use its prefab too): the step's type loads the tip that
+        // asks for a card; its three cards are picked by a tap.
+        PlayerLoop.SetPrefabContent("PlayWithMeStep", prefab =>
+        {
+            PlayWithMeStep play = prefab.AddComponent<PlayWithMeStep>();
+            play.luaScript = Lua("PlayWithMeStep");
+            play.optionType = OptionType.Choose;
+            play.optionButtons = Options(prefab, OptionType.ClickAndSound);
+        });
+        PlayerLoop.SetPrefabContent("SayWithMeStep", prefab => prefab.AddComponent<SayWithMeStep>().luaScript = Lua("SayWithMeStep"));
+        // Spelling one letter: three letters, each taken by a tap.
+        PlayerLoop.SetPrefabContent("SpellWithMeStep", prefab =>
+        {
+            SpellWithMeStep spell = prefab.AddComponent<SpellWithMeStep>();
+            spell.luaScript = Lua("SpellWithMeStep");
+            spell.optionButtons = Options(prefab, OptionType.Click);
+        });
         PlayerLoop.SetPrefabContent("ReStudyStep", prefab =>
         {
             // Its type is serialized: the step's Start sets it only after the base has read it.
             ReStudyStep reStudy = prefab.AddComponent<ReStudyStep>();
             reStudy.gameType = ETOPICSTEP_TYPE.ReStudy;
-            reStudy.luaScript = new TextAsset("function Init() self:Finish() end");
+            reStudy.luaScript = Lua("ReStudyStep");
         });
         // Writing: the skin's guide, and each letter's strokes as curves in the step's space
         // (c: one; d: the bowl, then the stem).
@@ -27,8 +39,36 @@ public static partial class PrefabContent
         PlayerLoop.SetPrefabContent("letter_c", prefab => Letter(prefab, new Vector3(2, 2), new Vector3(-3, 4), new Vector3(-3, -4), new Vector3(2, -2)));
         PlayerLoop.SetPrefabContent("letter_d", prefab => Letter(prefab, new Vector3(1, 1), new Vector3(-3, 2), new Vector3(-3, -2), new Vector3(1, -1),
             new Vector3(1, 3), new Vector3(1, 1), new Vector3(1, -1), new Vector3(1, -3)));
+        // Review: its part shows a picture and says three options, each answered by a tap.
         PlayerLoop.SetPrefabContent("ReviewStep", prefab =>
-            prefab.transform.Find("Part").gameObject.AddComponent<Picture2SoundPart>().optionType = OptionType.ClickAndSound);
+        {
+            Picture2SoundPart part = prefab.transform.Find("Part").gameObject.AddComponent<Picture2SoundPart>();
+            part.luaScript = Lua("ReviewPart");
+            part.optionType = OptionType.ClickAndSound;
+            part.optionButtons = Options(part.gameObject, OptionType.ClickAndSound);
+        });
+    }
+
+    /// <summary>A scene script, shipped beside this content (Lua/name.lua).</summary>
+    private static TextAsset Lua(string name)
+    {
+        using (StreamReader reader = new StreamReader(typeof(PrefabContent).Assembly.GetManifestResourceStream("Lua." + name + ".lua")))
+        {
+            return new TextAsset(reader.ReadToEnd()) { name = name };
+        }
+    }
+
+    /// <summary>A step's three option cards, Option0..2, each a button to tap.</summary>
+    private static OptionButton[] Options(GameObject owner, OptionType type)
+    {
+        return Enumerable.Range(0, 3).Select(i =>
+        {
+            GameObject card = owner.transform.Find("Option" + i).gameObject;
+            card.AddComponent<Button>();
+            OptionButton option = card.AddComponent<OptionButton>();
+            option.optionType = type;
+            return option;
+        }).ToArray();
     }
 
     /// <summary>A letter prefab: a stroke (one Bezier curve) for each four control points.</summary>

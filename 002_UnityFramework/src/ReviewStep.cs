@@ -41,6 +41,17 @@ public class ReviewStep : StepBase
         TransState(StateType.Init);
         // IntoScene always follows Init at once within the same call.
         this.TransState(StateType.IntoScene);
+
+        // The step's part asks its questions and answers into the step; its end saves the step.
+        PartBase part = GetComponentInChildren<PartBase>();
+        part.gameType = gameType;
+        part.StepId = StepId;
+        part.questionDatas = questionDatas;
+        part.SetSaveAnswerHandle(SaveAnswer);
+        part.SetOperationHandel(SetHandelAble);
+        part.SetNoOperationCutDownHandel(NoOperationCutDown);
+        part.SetQuitHandel(SaveArchive);
+        part.BeginPart(PartSubjectNum[0]);
     }
 
     protected override void InitData()

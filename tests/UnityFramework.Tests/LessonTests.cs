@@ -49,38 +49,31 @@ public class LessonTests : GameTest
         return topic == null ? null : topic.GetArchiveStepById(stepId);
     }
 
-    private int _answered = -1;
-    private Picture2SoundPart _part;
-    private int _intoScenes;
     /// <summary>PlayWithMe: the subject answered wrong until the step moves on.</summary>
     private int WrongSubject = -1;
-    private StepBase _driven;
     /// <summary>WriteWithMe: the screen points of the stroke being traced, how far the finger is, and how many times it lifts half way.</summary>
     private List<Vector2> _trace;
     private int _traced;
     private int EarlyLifts;
 
     /// <summary>
-    /// Plays the current step as a child does: picks the right answer (or a wrong one on
-    /// WrongSubject), taps the say-with-me ball, drops the key letter on a spelling, traces each
-    /// stroke of a letter with a finger (lifting it half way EarlyLifts times). The review
-    /// step runs no scene script of its own, so its part is started here as the prefab does.
+    /// Plays the current step as a child does, by taps and touches: taps the card of the word said
+    /// (another one on WrongSubject) and then the submit button, taps the say-with-me ball, taps the
+    /// letter that spells the word and the review's option of the word said, traces each stroke of
+    /// a letter with a finger (lifting it half way EarlyLifts times).
     /// </summary>
     private void DriveStep()
     {
         StepBase step = CurrentStep();
         if (step == null || !step) return;
-        if (step != _driven) { _driven = step; _answered = -1; _part = null; }
         if (step is PlayWithMeStep play)
         {
-            bool wrong = play.CurSubject == WrongSubject;
-            if (play.stateType == StateType.IntoScene && _answered != play.CurSubject || wrong && play.GetHandelAble())
-            {
-                _answered = play.CurSubject;
-                string answer = wrong ? play.questionDatas[play.CurSubject].Options.First(o => o.Word != play.Answer).Word : play.Answer;
-                BroadcastManager.Broadcast<string>((ushort)LocalMessage.PLAY_SELECTANSWER, answer);
-                BroadcastManager.Broadcast((ushort)LocalMessage.PLAY_SUBMIT);
-            }
+            UIBase ui = UIManager.Instance.GetLoadedUI(EUITYPE.PlayWithMe);
+            Button submit = ui == null ? null : Field<Button>(ui, "SubmitBtn");
+            if (submit != null && submit.gameObject.activeSelf)
+                submit.onClick.Invoke();
+            else
+                Tap(play.optionButtons.FirstOrDefault(o => (o.Answer == play.Answer) != (play.CurSubject == WrongSubject)));
         }
         else if (step is SayWithMeStep say)
         {
@@ -92,26 +85,8 @@ public class LessonTests : GameTest
         }
         else if (step is ReviewStep review)
         {
-            if (review.questionDatas.Length > 0 && _part == null)
-            {
-                // The review prefab's part, started and answered into the step as the prefab's
-                // scene script does.
-                _part = review.GetComponentInChildren<Picture2SoundPart>();
-                _part.gameType = ETOPICSTEP_TYPE.ReviewStep;
-                _part.questionDatas = review.questionDatas;
-                _part.StepId = review.StepId;
-                _part.SetSaveAnswerHandle(review.SaveAnswer);
-                _part.SetOperationHandel(review.SetHandelAble);
-                _part.SetQuitHandel(review.SaveArchive);
-                _intoScenes = Log.Count(l => l == "切换状态 IntoScene");
-                _part.BeginPart(review.questionDatas.Length);
-            }
-            else if (_part != null && Log.Count(l => l == "切换状态 IntoScene") > _intoScenes)
-            {
-                _intoScenes++;
-                BroadcastManager.Broadcast<string>(EEVENT_TYPE.EEVENT_RECEIVE_ANSWER_FROM_POOL, _part.Answer);
-                BroadcastManager.Broadcast(EEVENT_TYPE.EEVENT_SUBMIT_ANSWER);
-            }
+            Picture2SoundPart part = review.GetComponentInChildren<Picture2SoundPart>();
+            Tap(part.optionButtons.FirstOrDefault(o => o.Answer == part.Answer));
         }
         else if (step is WriteWithMeStep write)
         {
@@ -141,14 +116,15 @@ public class LessonTests : GameTest
         }
         else if (step is SpellWithMeStep spell)
         {
-            if (spell.stateType == StateType.IntoScene && _answered != spell.CurSubject)
-            {
-                _answered = spell.CurSubject;
-                WordCardData word = spell.answerWordData.Data;
-                OptionButton option = spell.transform.Find("Option" + spell.CurSubject).gameObject.AddComponent<OptionButton>();
-                spell.ReceiveAnswer(option, word.KeyLetter[word.KeyLetterIndex], null);
-            }
+            WordCardData word = spell.answerWordData?.Data;
+            if (word != null) Tap(spell.optionButtons.FirstOrDefault(o => o.gameObject.activeSelf && o.Answer == word.KeyLetter[word.KeyLetterIndex]));
         }
+    }
+
+    /// <summary>A child's tap on an option card, once the cards take taps.</summary>
+    private static void Tap(OptionButton option)
+    {
+        if (option != null && Field<bool>(option, "handelAble")) option.GetComponent<Button>().onClick.Invoke();
     }
 
     [Fact]
@@ -249,6 +225,21 @@ public class LessonTests : GameTest
         Assert.Equal(100, saved.StepScore);
         Assert.Equal(new[] { "sun", "pig", "bed" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
         Assert.IsType<PlayWithMeStep>(CurrentStep());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void APracticePlaysItsCardsByTapsAndIsSaved()
+    {
+        StartToMainMenu();
+        BeginStep("A1", "A1-7");
+        Assert.True(Play(() => StepIs("A1-7"), 10));
+        Assert.True(Play(() => CurrentStep() == null, 90), "the step did not end");
+
+        ArchiveTopicStep saved = Saved("A1", "A1-7");
+        Assert.True(saved.Passed);
+        Assert.Equal(new[] { "cat", "dog", "pig" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
+        Assert.All(saved.ArchiveAnswerList, a => Assert.True(a.AnswerCorrect));
         Assert.Empty(Errors);
     }
 

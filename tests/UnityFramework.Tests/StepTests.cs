@@ -1,77 +1,44 @@
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
-using UnityFramework;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
 /// The step and part machinery under the lesson steps: a part's states on answers, and a step
-/// finishing with its score.
+/// finishing with what it saved.
 /// </summary>
 public class StepTests : GameTest
 {
-    private static QuestionData[] Questions(string topicId, string stepId)
-    {
-        TopicData topic = ProxyLesson.Instance.GetTopicById(topicId);
-        TopicStepData step = topic.StepDatas.First(s => s.Id == stepId);
-        QuestionForStep questions = new QuestionForStep();
-        step.InitContainWordData();
-        questions.SetWrongOption(topic.StepWordDatas);
-        return questions.CreateQuestion(step);
-    }
-
     [Fact]
-    public void APracticePartLetsAWrongAnswerBeRetriedAndQuitsOnceAfterItsLastSubject()
+    public void AReviewPartSavesAMissMovesOnAndItsLastSubjectEndsTheStep()
     {
-        RunCoroutine(XmlManager.Instance.WaitParseXml(null));
-        QuestionData[] questions = Questions("A1", "A1-7");
-        Picture2SoundPart part = NewPrefabCopy("Picture2SoundPart").AddComponent<Picture2SoundPart>();
-        part.gameType = ETOPICSTEP_TYPE.PracticeStep;
-        part.optionType = OptionType.ClickAndSound;
-        part.StepId = "A1-7";
-        part.questionDatas = questions;
-        List<string> saved = new List<string>();
-        List<bool> handleable = new List<bool>();
-        int correct = 0, quits = 0;
-        part.SetSaveAnswerHandle((right, knowledge, types, score, chances, mistakes, clip) => saved.Add(knowledge + ":" + right + ":" + mistakes));
-        part.SetOperationHandel(handleable.Add);
-        part.SetCorrectSubjectHandle(() => correct++);
-        part.SetQuitHandel(() => quits++);
+        StartToMainMenu();
+        TopicData topic = ProxyLesson.Instance.GetTopicById("A2");
         int mark = Log.Count;
+        GameController.Instance.BeginStep(topic, topic.StepDatas.First(s => s.Id == "A2-4"));
 
-        part.BeginPart(2);
-        Assert.Equal(0, part.CurSubject);
-        Assert.Equal(false, handleable.Last());
-        string first = part.Answer;
-        Answer(questions[0].Options.First(o => o.Word != first).Word);
-        Assert.True(RunUntil(() => handleable.Last(), 10), "a wrong answer in practice gives the turn back");
-        Assert.Equal(1, part.ErrorCout);
-        Assert.Empty(saved);
+        // The child taps another option than the word said on the first subject, then the right ones.
+        Assert.True(RunUntil(() =>
+        {
+            Picture2SoundPart part = UnityEngine.Object.FindObjectOfType<Picture2SoundPart>();
+            if (part == null) return States(mark).Contains("Finish") && UnityEngine.Object.FindObjectOfType<ReviewStep>() == null;
+            OptionButton option = part.optionButtons.FirstOrDefault(o => (o.Answer == part.Answer) == (part.CurSubject > 0));
+            if (option != null) option.GetComponent<Button>().onClick.Invoke();
+            return false;
+        }, 60), "the step did not end");
 
-        Answer(first);
-        Assert.True(RunUntil(() => part.CurSubject == 1 && States(mark).Last() == "IntoScene", 20));
-        Assert.Equal(0, part.ErrorCout);
-        Answer(part.Answer);
-        Assert.True(RunUntil(() => quits > 0, 20));
-        Wait(1);
-
-        Assert.Equal(new[] { first + ":True:1", questions[1].CorrectAnswer.Word + ":True:0" }, saved);
-        Assert.Equal(2, correct);
-        Assert.Equal(1, quits);
-        Assert.Equal(new[] { "Init", "Answer", "IntoScene", "Result", "Result", "OutofScene", "Switch", "Answer", "IntoScene",
-            "Result", "OutofScene", "Finish" }, States(mark));
+        // A miss in a review is saved with its mistake and moves on: no second try.
+        ArchiveTopicStep saved = ArchiveManager.Instance.GetArchiveTopic("A2").GetArchiveStepById("A2-4");
+        Assert.True(saved.Passed);
+        Assert.Equal(new[] { false, true, true }, saved.ArchiveAnswerList.Select(a => a.AnswerCorrect));
+        Assert.Equal(1, saved.ArchiveAnswerList[0].MistakeTimes);
+        Assert.Equal(new[] { "Init", "Answer", "IntoScene", "Result", "OutofScene", "Switch", "Answer", "IntoScene", "Result",
+            "OutofScene", "Switch", "Answer", "IntoScene", "Result", "OutofScene", "Finish" }, States(mark));
         Assert.Empty(Errors);
     }
 
     private List<string> States(int mark)
     {
         return Log.Skip(mark).Where(l => l.StartsWith("切换状态 ")).Select(l => l.Substring(5)).ToList();
-    }
-
-    /// <summary>The option picked and submitted, as the option pool sends it.</summary>
-    private static void Answer(string word)
-    {
-        BroadcastManager.Broadcast<string>(EEVENT_TYPE.EEVENT_RECEIVE_ANSWER_FROM_POOL, word);
-        BroadcastManager.Broadcast(EEVENT_TYPE.EEVENT_SUBMIT_ANSWER);
     }
 }

@@ -1,9 +1,14 @@
 // Stands in for XLua's LuaEnv: a Lua state, here a MoonSharp script. Lua's require asks the loaders
 // added with AddLoader, in the order they were added, for the module's bytes. As in XLua, Lua
-// reaches the C# objects handed to it by reflection.
+// reaches the C# objects handed to it by reflection, names C# types as CS.<namespace>.<type>, and a
+// Lua function given where C# takes a delegate becomes that delegate.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
+using MoonSharp.Interpreter.Interop.RegistrationPolicies;
 using MoonSharp.Interpreter.Loaders;
 using UnityEngine;
 
@@ -22,9 +27,10 @@ namespace XLua
 
         public LuaEnv()
         {
-            MoonSharp.Interpreter.UserData.RegistrationPolicy = InteropRegistrationPolicy.Automatic;
+            MoonSharp.Interpreter.UserData.RegistrationPolicy = new DelegatePolicy();
             _script = new Script();
             Global = new LuaTable(_script, _script.Globals);
+            _script.Globals["CS"] = Namespace("");
             _script.Options.ScriptLoader = new LoaderBridge(this);
             // As XLua's print: to the log.
             _script.Options.DebugPrint = s => Debug.Log("LUA: " + s);
@@ -59,6 +65,55 @@ namespace XLua
         /// <summary>XLua runs Lua's full collection here; MoonSharp's values are collected with the .NET heap.</summary>
         public void FullGc()
         {
+        }
+
+        /// <summary>A namespace of CS: its types and namespaces, found by name when Lua first asks.</summary>
+        private Table Namespace(string prefix)
+        {
+            Table space = new Table(_script);
+            space.MetaTable = new Table(_script);
+            space.MetaTable["__index"] = DynValue.NewCallback((context, args) =>
+            {
+                string name = prefix + args[1].String;
+                Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+                DynValue value = type != null ? MoonSharp.Interpreter.UserData.CreateStatic(type) : DynValue.NewTable(Namespace(name + "."));
+                args[0].Table.Set(args[1], value);
+                return value;
+            });
+            return space;
+        }
+
+        /// <summary>
+        /// MoonSharp converts a Lua function only to the delegate types it was told of: each C# type
+        /// Lua meets tells it the delegate types of its fields, properties and parameters.
+        /// </summary>
+        private sealed class DelegatePolicy : IRegistrationPolicy
+        {
+            private static readonly IRegistrationPolicy _automatic = InteropRegistrationPolicy.Automatic;
+            private static readonly HashSet<Type> _known = new HashSet<Type>();
+
+            public IUserDataDescriptor HandleRegistration(IUserDataDescriptor newDescriptor, IUserDataDescriptor oldDescriptor)
+            {
+                if (newDescriptor != null)
+                {
+                    const BindingFlags members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public;
+                    Type type = newDescriptor.Type;
+                    IEnumerable<Type> used = type.GetFields(members).Select(f => f.FieldType)
+                        .Concat(type.GetProperties(members).Select(p => p.PropertyType))
+                        .Concat(type.GetMethods(members).SelectMany(m => m.GetParameters()).Select(p => p.ParameterType));
+                    foreach (Type d in used.Where(t => t.IsSubclassOf(typeof(MulticastDelegate))))
+                    {
+                        if (_known.Add(d))
+                            Script.GlobalOptions.CustomConverters.SetScriptToClrCustomConversion(DataType.Function, d, v => LuaTable.ToDelegate(d, v.Function));
+                    }
+                }
+                return _automatic.HandleRegistration(newDescriptor, oldDescriptor);
+            }
+
+            public bool AllowTypeAutoRegistration(Type type)
+            {
+                return _automatic.AllowTypeAutoRegistration(type);
+            }
         }
 
         private byte[] Load(ref string filepath)

@@ -51,7 +51,7 @@ namespace XLua
         }
 
         /// <summary>A delegate of the given type (returning nothing) that calls the Lua function with its arguments.</summary>
-        private static Delegate ToDelegate(Type delegateType, Closure function)
+        internal static Delegate ToDelegate(Type delegateType, Closure function)
         {
             ParameterExpression[] parameters = delegateType.GetMethod("Invoke").GetParameters()
                 .Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();

@@ -85,7 +85,8 @@ namespace XLua
 
         /// <summary>
         /// MoonSharp converts a Lua function only to the delegate types it was told of: each C# type
-        /// Lua meets tells it the delegate types of its fields, properties and parameters.
+        /// Lua meets tells it the delegate types (returning nothing) of its fields, properties and
+        /// parameters.
         /// </summary>
         private sealed class DelegatePolicy : IRegistrationPolicy
         {
@@ -101,7 +102,9 @@ namespace XLua
                     IEnumerable<Type> used = type.GetFields(members).Select(f => f.FieldType)
                         .Concat(type.GetProperties(members).Select(p => p.PropertyType))
                         .Concat(type.GetMethods(members).SelectMany(m => m.GetParameters()).Select(p => p.ParameterType));
-                    foreach (Type d in used.Where(t => t.IsSubclassOf(typeof(MulticastDelegate))))
+                    IEnumerable<Type> delegates = used.Where(t => t.IsSubclassOf(typeof(MulticastDelegate)) && !t.ContainsGenericParameters
+                        && t.GetMethod("Invoke").ReturnType == typeof(void));
+                    foreach (Type d in delegates)
                     {
                         if (_known.Add(d))
                             Script.GlobalOptions.CustomConverters.SetScriptToClrCustomConversion(DataType.Function, d, v => LuaTable.ToDelegate(d, v.Function));

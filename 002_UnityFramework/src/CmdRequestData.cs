@@ -527,6 +527,14 @@ public static class CmdRequestData
                     // Switches missing from the reply stay null on the new Navigation, which
                     // replaces the old one.
                     ProxyNetData.Instance.navigation = navigation;
+                    // The learning paradise's cartoon city and games room are the park's switches.
+                    LearningParadiseInfo paradise = new LearningParadiseInfo();
+                    paradise.AnimaCityShow = navigation.parkCartoonLink != null && navigation.parkCartoonLink.bSwitch;
+                    paradise.GameRoomShow = navigation.parkGameLink != null && navigation.parkGameLink.bSwitch;
+                    paradise.AnimaCityUrl = paradise.AnimaCityShow ? navigation.parkCartoonLink.link : "";
+                    paradise.GameRoomUrl = paradise.GameRoomShow ? navigation.parkGameLink.link : "";
+                    ProxyNetData.Instance.LearningParadiseInfo = paradise;
+                    ProxyNetData.Instance.LearningParadiseInited = true;
                 }
             }
         }

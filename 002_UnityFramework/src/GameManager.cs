@@ -145,6 +145,7 @@ public class GameManager : ManagerBase, ISingleton
             yield return UpdateUserArchiveData();
         }
         yield return ShowMainMenuAd();
+        yield return ShowMoreApp();
         yield return ShowMainMenuGuideVideo();
         yield return ShowExperienceActivateTip();
 

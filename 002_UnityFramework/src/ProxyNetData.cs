@@ -168,6 +168,7 @@ public class ProxyNetData : ProxyBase
         InitDiscover();
         InitParentCenter();
         InitPopAd();
+        InitAppRecommend();
         // The day stamp is written on every call, whether or not any request was sent or
         // succeeded. So CheckDailyUpdate reads true for the rest of the day after any InitNetData
         // call, even one made while offline.
@@ -437,8 +438,7 @@ public class ProxyNetData : ProxyBase
     }
 
     /// <summary>
-    /// Private and not called by InitNetData, so the request is sent only by code inside this
-    /// class.
+    /// Like InitPopAd: the recommended apps, which the start shows once the main menu is up.
     /// </summary>
     private void InitAppRecommend()
     {

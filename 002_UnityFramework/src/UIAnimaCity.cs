@@ -4,16 +4,20 @@ using UnityFramework;
 
 public class UIAnimaCity : UIBase
 {
+    /// <summary>
+    /// The page shown: the link its opener sets from the server, or this one when there is none.
+    /// </summary>
     public static string URL = "https://m.4399er.com";
     
     /// <summary>
-    /// Each time it becomes visible it asks the device layer to open the web view and subscribes;
-    /// OnStop unsubscribes.
+    /// Each time it becomes visible it asks the device layer to open the web view, reports the
+    /// daily task of the visit and subscribes; OnStop unsubscribes.
     /// </summary>
     public override void OnVisible()
     {
         base.OnVisible();
         ShowWebView();
+        ProxyTask.Instance.CompleteAnimaCityTask();
         AddListener();
     }
     
@@ -73,7 +77,7 @@ public class UIAnimaCity : UIBase
     void ShowWebView()
     {
         // The device handler receives the page address and a title string.
-        DeviceEventHandle.Instance.CallFunction("ShowWebView", new object[] { "http://m.4399er.com", "动画城" });
+        DeviceEventHandle.Instance.CallFunction("ShowWebView", new object[] { URL, "动画城" });
     }
     
 }

@@ -258,6 +258,7 @@ public class UIMainMenu : UIBase
         if (ProxyNetData.Instance.navigation != null)
         {
             animaCityBtn.gameObject.SetActive(ProxyNetData.Instance.navigation.indexCartoon.bSwitch);
+            _animaCityUrl = ProxyNetData.Instance.navigation.indexCartoon.link;
             activityBtn.gameObject.SetActive(ProxyNetData.Instance.navigation.indexActivity.bSwitch);
             upgradeBtn.gameObject.SetActive(ProxyNetData.Instance.navigation.indexBuy.bSwitch);
         }
@@ -270,6 +271,7 @@ public class UIMainMenu : UIBase
             // stay hidden.
             yield return new WaitUntil(() => { return ProxyNetData.Instance.navigation != null; });
             animaCityBtn.gameObject.SetActive(ProxyNetData.Instance.navigation.indexCartoon.bSwitch);
+            _animaCityUrl = ProxyNetData.Instance.navigation.indexCartoon.link;
             activityBtn.gameObject.SetActive(ProxyNetData.Instance.navigation.indexActivity.bSwitch);
             upgradeBtn.gameObject.SetActive(ProxyNetData.Instance.navigation.indexBuy.bSwitch);
         }

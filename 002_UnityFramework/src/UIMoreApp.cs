@@ -66,6 +66,7 @@ public class UIMoreApp : UIBase
     public override void OnStop()
     {
         base.OnStop();
+        finishCallback?.Invoke();
     }
 
     public override void OnResume()

@@ -256,6 +256,7 @@ public class HomeTests : GameTest
 
         city.onClick.Invoke();
         Assert.Same(Opened<UIAnimaCity>(EUITYPE.AnimaCity), Current);
+        Assert.Equal("http://127.0.0.1:" + Port + "/xyyApp/cartoon", UIAnimaCity.URL);
         Assert.Contains("Umeng Event home_cartoon", Log);
         HostInput.PressKey(KeyCode.Escape);
         Wait(0.1);

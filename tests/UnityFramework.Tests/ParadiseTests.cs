@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,6 +13,76 @@ public class ParadiseTests : GameTest
     {
         HostInput.PressKey(KeyCode.Escape);
         Wait(0.1);
+    }
+
+    /// <summary>The task board's row of that task, once the board (opened from the main menu) shows it.</summary>
+    private static TaskItem TaskRow(string desc)
+    {
+        if (!UIManager.Instance.IsOpen(EUITYPE.Task))
+        {
+            Click(UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu), "userInfoBarBtn");
+        }
+        UITask board = Opened<UITask>(EUITYPE.Task);
+        ScrollRect list = Field<ScrollRect>(Field<UIWarpContent>(board, "_taskListView"), "scrollRect");
+        TaskItem row = null;
+        Assert.True(RunUntil(() => (row = list.content.GetComponentsInChildren<TaskItem>()
+            .FirstOrDefault(item => Field<Text>(item, "_descLabel").text == desc)) != null, 10), "no task " + desc);
+        // The rows hook their buttons in Start, on their first frame.
+        Wait(0.1);
+        return row;
+    }
+
+    [Fact]
+    public void TheStartShowsTheRecommendedAppsAsOftenADayAsTheServerSays()
+    {
+        string serverData = Path.Combine(Root, "server");
+        StartServer(serverData);
+        string catalog = Path.Combine(serverData, "catalog.json");
+        File.WriteAllText(catalog, File.ReadAllText(catalog).Replace("\"daily_show_number\": \"0\"", "\"daily_show_number\": \"1\""));
+
+        // The start waits on the main menu until the user closes the apps.
+        string[] apps = null;
+        StartToMainMenu(() =>
+        {
+            if (apps == null && UIManager.Instance.IsOpen(EUITYPE.MoreApp))
+            {
+                UIMoreApp moreApp = (UIMoreApp)UIManager.Instance.GetLoadedUI(EUITYPE.MoreApp);
+                apps = moreApp.GetComponentsInChildren<UIMoreAppRecIcon>().Select(app => app.Name.text).ToArray();
+                Click(moreApp, "CloseBtn");
+            }
+        });
+        Assert.Equal(new[] { "识字乐园", "数学小镇" }, apps);
+        Assert.IsType<UIMainMenu>(Current);
+
+        // Once a day: the next start the same day goes on without them.
+        UsePlayerRoot(Root);
+        StartToMainMenu(() => Assert.False(UIManager.Instance.IsOpen(EUITYPE.MoreApp)));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheGamesRoomAndTheCartoonCityDoTheirDailyTasks()
+    {
+        StartToMainMenu();
+        SignIn("wx-visits");
+
+        // The task's go button enters the games room through the paradise, in the device's web view.
+        Click(TaskRow("玩1次益智游戏"), "_goBtn");
+        Assert.Same(Opened<UILearningParadise>(EUITYPE.LearningParadise), Current);
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.Task));
+        Back();
+        Assert.IsType<UIMainMenu>(Current);
+        Assert.True(Field<Button>(TaskRow("玩1次益智游戏"), "_finishBtn").gameObject.activeSelf);
+
+        // The cartoon city's go button opens the paradise's city over it.
+        Click(TaskRow("看1次动画城"), "_goBtn");
+        Assert.Same(Opened<UIAnimaCity>(EUITYPE.AnimaCity), Current);
+        Assert.Equal("http://127.0.0.1:" + Port + "/xyyApp/park/cartoon", UIAnimaCity.URL);
+        Back();
+        Assert.IsType<UILearningParadise>(Current);
+        Back();
+        Assert.True(Field<Button>(TaskRow("看1次动画城"), "_finishBtn").gameObject.activeSelf);
+        Assert.Empty(Errors);
     }
 
     [Fact]

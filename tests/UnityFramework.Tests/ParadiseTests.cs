@@ -32,6 +32,12 @@ public class ParadiseTests : GameTest
         return row;
     }
 
+    /// <summary>The labels of the rows under that list of the screen.</summary>
+    private static string[] Rows(UIBase screen, string list)
+    {
+        return Field<Transform>(screen, list).GetComponentsInChildren<Button>().Select(row => row.GetComponentInChildren<Text>().text).ToArray();
+    }
+
     [Fact]
     public void TheStartShowsTheRecommendedAppsAsOftenADayAsTheServerSays()
     {
@@ -106,6 +112,64 @@ public class ParadiseTests : GameTest
         Back();
         Assert.Same(Opened<UIMainMenu>(EUITYPE.MainMenu), Current);
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.LearningParadise));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheWordCastleListsATappedThemesWordsAndPlaysATappedWord()
+    {
+        StartToMainMenu();
+        SignIn("wx-words");
+        Click(TaskRow("单词城堡学习5个单词"), "_goBtn");
+        UIWordCastle castle = Opened<UIWordCastle>(EUITYPE.WordCastle, 10);
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.Task));
+        Assert.Equal(new[] { "水果", "动物" }, Rows(castle, "_themeContent"));
+
+        Field<Transform>(castle, "_themeContent").GetChild(1).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => Rows(castle, "_wordContent").Length > 0, 10));
+        Assert.Equal(new[] { "cat", "dog", "bird" }, Rows(castle, "_wordContent"));
+
+        // The word's audio comes down once, into the word castle's folder, and plays.
+        WordCastleWord dog = ProxyWordCastle.Instance.WordDataList[1];
+        Field<Transform>(castle, "_wordContent").GetChild(1).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => dog.CacheAudio != null, 10), "the word's audio did not load");
+        Assert.True(File.Exists(ProxyWordCastle.NetAudioSavePath + "dog.wav"));
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(source => source.clip == dog.CacheAudio && source.isPlaying), 1));
+
+        Back();
+        Assert.IsType<UIMainMenu>(Opened<UIMainMenu>(EUITYPE.MainMenu));
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.WordCastle));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ALockedPictureBookIsUnlockedByASharedPicture()
+    {
+        StartToMainMenu();
+        Click(Current, "learningParadiseBtn");
+        Click(Opened<UILearningParadise>(EUITYPE.LearningParadise), "_picBookBtn");
+        UIPictureBookChoose choose = null;
+        Assert.True(RunUntil(() => (choose = Current as UIPictureBookChoose) != null, 10));
+        Wait(0.5);
+        PictureBookListItem dog = Array.Find(Field<UIPictureBookContent>(choose, "scroller").GetComponentsInChildren<PictureBookListItem>(),
+            item => item.GetInfo().Title == "The Dog");
+        Assert.False(dog.GetInfo().Unlock);
+
+        // The tip's close leaves the book locked; its share opens the share panel with the server's picture.
+        dog.GetComponent<Button>().onClick.Invoke();
+        Click(Opened<UITipPicBookUnlock>(EUITYPE.TipPicBookUnlock), "_closeBtn");
+        Assert.Same(choose, Current);
+        dog.GetComponent<Button>().onClick.Invoke();
+        Click(Opened<UITipPicBookUnlock>(EUITYPE.TipPicBookUnlock), "_shareBtn");
+        UIPicBookShare share = Opened<UIPicBookShare>(EUITYPE.PicBookShare, 10);
+        Assert.NotNull(Field<RawImage>(share, "shareImg").texture);
+
+        // The sharing service reports the share done, as its callback does on the device.
+        BroadcastManager.Broadcast(BroadcastEvent.SOCIALIZE_SHARE_RESULT, true);
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.PicBookShare));
+        Assert.False(UIManager.Instance.IsOpen(EUITYPE.TipPicBookUnlock));
+        Assert.True(ProxyPictureBook.Instance.CurSelectBookInfo.Unlock);
+        Assert.Equal(4, ProxyPictureBook.Instance.UnlockFreeChanceLimit());
         Assert.Empty(Errors);
     }
 }

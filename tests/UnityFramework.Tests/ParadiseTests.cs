@@ -99,6 +99,9 @@ public class ParadiseTests : GameTest
         UILearningParadise paradise = Opened<UILearningParadise>(EUITYPE.LearningParadise);
         Assert.Same(paradise, Current);
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.MainMenu));
+        // The server's park switches show the cartoon city and the games room.
+        Assert.True(Field<Button>(paradise, "_animaCityBtn").gameObject.activeSelf);
+        Assert.True(Field<Button>(paradise, "_gameRoomBtn").gameObject.activeSelf);
 
         // The picture books load their themes first; the shelf's back key comes back here.
         Click(paradise, "_picBookBtn");
@@ -129,7 +132,7 @@ public class ParadiseTests : GameTest
         Assert.True(RunUntil(() => Rows(castle, "_wordContent").Length > 0, 10));
         Assert.Equal(new[] { "cat", "dog", "bird" }, Rows(castle, "_wordContent"));
 
-        // The word's audio comes down once, into the word castle's folder, and plays.
+        // The word's audio comes down into the word castle's folder and plays.
         WordCastleWord dog = ProxyWordCastle.Instance.WordDataList[1];
         Field<Transform>(castle, "_wordContent").GetChild(1).GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => dog.CacheAudio != null, 10), "the word's audio did not load");
@@ -146,8 +149,8 @@ public class ParadiseTests : GameTest
     public void ALockedPictureBookIsUnlockedByASharedPicture()
     {
         StartToMainMenu();
-        Click(Current, "learningParadiseBtn");
-        Click(Opened<UILearningParadise>(EUITYPE.LearningParadise), "_picBookBtn");
+        SignIn("wx-unlock");
+        Click(TaskRow("阅读1本绘本"), "_goBtn");
         UIPictureBookChoose choose = null;
         Assert.True(RunUntil(() => (choose = Current as UIPictureBookChoose) != null, 10));
         Wait(0.5);

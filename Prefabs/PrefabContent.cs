@@ -15,6 +15,7 @@ public static partial class PrefabContent
         Screens();
         Lessons();
         Steps();
+        Scene();
     }
 
     #region helpers

@@ -1,5 +1,6 @@
 // Stands in for the Unity prefabs that the repository doesn't hold: the screens' content.
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -18,11 +19,17 @@ public static partial class PrefabContent
             AddController(item, "btnIndex", "0", "1");
             SetField(alert, "PrefabBtnItem", item.gameObject);
         });
-        // The parent lock: three choice images and a sprite per shape.
+        // The parent lock: three choice images, each a button whose tap the editor wired to the
+        // lock's OnClick with the image, and a sprite per shape.
         PlayerLoop.SetPrefabContent("UIParentLock", prefab =>
         {
             UIParentLock parentLock = prefab.AddComponent<UIParentLock>();
             parentLock.ImageList.AddRange(Children<Image>(parentLock, 3));
+            foreach (Image image in parentLock.ImageList)
+            {
+                image.gameObject.AddComponent<Button>();
+                Wire(image, parentLock, "OnClick", image.gameObject);
+            }
             foreach (Shapedata shape in XmlManager.Instance.ShapeData.List)
             {
                 SpriteRenderer sprite = Children<SpriteRenderer>(parentLock, 1)[0];
@@ -31,13 +38,15 @@ public static partial class PrefabContent
             }
         });
         PlayerLoop.SetPrefabContent("UISetting", SettingPrefab);
-        // The task board: its login controller and the task row with a picture per task type.
+        // The task board: its login controller, the task row with a picture per task type and the
+        // claimable gift that shakes.
         PlayerLoop.SetPrefabContent("UITask", prefab =>
         {
             UITask task = prefab.AddComponent<UITask>();
             AddController(task, "isLogin");
             TaskItem row = Field<GameObject>(Field<UIWarpContent>(task, "_taskListView"), "goItemPrefab").AddComponent<TaskItem>();
             SetField(row, "_taskSprites", Sprites(8));
+            Field<Image>(task, "_giftCanGet").gameObject.AddComponent<TaskGiftShake>();
         });
         // The topic course's list: a topic item for each kind of topic.
         PlayerLoop.SetPrefabContent("MainTopicItem", prefab => prefab.AddComponent<MainTopicItem>());
@@ -80,15 +89,86 @@ public static partial class PrefabContent
                 SetField(rule, "_mxsForms", Sprites(4));
             }
         });
+        // The GM tools: the archive and the step tab, each toggle showing its own panel.
+        PlayerLoop.SetPrefabContent("UIGM", prefab =>
+        {
+            UIGM gm = prefab.AddComponent<UIGM>();
+            ToggleGroup group = prefab.transform.Find("tabs").gameObject.AddComponent<ToggleGroup>();
+            string[] tabs = { "AccToggle", "StepToggle" };
+            Toggle[] toggles = new Toggle[tabs.Length];
+            GameObject[] panels = { prefab.transform.Find("ArchivePanel").gameObject, prefab.transform.Find("StepPanel").gameObject };
+            panels[0].AddComponent<ArchivePanel>();
+            panels[1].AddComponent<StepPanel>();
+            for (int i = 0; i < tabs.Length; i++)
+            {
+                toggles[i] = Children<Toggle>(group, 1)[0];
+                toggles[i].name = tabs[i];
+                toggles[i].group = group;
+                toggles[i].isOn = i == 0;
+                Wire(toggles[i], panels[i], "SetActive", null);
+            }
+            SetField(gm, "toggles", toggles);
+            SetField(gm, "panels", panels);
+        });
+        // The title upgrade's title pictures (levels 2 to 4) and the gift box's ball with its six
+        // colours; the upgrade dialog's spoken prompt.
+        PlayerLoop.SetPrefabContent("UITitleUpgrade", prefab => SetField(prefab.AddComponent<UITitleUpgrade>(), "_titleSprites", Sprites(3)));
+        PlayerLoop.SetPrefabContent("UILessonBoxGet", prefab =>
+        {
+            BoxBollItem ball = Field<GameObject>(prefab.AddComponent<UILessonBoxGet>(), "PrefabBall").AddComponent<BoxBollItem>();
+            SetField(ball, "_ballList", Children<Image>(Field<Transform>(ball, "_ballContainer"), 6).ToList());
+        });
+        PlayerLoop.SetPrefabContent("UIUpgradeDialog", prefab => prefab.AddComponent<UIUpgradeDialog>()._verifyAudio = Clips(1)[0]);
+        // The lesson manager's two course tabs in their group.
+        PlayerLoop.SetPrefabContent("UILessonManager", prefab =>
+        {
+            LMTabToggleGroup tabs = Field<LMTabToggleGroup>(prefab.AddComponent<UILessonManager>(), "_lmTab");
+            ToggleGroup group = tabs.GetComponent<ToggleGroup>();
+            LMTabToggle[] toggles = { tabs.transform.Find("main").gameObject.AddComponent<LMTabToggle>(), tabs.transform.Find("spell").gameObject.AddComponent<LMTabToggle>() };
+            foreach (LMTabToggle toggle in toggles) toggle.GetComponent<Toggle>().group = group;
+            toggles[0].GetComponent<Toggle>().isOn = true;
+            SetField(tabs, "toggles", toggles.ToList());
+        });
         ShopScreens();
         HomeScreens();
+    }
+
+    /// <summary>
+    /// A listener the editor wired into a button's click or a toggle's change, which the engine
+    /// keeps only as long as the object: each copy of the prefab hooks it again.
+    /// </summary>
+    private static void Wire(Component source, Object target, string method, Object argument)
+    {
+        WiredCall call = source.gameObject.AddComponent<WiredCall>();
+        call.target = target;
+        call.method = method;
+        call.argument = argument;
+    }
+
+    /// <summary>
+    /// A call the editor wired: a button's click calls the target's method with the argument, a
+    /// toggle's change with its value.
+    /// </summary>
+    public class WiredCall : MonoBehaviour
+    {
+        public Object target;
+        public string method;
+        public Object argument;
+
+        private void Awake()
+        {
+            MethodInfo call = target.GetType().GetMethod(method);
+            if (TryGetComponent(out Button button)) button.onClick.AddListener(() => call.Invoke(target, new object[] { argument }));
+            if (TryGetComponent(out Toggle toggle)) toggle.onValueChanged.AddListener(on => call.Invoke(target, new object[] { on }));
+        }
     }
 
     /// <summary>
     /// The settings screen: a tab toggle and a page prefab per tab, its overlays hidden, the bind
     /// dialog's controllers. The account page's head; the report page's head, skill bars, course
     /// progress items and share picture (the report drawn again, with the screenshot script); the
-    /// settings page's time and lesson toggles, a help icon and its tip's direction controller.
+    /// settings page's time and lesson toggles, a help icon and its tip's direction controller; the
+    /// discover page's ad banner and ad row items.
     /// </summary>
     private static void SettingPrefab(GameObject prefab)
     {
@@ -123,9 +203,14 @@ public static partial class PrefabContent
         SetField(help, "_selfBtn", help.gameObject.AddComponent<Button>());
         SetField(help, "_tipContent", "每天可以学习的时长");
 
+        DiscoverPage discover = Prefab<DiscoverPage>("DiscoverPage");
+        Field<GameObject>(Field<UIWarpContent>(discover, "_titleList"), "goItemPrefab").AddComponent<MainAdvItem>();
+        AdListLineItem adLine = Field<GameObject>(discover, "PrefabAdLineItem").AddComponent<AdListLineItem>();
+        SetField(adLine, "_adItemList", new[] { "_AdvListItem1", "_AdvListItem2", "_AdvListItem3" }.Select(item => Field<GameObject>(adLine, item).AddComponent<AdvListItem>()).ToArray());
+
         SetField(setting, "PrefabPages", new[]
         {
-            account.gameObject, report.gameObject, settingPage.gameObject, Prefab<DiscoverPage>("DiscoverPage").gameObject,
+            account.gameObject, report.gameObject, settingPage.gameObject, discover.gameObject,
             Prefab<AboutUsPage>("AboutUsPage").gameObject, Prefab<SuggestPage>("SuggestPage").gameObject,
         });
     }
@@ -143,10 +228,11 @@ public static partial class PrefabContent
     }
 
     /// <summary>
-    /// The coupon list's pictures; the title bonus's level icons and reward head; the store's
-    /// scroll list with its line and item prefabs (each item's status controller and head); the
-    /// exchange alert's type controller and head; my head wear's three tabs, its pages hidden
-    /// until shown, the owned page's head and item prefab.
+    /// The coupon list's pictures and its coupon card (a toggle, its usable and used looks); the
+    /// title bonus's level icons and reward head; the store's scroll list with its ad, line and item
+    /// prefabs (each item's status controller and head); the exchange alert's type controller and
+    /// head; my head wear's three tabs, its pages hidden until shown, each page's head and item
+    /// prefab (the store item with its status controller).
     /// </summary>
     private static void ShopScreens()
     {
@@ -155,6 +241,10 @@ public static partial class PrefabContent
             UICouponListPage coupons = prefab.AddComponent<UICouponListPage>();
             SetField(coupons, "_titleSprites", Sprites(3).ToList());
             SetField(coupons, "_BgSprites", Sprites(2).ToList());
+            UICouponItem item = Field<GameObject>(coupons, "_couponItem").AddComponent<UICouponItem>();
+            item.gameObject.AddComponent<Toggle>();
+            SetField(item, "_leftBGSprites", Sprites(2));
+            SetField(item, "_rightBGSprites", Sprites(2));
         });
         PlayerLoop.SetPrefabContent("UITitleBonus", prefab =>
         {
@@ -170,6 +260,7 @@ public static partial class PrefabContent
             scroll.content = (RectTransform)Field<Transform>(mall, "_listContainer");
             SetField(mall, "_childrenFilter", scroll.gameObject.AddComponent<ScrollRectChildrenFilter>());
             Field<GameObject>(mall, "PrefabMallLineContainer").AddComponent<MallLineContainer>();
+            Field<GameObject>(Field<UIWarpContent>(Field<MainAdPage>(mall, "_mainAdPage"), "_advList"), "goItemPrefab").AddComponent<HeadAdItem>();
             MallLineItem line = Field<GameObject>(mall, "PrefabMallLineItem").AddComponent<MallLineItem>();
             foreach (string cell in new[] { "_MallItem1", "_MallItem2", "_MallItem3", "_MallItem4" })
             {
@@ -198,11 +289,22 @@ public static partial class PrefabContent
             DressHead(Field<UserHead>(mine, "_userHead"));
             MHDDressItem item = Field<GameObject>(Field<UIWarpContent>(mine, "_dressListScroll"), "goItemPrefab").AddComponent<MHDDressItem>();
             DressHead(Field<UserHead>(item, "_dressIcon"));
+            MHDHeadView heads = Field<MHDHeadView>(headDress, "_headView");
+            DressHead(Field<UserHead>(heads, "_userHead"));
+            MHDHeadItem head = Field<GameObject>(Field<UIWarpContent>(heads, "_headListScroll"), "goItemPrefab").AddComponent<MHDHeadItem>();
+            DressHead(Field<UserHead>(head, "_headIcon"));
+            MHDDressStoreView store = Field<MHDDressStoreView>(headDress, "_dressStoreView");
+            DressHead(Field<UserHead>(store, "_userHead"));
+            MHDDressStoreItem storeItem = Field<GameObject>(Field<UIWarpContent>(store, "_dressStoreListScroll"), "goItemPrefab").AddComponent<MHDDressStoreItem>();
+            AddController(storeItem, "status", "haveGot", "notEnough", "enough");
+            DressHead(Field<UserHead>(storeItem, "_dressIcon"));
         });
     }
 
     /// <summary>
-    /// The main menu's npc (a button, its animated body as first child and its greeting sound);
+    /// The main menu's course buttons' hints (hidden until a course is bought), the star effect
+    /// (hidden; its second child the star's own clip), the home page's characters and its npc (a
+    /// button, its animated body as first child and its greeting sound);
     /// the teenager lock's panels hidden until shown, the time lock's two tips; the picture book
     /// list's theme toggle template in its group, the shelf (its items under its first child) and
     /// the book item with its button.
@@ -211,7 +313,18 @@ public static partial class PrefabContent
     {
         PlayerLoop.SetPrefabContent("UIMainMenu", prefab =>
         {
-            prefab.AddComponent<UIMainMenu>();
+            UIMainMenu menu = prefab.AddComponent<UIMainMenu>();
+            foreach (string button in new[] { "phonicBtn", "topicCourseBtn" })
+            {
+                GameObject hint = Field<Button>(menu, button).transform.Find("clickHint").gameObject;
+                hint.SetActive(false);
+                SetField(menu, button == "phonicBtn" ? "clickHintInPhonicBtn" : "clickHintInTopicBtn", new[] { hint });
+            }
+            AnimClip star = Field<AnimClip>(menu, "starAC");
+            star.transform.Find("light");
+            star.transform.Find("star").gameObject.AddComponent<AnimClip>();
+            star.gameObject.SetActive(false);
+            HomePageCharacters(Field<Transform>(menu, "allElements"));
             GameObject npcObject = new GameObject("npc");
             npcObject.transform.SetParent(prefab.transform, false);
             GameObject body = new GameObject("body");
@@ -244,5 +357,50 @@ public static partial class PrefabContent
             shelf.itemPrefab.AddComponent<PictureBookListItem>();
             SetField(Field<UIPictureBookContent>(choose, "scroller"), "_shelfPrefab", shelf);
         });
+    }
+    /// <summary>
+    /// The home page's characters beside the npc: the ostrich (an animator, idling and acting at
+    /// random times), the hen on the island (an animator and a skeleton, each played by its own
+    /// clip) and the chicken that walks from the island to the ABC letters and back.
+    /// </summary>
+    private static void HomePageCharacters(Transform elements)
+    {
+        GameObject ostrich = Child(elements, "ostrich");
+        ostrich.AddComponent<Animator>();
+        HomePageNpc npc = ostrich.AddComponent<HomePageNpc>();
+        npc.defaultAnim = "Idle";
+        npc.untimeAnim = "Move";
+        npc.range = new HomePageNpc.TimeRange { min = 5, max = 10 };
+
+        GameObject island = Child(elements, "island");
+        GameObject hen = Child(island.transform, "hen");
+        AnimClip body = hen.AddComponent<AnimClip>();
+        body.singleAnimClip = true;
+        body.animator = hen.AddComponent<Animator>();
+        AnimClip skeleton = hen.AddComponent<AnimClip>();
+        skeleton.singleAnimClip = true;
+        skeleton.skeletonGraphic = hen.AddComponent<Spine.Unity.SkeletonGraphic>();
+        HomePageChicken henTimer = hen.AddComponent<HomePageChicken>();
+        henTimer.defaultAnim = "Idle";
+        henTimer.untimeAnim = "Move";
+        henTimer.range = new HomePageChicken.TimeRange { min = 5, max = 10 };
+
+        GameObject chicken = Child(elements, "chicken");
+        chicken.AddComponent<Spine.Unity.SkeletonGraphic>();
+        chicken.AddComponent<SpineAnimation>();
+        chicken.AddComponent<Animator>();
+        chicken.AddComponent<AnimClip>();
+        ChickenController walk = chicken.AddComponent<ChickenController>();
+        walk.abc = Child(elements, "abc").transform;
+        walk.chickenParent = island.transform;
+        walk.range = new ChickenController.TimeRange { min = 8, max = 15 };
+    }
+
+    /// <summary>A plain child object of that name.</summary>
+    private static GameObject Child(Transform parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent, false);
+        return child;
     }
 }

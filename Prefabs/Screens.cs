@@ -11,14 +11,13 @@ public static partial class PrefabContent
     private static void Screens()
     {
         // The alert: its button item with a label and the "btnIndex" controller.
-        PlayerLoop.SetPrefabContent("UIAlert", prefab =>
+        PlayerLoop.SetPrefabContent("AlertBtnItem", prefab =>
         {
-            UIAlert alert = prefab.AddComponent<UIAlert>();
-            Button item = Prefab<Button>("AlertBtnItem");
-            Children<Text>(item, 1);
-            AddController(item, "btnIndex", "0", "1");
-            SetField(alert, "PrefabBtnItem", item.gameObject);
+            Children<Text>(prefab.AddComponent<Button>(), 1);
+            AddController(prefab.transform, "btnIndex", "0", "1");
         });
+        PlayerLoop.SetPrefabContent("UIAlert", prefab =>
+            SetField(prefab.AddComponent<UIAlert>(), "PrefabBtnItem", Resources.Load<GameObject>("prefabs/AlertBtnItem")));
         // The parent lock: three choice images, each a button whose tap the editor wired to the
         // lock's OnClick with the image, and a sprite per shape.
         PlayerLoop.SetPrefabContent("UIParentLock", prefab =>

@@ -273,7 +273,7 @@ public abstract class GameTest : IDisposable
         UIParentLock parentLock = Opened<UIParentLock>(EUITYPE.ParentLock);
         Shapedata asked = XmlManager.Instance.ShapeData.List.Find(shape => shape.Shape == parentLock.QuestionT.text);
         Image choice = parentLock.ImageList.Find(image => (image.name == asked.Id.ToString()) == right);
-        parentLock.OnClick(choice.gameObject);
+        choice.GetComponent<Button>().onClick.Invoke();
     }
 
     /// <summary>From the main menu through the parent lock to the settings screen, on the tab of that index.</summary>

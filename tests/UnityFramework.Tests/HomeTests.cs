@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,6 +42,36 @@ public class HomeTests : GameTest
         Assert.NotSame(menu, Opened<UIMainMenu>(EUITYPE.MainMenu));
         Assert.Null(UIManager.Instance.GetLoadedUI(EUITYPE.Setting));
         Assert.Contains("Umeng Event home_parent", Log);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TheMainMenusButtonsOpenTheirScreens()
+    {
+        StartToMainMenu();
+        Click(Current, "userInfoBarBtn");
+        Click(Opened<UITask>(EUITYPE.Task), "_closeBtn");
+
+        // The GM tools show the panel of the tab picked.
+        Click(Opened<UIMainMenu>(EUITYPE.MainMenu), "GMBtn");
+        UIGM gm = Opened<UIGM>(EUITYPE.GM);
+        GameObject[] panels = Field<GameObject[]>(gm, "panels");
+        Assert.Equal(new[] { true, false }, panels.Select(panel => panel.activeSelf));
+        Field<Toggle[]>(gm, "toggles")[1].isOn = true;
+        Assert.Equal(new[] { false, true }, panels.Select(panel => panel.activeSelf));
+        Click(gm, "closeBtn");
+
+        UISetting settings = OpenSettings(5);
+        Click(settings, "_closeBtn");
+
+        // The phonics course lists its own topics; its trial topics open its step chooser.
+        Click(Opened<UIMainMenu>(EUITYPE.MainMenu), "phonicBtn");
+        LessonTopicChoose topics = Opened<LessonTopicChoose>(EUITYPE.SpellLessonChoose);
+        Assert.Equal(ProxyLesson.Instance.GetCoursesById("B").Topics, Field<TopicData[]>(topics, "_topicDatas"));
+        topics.GetComponentsInChildren<SpellTopicItem>().First(item => item.listIndex == 0).intoBtn.onClick.Invoke();
+        Opened<FreeLessonChoose>(EUITYPE.SpellExperienceChoose).GetComponentsInChildren<SpellTopicItem>().First().intoBtn.onClick.Invoke();
+        LessonStepChoose steps = Opened<LessonStepChoose>(EUITYPE.SpellStepChoose);
+        Assert.Equal(new[] { "C2-1-1", "C2-1-2" }, steps.GetComponentsInChildren<SpellStepItem2>().SelectMany(item => item.GetStepDatas()).Select(step => step.Id));
         Assert.Empty(Errors);
     }
 

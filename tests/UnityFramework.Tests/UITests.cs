@@ -37,12 +37,7 @@ public class UITests : GameTest
         StartToMainMenu();
         Calls.Clear();
         PlayerLoop.SetPrefabContent("UIAlert", prefab =>
-        {
-            RecordingAlert alert = prefab.AddComponent<RecordingAlert>();
-            Button item = Resources.Load<GameObject>("prefabs/AlertBtnItem").AddComponent<Button>();
-            item.gameObject.AddComponent<Controller>().UpdateByValue("btnIndex", new[] { "0", "1" });
-            SetField(alert, "PrefabBtnItem", item.gameObject);
-        });
+            SetField(prefab.AddComponent<RecordingAlert>(), "PrefabBtnItem", Resources.Load<GameObject>("prefabs/AlertBtnItem")));
         PlayerLoop.SetPrefabContent("UIToast", prefab => prefab.AddComponent<RecordingToast>());
 
         // Opening, on the next frame as the screen loads: created once, visible (its listeners

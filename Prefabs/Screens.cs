@@ -133,8 +133,8 @@ public static partial class PrefabContent
     }
 
     /// <summary>
-    /// A listener the editor wired into a button's click or a toggle's change, which the engine
-    /// keeps only as long as the object: each copy of the prefab hooks it again.
+    /// A listener the editor wired into a button's click or a toggle's change. The engine copies no
+    /// listeners into a prefab's copies, so each copy hooks it as it wakes.
     /// </summary>
     private static void Wire(Component source, Object target, string method, Object argument)
     {
@@ -319,6 +319,7 @@ public static partial class PrefabContent
                 hint.SetActive(false);
                 SetField(menu, button == "phonicBtn" ? "clickHintInPhonicBtn" : "clickHintInTopicBtn", new[] { hint });
             }
+            // The star effect plays its second child's own clip.
             AnimClip star = Field<AnimClip>(menu, "starAC");
             star.transform.Find("light");
             star.transform.Find("star").gameObject.AddComponent<AnimClip>();
@@ -357,6 +358,7 @@ public static partial class PrefabContent
             SetField(Field<UIPictureBookContent>(choose, "scroller"), "_shelfPrefab", shelf);
         });
     }
+
     /// <summary>
     /// The home page's characters beside the npc: the ostrich (an animator, idling and acting at
     /// random times), the hen on the island (an animator and a skeleton, each played by its own

@@ -16,6 +16,7 @@ public static partial class PrefabContent
         Lessons();
         Steps();
         Paradise();
+        Scene();
     }
 
     #region helpers

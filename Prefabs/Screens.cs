@@ -33,6 +33,8 @@ public static partial class PrefabContent
             {
                 SpriteRenderer sprite = Children<SpriteRenderer>(parentLock, 1)[0];
                 sprite.name = shape.Path;
+                sprite.sprite = Sprites(1)[0];
+                sprite.sprite.name = shape.Path;
                 parentLock.SpriteList.Add(sprite.gameObject);
             }
         });

@@ -3,7 +3,6 @@
 // but is playing until its clip's length has passed on game time. The Microphone has one device
 // that records silence.
 using System;
-using System.Diagnostics;
 
 namespace UnityEngine
 {
@@ -151,13 +150,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>One device, "Microphone", that records silence; its position advances with real time.</summary>
+    /// <summary>One device, "Microphone", that records silence; its position advances with game time.</summary>
     public static class Microphone
     {
         private const string Device = "Microphone";
         private static AudioClip _clip;
         private static bool _loop;
-        private static readonly Stopwatch _since = new Stopwatch();
+        /// <summary>The game time the recording started at: the device records in the engine's time, as the game's countdowns run.</summary>
+        private static float _start;
 
         public static string[] devices { get { return new[] { Device }; } }
 
@@ -166,27 +166,27 @@ namespace UnityEngine
             if (lengthSec <= 0) throw new ArgumentException("Length of recording must be greater than zero seconds.");
             _clip = AudioClip.Create(Device, lengthSec * frequency, 1, frequency, false);
             _loop = loop;
-            _since.Restart();
+            // A device begins to capture a moment after it is started: here, with the next frame.
+            _start = Time.unscaledTime + PlayerLoop.FrameStep;
             return _clip;
         }
 
         public static void End(string deviceName)
         {
             _clip = null;
-            _since.Reset();
         }
 
         public static bool IsRecording(string deviceName)
         {
             if (_clip == null) return false;
-            if (!_loop && _since.Elapsed.TotalSeconds * _clip.frequency >= _clip.samples) End(deviceName);
+            if (!_loop && (Time.unscaledTime - _start) * _clip.frequency >= _clip.samples) End(deviceName);
             return _clip != null;
         }
 
         public static int GetPosition(string deviceName)
         {
             if (!IsRecording(deviceName)) return 0;
-            long pos = (long)(_since.Elapsed.TotalSeconds * _clip.frequency);
+            long pos = Math.Max(0, (long)((Time.unscaledTime - _start) * _clip.frequency));
             return (int)(pos % _clip.samples);
         }
     }

@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public static class Program
 {
     private const string Usage = "usage: UnityPlayer [--frames N] [--seconds S] [--root DIR] [--mode Release|Production] [--screen]"
-        + " [--wait S | --tap Name | --key KeyCode | --type Name=text | --trace \"x,y|Name ...\"]...";
+        + " [--wait S | --tap Name[#N] | --key KeyCode | --type Name=text | --trace \"x,y|Name ...\"]...";
 
     /// <summary>The inputs in their order: option and argument.</summary>
     private static readonly List<KeyValuePair<string, string>> _inputs = new List<KeyValuePair<string, string>>();
@@ -148,16 +148,21 @@ public static class Program
                 HostInput.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 return true;
             case "--tap":
-                GameObject target = null;
+                // "Name#N": the N-th of that name, in the order --screen lists them.
+                int hash = arg.LastIndexOf('#');
+                int nth = hash > 0 && int.TryParse(arg.Substring(hash + 1), out int n) ? n : 0;
+                string name = nth > 0 ? arg.Substring(0, hash) : arg;
+                List<GameObject> targets = new List<GameObject>();
                 foreach (Transform t in Reachable())
                 {
                     // The object of that name, or the one a label shows it on; the tap goes up to what takes it.
-                    if (t.name != arg && !(t.TryGetComponent(out Text label) && label.enabled && label.text == arg)) continue;
+                    if (t.name != name && !(t.TryGetComponent(out Text label) && label.enabled && label.text == name)) continue;
                     Transform up = t;
                     while (up != null && !TakesTap(up.gameObject)) up = up.parent;
-                    if (up != null) target = up.gameObject;
+                    if (up != null) targets.Add(up.gameObject);
                 }
-                if (target == null) return false;
+                if (targets.Count == 0 || nth > targets.Count) return false;
+                GameObject target = targets[nth > 0 ? nth - 1 : targets.Count - 1];
                 ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
                 return true;
             case "--type":
@@ -277,17 +282,15 @@ public static class Program
     }
 
     /// <summary>
-    /// Prints the open screens (the UI root's active children, top last) and what the top one
-    /// shows: its texts, what takes a tap or typing, and its pictures by their sprite's name.
+    /// Prints the open screens (the UI root's active children, top last) and what a finger
+    /// reaches, the top one's and the step's: the texts, what takes a tap or typing, and the
+    /// pictures by their sprite's name.
     /// </summary>
     private static void PrintScreen(string when)
     {
         List<Transform> screens = Screens();
         Console.WriteLine("screen " + when + ": " + string.Join(", ", screens.ConvertAll(screen => screen.name)));
-        if (screens.Count == 0) return;
-        List<Transform> shown = new List<Transform>();
-        Walk(screens[screens.Count - 1], shown, new List<Transform>());
-        foreach (Transform t in shown)
+        foreach (Transform t in Reachable())
         {
             GameObject go = t.gameObject;
             if (go.TryGetComponent(out Text text) && text.enabled && text.text.Length > 0) Console.WriteLine("  text " + go.name + ": " + text.text.Replace("\n", " / "));

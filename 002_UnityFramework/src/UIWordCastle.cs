@@ -6,8 +6,8 @@ using UnityFramework;
 
 /// <summary>
 /// The word castle: a row per theme of ProxyWordCastle's list (loaded by its opener); a tapped
-/// theme lists its words, and a tapped word plays its audio, downloaded once. Back returns to the
-/// main menu.
+/// theme lists its words, and a tapped word plays its audio, downloaded once, and reports a word
+/// learned. Back returns to the main menu.
 /// </summary>
 public class UIWordCastle : UIBase
 {
@@ -98,8 +98,12 @@ public class UIWordCastle : UIBase
         return item.GetComponent<Button>();
     }
 
+    /// <summary>
+    /// Plays the word, which reports a word learned for the daily word task.
+    /// </summary>
     private void PlayWord(WordCastleWord word)
     {
+        ProxyNetData.Instance.GetWordCastleTaskInfo(ProxyPlayer.Instance.UserAccountInfo.PAuth);
         if (word.CacheAudio != null)
         {
             AudioManager.Instance.PlaySound(word.CacheAudio);

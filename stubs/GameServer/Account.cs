@@ -30,6 +30,7 @@ namespace GameServer
         public List<string> HaveHeadDress = new List<string>();
         /// <summary>The day the daily tasks below were done and claimed on ("yyyy-MM-dd").</summary>
         public string TaskDay = "";
+        /// <summary>A task's type for each report that does it.</summary>
         public List<string> TasksDone = new List<string>();
         public List<string> TasksClaimed = new List<string>();
         public List<int> LevelsClaimed = new List<int>();

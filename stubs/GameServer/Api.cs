@@ -691,7 +691,8 @@ namespace GameServer
             string course = Catalog.Text(task, "course");
             if (course == "")
             {
-                return a.TasksDone.Contains(Catalog.Text(task, "type"));
+                // "times": the reports that do it (the word task's words learned); one if not given.
+                return a.TasksDone.Count(t => t == Catalog.Text(task, "type")) >= Math.Max(1, ToInt(Catalog.Text(task, "times")));
             }
             return a.Steps.Values.Any(s => s["id"].StartsWith(course)
                 && DateTimeOffset.FromUnixTimeSeconds(ToInt(s.GetValueOrDefault("save_time"))).LocalDateTime.Date == DateTime.Today);
@@ -731,10 +732,7 @@ namespace GameServer
         private ApiReply CompleteTask(Account a, string type)
         {
             NewDay(a);
-            if (!a.TasksDone.Contains(type))
-            {
-                a.TasksDone.Add(type);
-            }
+            a.TasksDone.Add(type);
             return ApiReply.Ok(new { type = ToInt(type) });
         }
 

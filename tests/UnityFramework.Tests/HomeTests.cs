@@ -392,24 +392,8 @@ public class HomeTests : GameTest
     public void TheHomePagesChickenWalksAgainAfterEachWait()
     {
         StartToMainMenu();
-        // On the main menu as its prefab holds it: the animator's clip first, then the spine's.
-        GameObject chicken = new GameObject("chicken");
-        chicken.SetActive(false);
-        chicken.transform.SetParent(UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu).transform, false);
-        Animator animator = chicken.AddComponent<Animator>();
-        AnimClip body = chicken.AddComponent<AnimClip>();
-        body.singleAnimClip = true;
-        body.animator = animator;
-        AnimClip spine = chicken.AddComponent<AnimClip>();
-        spine.singleAnimClip = true;
-        spine.skeletonGraphic = chicken.AddComponent<Spine.Unity.SkeletonGraphic>();
-        HomePageChicken walker = chicken.AddComponent<HomePageChicken>();
-        walker.defaultAnim = "Initial";
-        walker.untimeAnim = "Move";
-        walker.SetRange(1, 2);
-        chicken.SetActive(true);
-
-        // Each walk, started as the idle clip ends, starts the next wait when it ends.
+        // The main menu's hen: each walk, started as the idle clip ends, starts the next wait when it ends.
+        Animator animator = UIManager.Instance.GetLoadedUI(EUITYPE.MainMenu).GetComponentInChildren<HomePageChicken>().GetComponent<Animator>();
         int walks = 0;
         bool walking = false;
         RunUntil(() =>
@@ -417,7 +401,7 @@ public class HomeTests : GameTest
             if (animator.GetBool("Move") && !walking) walks++;
             walking = animator.GetBool("Move");
             return walks == 3;
-        }, 8);
+        }, 60);
         Assert.Equal(3, walks);
         Assert.Empty(Errors);
     }

@@ -119,7 +119,7 @@ public class ParadiseTests : GameTest
     }
 
     [Fact]
-    public void TheWordCastleListsATappedThemesWordsAndPlaysATappedWord()
+    public void TheWordCastleListsATappedThemesWordsPlaysATappedWordAndFiveWordsDoTheDailyTask()
     {
         StartToMainMenu();
         SignIn("wx-words");
@@ -139,9 +139,24 @@ public class ParadiseTests : GameTest
         Assert.True(File.Exists(ProxyWordCastle.NetAudioSavePath + "dog.wav"));
         Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(source => source.clip == dog.CacheAudio && source.isPlaying), 1));
 
+        // Each word played is a word learned: four are not yet the daily task's five, five are.
+        for (int i = 0; i < 3; i++)
+        {
+            Field<Transform>(castle, "_wordContent").GetChild(1).GetComponent<Button>().onClick.Invoke();
+            Wait(0.5);
+        }
         Back();
         Assert.IsType<UIMainMenu>(Opened<UIMainMenu>(EUITYPE.MainMenu));
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.WordCastle));
+        Assert.False(Field<Button>(TaskRow("单词城堡学习5个单词"), "_finishBtn").gameObject.activeSelf);
+        Click(TaskRow("单词城堡学习5个单词"), "_goBtn");
+        castle = Opened<UIWordCastle>(EUITYPE.WordCastle, 10);
+        Field<Transform>(castle, "_themeContent").GetChild(1).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => Rows(castle, "_wordContent").Length > 0, 10));
+        Field<Transform>(castle, "_wordContent").GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Wait(0.5);
+        Back();
+        Assert.True(Field<Button>(TaskRow("单词城堡学习5个单词"), "_finishBtn").gameObject.activeSelf);
         Assert.Empty(Errors);
     }
 

@@ -26,6 +26,16 @@ public static partial class PrefabContent
             spell.luaScript = Lua("SpellWithMeStep");
             spell.optionButtons = Options(prefab, OptionType.Click);
         });
+        // Spelling a sentence: four blocks take its words in order, four options show them out of
+        // order; a tapped word goes to the first empty block.
+        PlayerLoop.SetPrefabContent("SpellWithMeSentenceStep", prefab =>
+        {
+            SpellWithMeStep spell = prefab.AddComponent<SpellWithMeStep>();
+            spell.luaScript = Lua("SpellWithMeSentenceStep");
+            spell.spellType = SpellType.SentenceSpell;
+            spell.letterBlocks = Enumerable.Range(0, 4).Select(i => prefab.transform.Find("Block" + i).gameObject.AddComponent<LetterBlock>()).ToArray();
+            spell.optionButtons = Options(prefab, OptionType.Click, 4);
+        });
         PlayerLoop.SetPrefabContent("ReStudyStep", prefab =>
         {
             // Its type is serialized: the step's Start sets it only after the base has read it.
@@ -58,10 +68,10 @@ public static partial class PrefabContent
         }
     }
 
-    /// <summary>A step's three option cards, Option0..2, each a button to tap.</summary>
-    private static OptionButton[] Options(GameObject owner, OptionType type)
+    /// <summary>A step's option cards, Option0, Option1, … (three unless given), each a button to tap.</summary>
+    private static OptionButton[] Options(GameObject owner, OptionType type, int count = 3)
     {
-        return Enumerable.Range(0, 3).Select(i =>
+        return Enumerable.Range(0, count).Select(i =>
         {
             GameObject card = owner.transform.Find("Option" + i).gameObject;
             card.AddComponent<Button>();

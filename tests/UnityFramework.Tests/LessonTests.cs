@@ -55,12 +55,15 @@ public class LessonTests : GameTest
     private List<Vector2> _trace;
     private int _traced;
     private int EarlyLifts;
+    /// <summary>SpellWithMe, a sentence: how many times a word is tapped before its turn.</summary>
+    private int WrongTaps;
 
     /// <summary>
     /// Plays the current step as a child does, by taps and touches: taps the card of the word said
     /// (another one on WrongSubject) and then the submit button, taps the say-with-me ball, taps the
-    /// letter that spells the word and the review's option of the word said, traces each stroke of
-    /// a letter with a finger (lifting it half way EarlyLifts times).
+    /// letter that spells the word, the words of a sentence in turn (WrongTaps times one too early)
+    /// and the review's option of the word said, traces each stroke of a letter with a finger
+    /// (lifting it half way EarlyLifts times).
     /// </summary>
     private void DriveStep()
     {
@@ -114,6 +117,13 @@ public class LessonTests : GameTest
                 _trace = null;
             }
         }
+        else if (step is SpellWithMeStep sentence && sentence.spellType == SpellType.SentenceSpell)
+        {
+            // The next word of the sentence the card shows (WrongTaps times the one after it).
+            string[] words = sentence.wordCardTxt.text.Split(' ');
+            int next = sentence.curLetterCount + (WrongTaps > 0 ? 1 : 0);
+            if (next < words.Length && Tap(sentence.optionButtons.FirstOrDefault(o => o.gameObject.activeSelf && o.Answer == words[next])) && WrongTaps > 0) WrongTaps--;
+        }
         else if (step is SpellWithMeStep spell)
         {
             WordCardData word = spell.answerWordData?.Data;
@@ -121,10 +131,12 @@ public class LessonTests : GameTest
         }
     }
 
-    /// <summary>A child's tap on an option card, once the cards take taps.</summary>
-    private static void Tap(OptionButton option)
+    /// <summary>A child's tap on an option card, once the cards take taps; whether it was tapped.</summary>
+    private static bool Tap(OptionButton option)
     {
-        if (option != null && Field<bool>(option, "handelAble")) option.GetComponent<Button>().onClick.Invoke();
+        if (option == null || !Field<bool>(option, "handelAble")) return false;
+        option.GetComponent<Button>().onClick.Invoke();
+        return true;
     }
 
     [Fact]
@@ -225,6 +237,31 @@ public class LessonTests : GameTest
         Assert.Equal(100, saved.StepScore);
         Assert.Equal(new[] { "sun", "pig", "bed" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
         Assert.IsType<PlayWithMeStep>(CurrentStep());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ASentenceIsSpeltWordByWordAndSaved()
+    {
+        StartToMainMenu();
+        WrongTaps = 1;
+        BeginStep("B1", "B1-5");
+        Assert.True(Play(() => StepIs("B1-5"), 10));
+        bool gameOver = false;
+        Assert.True(Play(() =>
+        {
+            gameOver |= UIManager.Instance.IsOpen(EUITYPE.GameOver);
+            // The next step needs the course bought: a guest is back at the steps.
+            return CurrentStep() == null && UIManager.Instance.IsOpen(EUITYPE.SpellStepChoose);
+        }, 60), "the step chooser did not return");
+
+        // A word tapped before its turn fills no block; the sentence is saved once it is spelt.
+        Assert.Equal(new[] { "选择 sun 错误", "选择 The 正确", "选择 sun 正确", "选择 is 正确", "选择 hot. 正确" }, Log.Where(l => l.StartsWith("选择 ")));
+        ArchiveTopicStep saved = Saved("B1", "B1-5");
+        Assert.True(saved.Passed);
+        Assert.Equal(100, saved.StepScore);
+        Assert.Equal("The sun is hot.", saved.ArchiveAnswerList.Single().KnowledgePoint);
+        Assert.True(gameOver);
         Assert.Empty(Errors);
     }
 

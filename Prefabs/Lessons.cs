@@ -9,8 +9,8 @@ public static partial class PrefabContent
 {
     /// <summary>
     /// The lesson screens' lists of clips and stars (each flying star with its star, the player's
-    /// head and grade pictures), each course's trial list with its topic item and step chooser
-    /// with its step item and styles.
+    /// head and grade pictures), each course's topic list and trial list with its topic item and
+    /// step chooser with its step item and styles.
     /// </summary>
     private static void Lessons()
     {
@@ -25,15 +25,11 @@ public static partial class PrefabContent
         });
         PlayerLoop.SetPrefabContent("UISayWithMe", prefab => SetField(prefab.AddComponent<UISayWithMe>(), "ScoreMeAudioClips",
             Enumerable.Range(0, 3).Select(i => new SayWithMeScoreAudioClip { ScoreAudioClip = Clips(2) }).ToArray()));
+        // The courses' lists: a topic item for each kind of topic.
+        PlayerLoop.SetPrefabContent("MainTopicItem", prefab => prefab.AddComponent<MainTopicItem>());
         PlayerLoop.SetPrefabContent("SpellTopicItem", prefab => prefab.AddComponent<SpellTopicItem>());
-        PlayerLoop.SetPrefabContent("UISpellLessonChoose", prefab =>
-        {
-            LessonTopicChoose choose = prefab.AddComponent<LessonTopicChoose>();
-            GameObject topicItem = Resources.Load<GameObject>("prefabs/SpellTopicItem");
-            choose.courseType = ECOURSES_TYPE.Spell;
-            choose.experienceClassPfb = choose.reviewClassPfb = choose.developingPlatePfb = topicItem;
-            choose.normalClassPfb = new[] { topicItem, topicItem, topicItem, topicItem, topicItem };
-        });
+        PlayerLoop.SetPrefabContent("UITopicLessonChoose", prefab => CourseList(prefab, ECOURSES_TYPE.Main, "MainTopicItem"));
+        PlayerLoop.SetPrefabContent("UISpellLessonChoose", prefab => CourseList(prefab, ECOURSES_TYPE.Spell, "SpellTopicItem"));
         PlayerLoop.SetPrefabContent("UITopicExperienceChoose", prefab =>
             prefab.AddComponent<FreeLessonChoose>().normalClassPfb = new[] { Resources.Load<GameObject>("prefabs/MainTopicItem") });
         PlayerLoop.SetPrefabContent("UISpellExperienceChoose", prefab =>
@@ -42,6 +38,16 @@ public static partial class PrefabContent
         PlayerLoop.SetPrefabContent("SpellStepItem2", prefab => prefab.AddComponent<SpellStepItem2>());
         PlayerLoop.SetPrefabContent("UITopicStepChoose", prefab => StepChoose(prefab, "MainStepItem"));
         PlayerLoop.SetPrefabContent("UISpellStepChoose", prefab => StepChoose(prefab, "SpellStepItem2"));
+    }
+
+    /// <summary>A course's topic list: its course and the topic item for every kind of topic (InitList indexes types 1 to 5).</summary>
+    private static void CourseList(GameObject prefab, ECOURSES_TYPE course, string topicItem)
+    {
+        LessonTopicChoose choose = prefab.AddComponent<LessonTopicChoose>();
+        GameObject item = Resources.Load<GameObject>("prefabs/" + topicItem);
+        choose.courseType = course;
+        choose.experienceClassPfb = choose.reviewClassPfb = choose.developingPlatePfb = item;
+        choose.normalClassPfb = new[] { item, item, item, item, item };
     }
 
     /// <summary>

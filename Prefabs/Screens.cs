@@ -49,16 +49,6 @@ public static partial class PrefabContent
             SetField(row, "_taskSprites", Sprites(8));
             Field<Image>(task, "_giftCanGet").gameObject.AddComponent<TaskGiftShake>();
         });
-        // The topic course's list: a topic item for each kind of topic.
-        PlayerLoop.SetPrefabContent("MainTopicItem", prefab => prefab.AddComponent<MainTopicItem>());
-        PlayerLoop.SetPrefabContent("UITopicLessonChoose", prefab =>
-        {
-            LessonTopicChoose choose = prefab.AddComponent<LessonTopicChoose>();
-            GameObject topicItem = Resources.Load<GameObject>("prefabs/MainTopicItem");
-            choose.courseType = ECOURSES_TYPE.Main;
-            choose.experienceClassPfb = choose.reviewClassPfb = choose.developingPlatePfb = topicItem;
-            choose.normalClassPfb = new[] { topicItem, topicItem, topicItem, topicItem, topicItem };
-        });
         // The tip window with its normal tip.
         PlayerLoop.SetPrefabContent("UITipWindow", prefab =>
         {

@@ -59,12 +59,17 @@ public static partial class PrefabContent
         });
     }
 
-    /// <summary>A scene script, shipped beside this content (Lua/name.lua).</summary>
+    /// <summary>A scene script, shipped beside this content (Lua/name.lua), after what the scripts share (Lua/Step.lua).</summary>
     private static TextAsset Lua(string name)
+    {
+        return new TextAsset(LuaFile("Step") + "\n" + LuaFile(name)) { name = name };
+    }
+
+    private static string LuaFile(string name)
     {
         using (StreamReader reader = new StreamReader(typeof(PrefabContent).Assembly.GetManifestResourceStream("Lua." + name + ".lua")))
         {
-            return new TextAsset(reader.ReadToEnd()) { name = name };
+            return reader.ReadToEnd();
         }
     }
 

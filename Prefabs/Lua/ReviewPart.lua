@@ -3,22 +3,11 @@
 local SubmitAnswer = 2008 -- EEVENT_TYPE.EEVENT_SUBMIT_ANSWER: submits the picked option
 
 function Init()
-    for i = 0, self.optionButtons.Length - 1 do
-        local option = self.optionButtons[i]
-        option:GetComponent("Button").onClick:AddListener(function()
-            option:OnPointerDown(nil)
-            option:OnPointerUp(nil)
-        end)
-        option.ChooseAnswerCallBack = function(picked, answer)
-            CS.UnityFramework.BroadcastManager.Broadcast(SubmitAnswer)
-        end
-    end
+    WireOptions(function(picked, answer)
+        CS.UnityFramework.BroadcastManager.Broadcast(SubmitAnswer)
+    end)
 end
 
 function IntoScene()
-    if self.CurSubject == 0 and self.guideStartAudioClip then
-        self:OpenGuideStart()
-    else
-        self:OpenGuideTip(true)
-    end
+    OpenGuide()
 end

@@ -4,23 +4,16 @@
 local picked, block -- the option last tapped and the block its word went to
 
 function Init()
-    for i = 0, self.optionButtons.Length - 1 do
-        local option = self.optionButtons[i]
-        option:GetComponent("Button").onClick:AddListener(function()
-            option:OnPointerDown(nil)
-            option:OnPointerUp(nil)
-        end)
-        option.ChooseAnswerCallBack = function(tapped, word)
-            picked, block = tapped, nil
-            for j = self.letterBlocks.Length - 1, 0, -1 do
-                local b = self.letterBlocks[j]
-                if b.gameObject.activeSelf and not b.Isfill then
-                    block = b
-                end
+    WireOptions(function(tapped, word)
+        picked, block = tapped, nil
+        for j = self.letterBlocks.Length - 1, 0, -1 do
+            local b = self.letterBlocks[j]
+            if b.gameObject.activeSelf and not b.Isfill then
+                block = b
             end
-            self:ReceiveAnswer(tapped, word, block)
         end
-    end
+        self:ReceiveAnswer(tapped, word, block)
+    end)
 end
 
 function IntoScene()
@@ -40,11 +33,7 @@ function IntoScene()
             option:SetLetter(words[(i + 1) % words.Length])
         end
     end
-    if self.CurSubject == 0 and self.guideStartAudioClip then
-        self:OpenGuideStart()
-    else
-        self:OpenGuideTip(true)
-    end
+    OpenGuide()
 end
 
 function LetterResult(right)

@@ -1,16 +1,9 @@
 -- Spell with me (one letter of a word): each subject's options show the word's letters, one the
 -- asked one; a tapped letter is the answer, and a spelt word moves on.
 function Init()
-    for i = 0, self.optionButtons.Length - 1 do
-        local option = self.optionButtons[i]
-        option:GetComponent("Button").onClick:AddListener(function()
-            option:OnPointerDown(nil)
-            option:OnPointerUp(nil)
-        end)
-        option.ChooseAnswerCallBack = function(picked, letter)
-            self:ReceiveAnswer(picked, letter, nil)
-        end
-    end
+    WireOptions(function(picked, letter)
+        self:ReceiveAnswer(picked, letter, nil)
+    end)
 end
 
 function IntoScene()
@@ -22,11 +15,7 @@ function IntoScene()
             option:SetLetter(letters[i])
         end
     end
-    if self.CurSubject == 0 and self.guideStartAudioClip then
-        self:OpenGuideStart()
-    else
-        self:OpenGuideTip(true)
-    end
+    OpenGuide()
 end
 
 function WordResult(right)

@@ -12,6 +12,10 @@ public class ReviewStep : StepBase
     /// 当前题目编号
     /// </summary>
     public int CurSubject { get; private set; }
+    /// <summary>
+    /// 答对题目数
+    /// </summary>
+    public int CorrectSubjectCout { get; private set; }
 
     public override void Start()
     {
@@ -51,12 +55,30 @@ public class ReviewStep : StepBase
         part.SetOperationHandel(SetHandelAble);
         part.SetNoOperationCutDownHandel(NoOperationCutDown);
         part.SetQuitHandel(SaveArchive);
+        part.SetCorrectSubjectHandle(() => CorrectSubjectCout++);
         part.BeginPart(PartSubjectNum[0]);
     }
 
     protected override void InitData()
     {
         questionDatas = GetQuestionData();
+        CorrectSubjectCout = 0;
+    }
+
+    /// <summary>
+    /// As Play with me: the score range of the count of right answers; a previous score inside it is kept.
+    /// </summary>
+    protected override void CalculateScore()
+    {
+        base.CalculateScore();
+        if (!ConfigurationManager.Instance.scoreRangeDatas.ContainsKey(questionDatas.Length))
+        {
+            XMDebug.LogError("配置表错误，找不到总题目数据 >>>", questionDatas.Length);
+            return;
+        }
+        ScoreRange range = ConfigurationManager.Instance.scoreRangeDatas[questionDatas.Length].Range[CorrectSubjectCout];
+        stepScore = LastArchiveScore >= range.start && LastArchiveScore <= range.end ? LastArchiveScore : UnityEngine.Random.Range(range.start, range.end);
+        XMDebug.Log("总得分", stepScore);
     }
 
     public override void Release()

@@ -15,8 +15,11 @@ public class UITVFitDemo : UIBase {
         base.OnResume();
     }
 
+    /// <summary>
+    /// Left empty, so the back key does nothing on this screen.
+    /// </summary>
     public override void OnBackPressed()
     {
-        base.OnBackPressed();
+        
     }
 }

@@ -277,6 +277,7 @@ public class LessonTests : GameTest
         Assert.True(saved.Passed);
         Assert.Equal(new[] { "cat", "dog", "pig" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
         Assert.All(saved.ArchiveAnswerList, a => Assert.True(a.AnswerCorrect));
+        Assert.Equal(100, saved.StepScore);
         Assert.Empty(Errors);
     }
 
@@ -336,6 +337,7 @@ public class LessonTests : GameTest
         Assert.True(saved.Passed);
         Assert.Equal(new[] { "apple", "bread", "milk" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
         Assert.All(saved.ArchiveAnswerList, a => Assert.True(a.AnswerCorrect));
+        Assert.Equal(100, saved.StepScore);
         Assert.Empty(Errors);
     }
 

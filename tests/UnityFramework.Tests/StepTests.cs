@@ -13,9 +13,9 @@ public class StepTests : GameTest
     public void AReviewPartSavesAMissMovesOnAndItsLastSubjectEndsTheStep()
     {
         StartToMainMenu();
-        TopicData topic = ProxyLesson.Instance.GetTopicById("A2");
+        TopicData topic = ProxyLesson.Instance.GetTopicById("B2");
         int mark = Log.Count;
-        GameController.Instance.BeginStep(topic, topic.StepDatas.First(s => s.Id == "A2-4"));
+        GameController.Instance.BeginStep(topic, topic.StepDatas.First(s => s.Id == "B2-1"));
 
         // The child taps another option than the word said on the first subject, then the right ones.
         Assert.True(RunUntil(() =>
@@ -27,9 +27,12 @@ public class StepTests : GameTest
             return false;
         }, 60), "the step did not end");
 
-        // A miss in a review is saved with its mistake and moves on: no second try.
-        ArchiveTopicStep saved = ArchiveManager.Instance.GetArchiveTopic("A2").GetArchiveStepById("A2-4");
+        // A miss in a review is saved with its mistake and moves on: no second try. Two right of
+        // three score in the range for 2 of 3, and the review topic's score is its steps' average.
+        ArchiveTopicStep saved = ArchiveManager.Instance.GetArchiveTopic("B2").GetArchiveStepById("B2-1");
         Assert.True(saved.Passed);
+        Assert.InRange(saved.StepScore, 66, 99);
+        Assert.Contains("设置复习课分数 " + saved.StepScore, Log);
         Assert.Equal(new[] { false, true, true }, saved.ArchiveAnswerList.Select(a => a.AnswerCorrect));
         Assert.Equal(1, saved.ArchiveAnswerList[0].MistakeTimes);
         Assert.Equal(new[] { "Init", "Answer", "IntoScene", "Result", "OutofScene", "Switch", "Answer", "IntoScene", "Result",

@@ -20,6 +20,10 @@ namespace GameServer
         public string Birthday = "";
         public string Sex = "1";
         public string UserIcon = "1";
+        /// <summary>The mobile number bound by a text message's code ("" none).</summary>
+        public string Mobile = "";
+        /// <summary>The number and code of the last text message sent ("13800000000:123456").</summary>
+        public string SentCode = "";
         public string HeadDress = "1";
         public int Privacy = 1;
         public int Coins;

@@ -1,8 +1,10 @@
 // Stands in for the game's server: answers each request the game makes, in the shapes its
 // parsers read (CmdRequestData, HttpHandleParser, ProxyPlayer, PaymentManager, ADVSystem, ...).
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -87,10 +89,10 @@ namespace GameServer
                 ["task/getReward"] = r => WithAccount(r, a => ClaimTask(a, r.Secret("type"))),
                 ["task/levelReward"] = r => WithAccount(r, a => ApiReply.Ok(LevelRewards(a))),
                 ["task/getLevelReward"] = r => WithAccount(r, a => ClaimLevel(a, ToInt(r.Secret("level")))),
-                // No text message is sent and no invite code is known: binding always fails.
-                ["SMS/SendBindCode"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "本地测试服务器不发送短信" })),
-                ["user/BindMobile"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "验证码错误" })),
-                ["user/UnbindMobile"] = r => WithAccount(r, a => ApiReply.Ok(new { code = "fail", codetext = "验证码错误" })),
+                ["SMS/SendBindCode"] = r => WithAccount(r, a => SendCode(a, r.Secret("mobile"))),
+                ["user/BindMobile"] = r => WithAccount(r, a => BindMobile(a, r.Secret("mobile"), r.Secret("mobile_code"), true)),
+                ["user/UnbindMobile"] = r => WithAccount(r, a => BindMobile(a, r.Secret("mobile"), r.Secret("mobile_code"), false)),
+                // No invite code is known.
                 ["invite/use_invite_code"] = r => ApiReply.Ok(new { code = false, msg = "邀请码无效" }),
                 ["pictureBook/getTheme"] = r => ApiReply.Ok(_catalog.PictureBookThemes),
                 ["pictureBook/list"] = PictureBooks,
@@ -161,21 +163,71 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The version the store offers (with its page), else the one the client reports, so no
-        /// update is offered.
+        /// The version the catalog offers (with its page), forced or not as the catalog says, else
+        /// the one the client reports, so no update is offered.
         /// </summary>
         private ApiReply GetVersion(ApiRequest r)
         {
-            if (_store.AppVersion != null)
+            if (_catalog.AppVersion != "")
             {
-                return ApiReply.Ok(new { url = "http://" + r.Host + "/xyyApp/apk", version = _store.AppVersion, force = 0, desp = "新版本" });
+                return ApiReply.Ok(new { url = "http://" + r.Host + "/xyyApp/apk", version = _catalog.AppVersion, force = _catalog.ForceUpdate, desp = "新版本" });
             }
             return ApiReply.Ok(new { url = "", version = r.AppVersion ?? "", force = 0, desp = "" });
         }
 
-        /// <summary>The one picture the server holds (a white pixel, PNG): the share pictures and the book covers.</summary>
-        private static readonly byte[] Picture = Convert.FromBase64String(
-            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
+        /// <summary>
+        /// The one picture the server holds, a blank (white) PNG of the screen's size, 1920 x 1080,
+        /// as wide as the start ad and the home page's pop-up ad need: the ads, the share pictures
+        /// and the book covers.
+        /// </summary>
+        private static readonly byte[] Picture = BlankPng(1920, 1080);
+
+        /// <summary>An 8-bit grey PNG of white rows, each with filter byte 0.</summary>
+        private static byte[] BlankPng(int width, int height)
+        {
+            byte[] rows = new byte[(width + 1) * height];
+            for (int i = 0; i < rows.Length; i++)
+            {
+                rows[i] = (byte)(i % (width + 1) == 0 ? 0 : 255);
+            }
+            MemoryStream pixels = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Optimal))
+            {
+                zlib.Write(rows, 0, rows.Length);
+            }
+            byte[] header = new byte[13];
+            BinaryPrimitives.WriteInt32BigEndian(header, width);
+            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
+            header[8] = 8;
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            foreach ((string type, byte[] data) in new[] { ("IHDR", header), ("IDAT", pixels.ToArray()), ("IEND", new byte[0]) })
+            {
+                byte[] chunk = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+                byte[] number = new byte[4];
+                BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
+                png.Write(number);
+                png.Write(chunk);
+                BinaryPrimitives.WriteUInt32BigEndian(number, Crc32(chunk));
+                png.Write(number);
+            }
+            return png.ToArray();
+        }
+
+        /// <summary>The CRC-32 a PNG chunk ends with.</summary>
+        private static uint Crc32(byte[] bytes)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in bytes)
+            {
+                crc ^= b;
+                for (int bit = 0; bit < 8; bit++)
+                {
+                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+                }
+            }
+            return ~crc;
+        }
 
         /// <summary>
         /// The page module's data as the operator set it; a page not in the catalog answers data
@@ -228,6 +280,32 @@ namespace GameServer
             // LoginManager reads pauth, uid, nick and how the guest's purchases went to the
             // account: a guest never has any, so there is never anything to move ("no_need").
             return ApiReply.Ok(new { code = "ok", pauth = account.PAuth, uid = account.Uid, nick = account.Nick, permission_sync = "no_need", userinfo = UserInfo(account) });
+        }
+
+        /// <summary>
+        /// The text-message service's stand-in is the server's log: a new code for the number is
+        /// printed there as the message, and kept for binding or unbinding that number.
+        /// </summary>
+        private static ApiReply SendCode(Account a, string mobile)
+        {
+            string code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
+            a.SentCode = mobile + ":" + code;
+            Console.WriteLine("text message to " + mobile + ": 验证码 " + code + "，30分钟内有效");
+            return ApiReply.Ok(new { code = "success", codetext = "" });
+        }
+
+        /// <summary>
+        /// The code last sent to that number binds it to the account, or unbinds it if it is the
+        /// bound one; anything else is refused.
+        /// </summary>
+        private static ApiReply BindMobile(Account a, string mobile, string code, bool bind)
+        {
+            if (a.SentCode != mobile + ":" + code || !bind && mobile != a.Mobile)
+            {
+                return ApiReply.Ok(new { code = "fail", codetext = "验证码错误" });
+            }
+            a.Mobile = bind ? mobile : "";
+            return ApiReply.Ok(new { code = "success", codetext = bind ? "绑定成功" : "解绑成功" });
         }
 
         private ApiReply SetUserInfo(ApiRequest r)
@@ -288,7 +366,7 @@ namespace GameServer
                     birthday = a.Birthday,
                     lastlogintype = a.LoginMode,
                     phonenumber = "",
-                    bind_mobile = "",
+                    bind_mobile = a.Mobile,
                     qqnumber = "",
                     wechatname = "",
                 },

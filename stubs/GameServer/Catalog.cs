@@ -1,5 +1,5 @@
 // Stands in for the game's server: what an operator sets on it (the page module's switches and
-// lists, products, coupons, picture books, the word castle, daily tasks).
+// lists, products, coupons, picture books, the word castle, daily tasks, the app version offered).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -26,6 +26,9 @@ namespace GameServer
         /// <summary>Each word's "speaking_url" names a file of the data folder's words/ that the server serves.</summary>
         public List<Dictionary<string, JsonElement>> Words = new List<Dictionary<string, JsonElement>>();
         public List<Dictionary<string, JsonElement>> Tasks = new List<Dictionary<string, JsonElement>>();
+        /// <summary>The app version offered as an update ("" offers none), and whether it is forced (ForceUpdate 1) or may be put off (0).</summary>
+        public string AppVersion = "";
+        public int ForceUpdate;
 
         /// <summary>An entry's value as text ("" when absent): a string's value, else the JSON.</summary>
         public static string Text(Dictionary<string, JsonElement> entry, string key)

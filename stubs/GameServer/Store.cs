@@ -22,8 +22,6 @@ namespace GameServer
         public List<Order> Orders = new List<Order>();
         /// <summary>How often each picture book was viewed, by its id.</summary>
         public Dictionary<string, int> BookViews = new Dictionary<string, int>();
-        /// <summary>The app version offered as an update; null offers none.</summary>
-        public string AppVersion;
 
         private string _file;
         private string _folder;

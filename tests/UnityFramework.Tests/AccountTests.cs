@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -185,7 +187,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void BindingAPhoneOrAnInviteCodeIsRefusedByTheServer()
+    public void ATextMessagesCodeBindsThePhoneAndAnInviteCodeIsRefused()
     {
         StartToMainMenu();
         UISetting parentCenter = OpenSettings(0);
@@ -196,16 +198,26 @@ public class AccountTests : GameTest
         Assert.True(bind.gameObject.activeSelf);
         Assert.Equal("绑定手机号", Field<Text>(bind, "_title").text);
 
+        // The server prints the text message it would send.
+        StringWriter server = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(server));
         Field<InputField>(bind, "_mobileInputLabel").text = "13800000000";
         Click(bind, "_getVerifyCodeBtn");
         Assert.True(RunUntil(() => Log.Exists(l => l.StartsWith("发送验证码响应结果->")), 10));
-        // No text message went out, so there is no wait before asking again.
-        Assert.Equal(0, Field<int>(bind, "_cdSeconds"));
-        Field<InputField>(bind, "_verifyCodeInputLabel").text = "1234";
+        Console.SetOut(console);
+        string code = Regex.Match(server.ToString(), @"13800000000\D+(\d{6})").Groups[1].Value;
+        Assert.Equal(60, Field<int>(bind, "_cdSeconds"));
+
+        Field<InputField>(bind, "_verifyCodeInputLabel").text = code + "0";
         Click(bind, "_confirmBtn");
         Assert.True(RunUntil(() => Log.Exists(l => l.StartsWith("(绑定/解绑)手机号响应结果->")), 10));
         Assert.True(bind.gameObject.activeSelf);
         Assert.False(ProxyPlayer.Instance.IsBindMobile);
+        Field<InputField>(bind, "_verifyCodeInputLabel").text = code;
+        Click(bind, "_confirmBtn");
+        Assert.True(RunUntil(() => !bind.gameObject.activeSelf, 10));
+        Assert.True(RunUntil(() => Field<Text>(account, "_bindMobileLabel").text == "已绑定：13800000000", 10));
 
         UIManager.Instance.OpenUI(EUITYPE.BindInviteCode);
         UIBindInviteCode invite = Opened<UIBindInviteCode>(EUITYPE.BindInviteCode);

@@ -153,8 +153,8 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Starts the game, as in a new process, to the end of its start, agreeing to the privacy
-    /// notice; duringStart runs every frame, as a user who answers what the start shows.
+    /// Starts the game, as in a new process, to the end of its start (or until it quits), agreeing
+    /// to the privacy notice; duringStart runs every frame, as a user who answers what the start shows.
     /// </summary>
     protected void StartToMainMenu(Action duringStart = null)
     {
@@ -186,7 +186,7 @@ public abstract class GameTest : IDisposable
                 agreed = true;
             }
             if (duringStart != null) duringStart();
-            return Log.FindIndex(mark, line => line.Contains("启动流程完毕")) >= 0;
+            return PlayerLoop.QuitRequested || Log.FindIndex(mark, line => line.Contains("启动流程完毕")) >= 0;
         }, 120), "the start did not finish: " + string.Join(" | ", Log));
     }
 

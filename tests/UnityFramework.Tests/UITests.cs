@@ -91,14 +91,28 @@ public class UITests : GameTest
     }
 
     [Fact]
-    public void TheStartOffersANewerVersionAndGoesOnWhenItIsPutOff()
+    public void TheStartOffersANewerVersionForcedOrToBePutOff()
     {
-        // The server holds a newer version than the app's.
-        string serverData = System.IO.Path.Combine(Root, "server");
-        System.IO.Directory.CreateDirectory(serverData);
-        System.IO.File.WriteAllText(System.IO.Path.Combine(serverData, "state.json"), "{\"AppVersion\":\"" + Application.version + ".1\"}");
-        StartServer(serverData);
+        // The operator offers a newer version than the app's, forced: the user can only quit.
+        string catalog = System.IO.Path.Combine(Root, "server", "catalog.json");
+        StartServer(System.IO.Path.GetDirectoryName(catalog));
+        System.IO.File.WriteAllText(catalog, System.IO.File.ReadAllText(catalog)
+            .Replace("\"AppVersion\": \"\"", "\"AppVersion\": \"" + Application.version + ".1\"").Replace("\"ForceUpdate\": 0", "\"ForceUpdate\": 1"));
+        StartToMainMenu(() =>
+        {
+            if (!PlayerLoop.QuitRequested && UIManager.Instance.IsOpen(EUITYPE.DownloadApk))
+            {
+                UIDownloadApk forced = (UIDownloadApk)UIManager.Instance.GetLoadedUI(EUITYPE.DownloadApk);
+                Assert.Equal("<color=#FF884A>更新版本后才可以继续使用哦~</color>", Field<Text>(forced, "_content").text);
+                Assert.False(Field<Button>(forced, "_closeBtn").gameObject.activeSelf);
+                Click(forced, "_cancelBtn");
+            }
+        });
+        Assert.True(PlayerLoop.QuitRequested);
 
+        // Not forced, it may be put off.
+        System.IO.File.WriteAllText(catalog, System.IO.File.ReadAllText(catalog).Replace("\"ForceUpdate\": 1", "\"ForceUpdate\": 0"));
+        UsePlayerRoot(Root);
         UIDownloadApk offer = null;
         StartToMainMenu(() =>
         {

@@ -3,6 +3,7 @@
 // controllers, clips and sprites, the listeners the editor wired) and the objects the scene holds
 // beside Client. The player loads it before it creates Client; the tests load the same.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityFramework;
@@ -62,12 +63,36 @@ public static partial class PrefabContent
         return children;
     }
 
-    /// <summary>A state controller of the project's UI, named as the scripts look it up.</summary>
+    /// <summary>A state controller of the project's UI, named as the scripts look it up; its first state shows.</summary>
     private static Controller AddController(Component target, string name, params string[] states)
     {
         Controller controller = target.gameObject.AddComponent<Controller>();
         controller.UpdateByValue(name, states);
         return controller;
+    }
+
+    /// <summary>A part the controller shows in the states given and hides in the others.</summary>
+    private static void ShowIn(Controller controller, Component part, params string[] states)
+    {
+        Relate(controller, part, ControllerProperty.Active, state => part.gameObject.SetActive(states.Contains(controller.stateValues[state])));
+    }
+
+    /// <summary>
+    /// A part's property related to the controller as the editor relates it: each state in turn is
+    /// selected, the part set as that state shows it and saved; then the first state is selected.
+    /// </summary>
+    private static void Relate(Controller controller, Component part, ControllerProperty property, Action<int> set)
+    {
+        controller.AddEmptyControl();
+        controller.properties[controller.objects.Count - 1] = property;
+        controller.SetGameObject(controller.objects.Count - 1, part.gameObject, property, part.GetComponent(Controller.GetTypeByProperty(property)));
+        for (int state = 0; state < controller.stateValues.Count; state++)
+        {
+            controller.SetSelectedIndex(state);
+            set(state);
+            controller.SaveProperties();
+        }
+        controller.SetSelectedIndex(0);
     }
 
     /// <summary>Blank sprites, as a prefab's lists of pictures hold them.</summary>

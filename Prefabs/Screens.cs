@@ -10,11 +10,12 @@ public static partial class PrefabContent
     /// <summary>The screens' prefabs and the items they list.</summary>
     private static void Screens()
     {
-        // The alert: its button item with a label and the "btnIndex" controller.
+        // The alert: its button item with a label and the "btnIndex" controller, whose states give
+        // the first and the second button their own look.
         PlayerLoop.SetPrefabContent("AlertBtnItem", prefab =>
         {
             Children<Text>(prefab.AddComponent<Button>(), 1);
-            AddController(prefab.transform, "btnIndex", "0", "1");
+            Looks(AddController(prefab.transform, "btnIndex", "0", "1"), prefab.transform);
         });
         PlayerLoop.SetPrefabContent("UIAlert", prefab =>
             SetField(prefab.AddComponent<UIAlert>(), "PrefabBtnItem", Resources.Load<GameObject>("prefabs/AlertBtnItem")));
@@ -39,13 +40,17 @@ public static partial class PrefabContent
             }
         });
         PlayerLoop.SetPrefabContent("UISetting", SettingPrefab);
-        // The task board: its login controller, the task row with a picture per task type and the
-        // claimable gift that shakes.
+        // The task board: its login controller (signed out: the login button in place of the task
+        // list), the nickname editor hidden until asked for, the task row template with a picture
+        // per task type and the claimable gift that shakes.
         PlayerLoop.SetPrefabContent("UITask", prefab =>
         {
             UITask task = prefab.AddComponent<UITask>();
-            AddController(task, "isLogin");
-            TaskItem row = Field<GameObject>(Field<UIWarpContent>(task, "_taskListView"), "goItemPrefab").AddComponent<TaskItem>();
+            Controller isLogin = AddController(task, "isLogin", "false", "true");
+            ShowIn(isLogin, Field<Button>(task, "_loginBtn"), "false");
+            ShowIn(isLogin, Field<UIWarpContent>(task, "_taskListView"), "true");
+            Field<EditInfoView>(task, "_editInfoView").gameObject.SetActive(false);
+            TaskItem row = RowTemplate(Field<UIWarpContent>(task, "_taskListView")).AddComponent<TaskItem>();
             SetField(row, "_taskSprites", Sprites(8));
             Field<Image>(task, "_giftCanGet").gameObject.AddComponent<TaskGiftShake>();
         });
@@ -155,21 +160,24 @@ public static partial class PrefabContent
     }
 
     /// <summary>
-    /// The settings screen: a tab toggle and a page prefab per tab, its overlays hidden, the bind
-    /// dialog's controllers. The account page's head; the report page's head, skill bars, course
-    /// progress items and share picture (the report drawn again, with the screenshot script); the
-    /// settings page's time and lesson toggles, a help icon and its tip's direction controller; the
-    /// discover page's ad banner and ad row items.
+    /// The settings screen: a tab toggle in its group and a page prefab per tab, its overlays (the
+    /// bind dialog among them) hidden, the bind dialog's controllers, whose states give its confirm
+    /// and code buttons their looks. The account page's head; the report page's head, skill bars,
+    /// course progress items (the bar only with data) and share picture (the report drawn again,
+    /// with the screenshot script); the settings page's time and lesson toggles, a group a row, a
+    /// help icon and its tip (the top or the bottom one as it points); the discover page's ad
+    /// banner, its ad row and row container prefabs on the list its filter watches.
     /// </summary>
     private static void SettingPrefab(GameObject prefab)
     {
         UISetting setting = prefab.AddComponent<UISetting>();
-        Children<Toggle>(Field<ToggleGroup>(setting, "_toggleGroup"), 6);
+        Choices(Field<ToggleGroup>(setting, "_toggleGroup"), 6);
         Field<SubmittingTip>(setting, "_submittingTip").gameObject.SetActive(false);
         Field<Button>(setting, "_forbidSp").gameObject.SetActive(false);
         UIBindMobile bind = Field<UIBindMobile>(setting, "_uiBindMobile");
-        AddController(bind, "status");
-        AddController(bind, "verifyStatus");
+        Looks(AddController(bind, "status", "complete", "notComplete"), Field<Button>(bind, "_confirmBtn"));
+        Looks(AddController(bind, "verifyStatus", "cding", "phoneIncorrect", "ok"), Field<Button>(bind, "_getVerifyCodeBtn"));
+        bind.gameObject.SetActive(false);
 
         MyAccountPage account = Prefab<MyAccountPage>("MyAccountPage");
         DressHead(Field<UserHead>(Field<MyAccountDisplayPage>(account, "_DisplayPage"), "_userHead"));
@@ -177,9 +185,12 @@ public static partial class PrefabContent
         ReportPage report = Prefab<ReportPage>("ReportPage");
         DressHead(Field<UserHead>(report, "_head"));
         PerformanceSliders(report);
-        AddController(Field<LessonProgressItem>(report, "_mainLessonProgress"), "haveData", "true", "false");
+        foreach (string progress in new[] { "_mainLessonProgress", "_natureLessonProgress" })
+        {
+            LessonProgressItem item = Field<LessonProgressItem>(report, progress);
+            ShowIn(AddController(item, "haveData", "true", "false"), Field<Animator>(item, "_progressAnimator"), "true");
+        }
         LessonProgressItem nature = Field<LessonProgressItem>(report, "_natureLessonProgress");
-        AddController(nature, "haveData", "true", "false");
         SetField(nature, "_courseType", ECOURSES_TYPE.Spell);
         ReportShare share = Prefab<ReportShare>("ReportScreenShot");
         share.gameObject.AddComponent<ScreenShot>();
@@ -187,16 +198,26 @@ public static partial class PrefabContent
         SetField(report, "PrefabScreenShot", share.gameObject);
 
         SettingPage settingPage = Prefab<SettingPage>("SettingPage");
-        SetField(settingPage, "_useTimeToggles", Children<Toggle>(settingPage, 4));
-        SetField(settingPage, "_useRateToggles", Children<Toggle>(settingPage, 4));
-        AddController(Field<SettingTip>(settingPage, "_settingTip"), "direct", "bottom", "top");
+        SetField(settingPage, "_useTimeToggles", Choices(Child(settingPage.transform, "useTime").AddComponent<ToggleGroup>(), 4));
+        SetField(settingPage, "_useRateToggles", Choices(Child(settingPage.transform, "useRate").AddComponent<ToggleGroup>(), 4));
+        SettingTip tip = Field<SettingTip>(settingPage, "_settingTip");
+        Controller direct = AddController(tip, "direct", "bottom", "top");
+        ShowIn(direct, Field<Image>(tip, "_bgBottom"), "bottom");
+        ShowIn(direct, Field<Text>(tip, "_bottomContentLabel"), "bottom");
+        ShowIn(direct, Field<Image>(tip, "_bg"), "top");
+        ShowIn(direct, Field<Text>(tip, "_topContentLabel"), "top");
         HelpIcon help = Children<HelpIcon>(settingPage, 1)[0];
         SetField(help, "_selfBtn", help.gameObject.AddComponent<Button>());
         SetField(help, "_tipContent", "每天可以学习的时长");
 
         DiscoverPage discover = Prefab<DiscoverPage>("DiscoverPage");
-        Field<GameObject>(Field<UIWarpContent>(discover, "_titleList"), "goItemPrefab").AddComponent<MainAdvItem>();
-        AdListLineItem adLine = Field<GameObject>(discover, "PrefabAdLineItem").AddComponent<AdListLineItem>();
+        RowTemplate(Field<UIWarpContent>(discover, "_titleList")).AddComponent<MainAdvItem>();
+        ScrollRect rows = Field<ScrollRect>(discover, "_contentScrollView");
+        rows.content = (RectTransform)Field<Transform>(discover, "_listContainer");
+        SetField(discover, "_childrenFilter", rows.gameObject.AddComponent<ScrollRectChildrenFilter>());
+        SetField(discover, "PrefabAdLineContainer", Prefab<AdListLineContainer>("AdListLineContainer").gameObject);
+        AdListLineItem adLine = Prefab<AdListLineItem>("AdListLineItem");
+        SetField(discover, "PrefabAdLineItem", adLine.gameObject);
         SetField(adLine, "_adItemList", new[] { "_AdvListItem1", "_AdvListItem2", "_AdvListItem3" }.Select(item => Field<GameObject>(adLine, item).AddComponent<AdvListItem>()).ToArray());
 
         SetField(setting, "PrefabPages", new[]
@@ -206,24 +227,29 @@ public static partial class PrefabContent
         });
     }
 
-    /// <summary>The report's skill bars: their type, result and no-data states.</summary>
+    /// <summary>The report's skill bars: the type's name, the result's look, the bar or (no data) its label.</summary>
     private static void PerformanceSliders(Component owner)
     {
         foreach (string field in new[] { "_listenSlider", "_speakSlider", "_readSlider", "_writeSlider" })
         {
             PerformanceSlider slider = Field<PerformanceSlider>(owner, field);
-            AddController(slider, "type", "listening", "speaking", "reading", "writing");
-            AddController(slider, "result", "S", "A", "B");
-            AddController(slider, "noData", "true", "false");
+            Text label = Field<Text>(slider, "_lessonTypeLabel");
+            Relate(AddController(slider, "type", "listening", "speaking", "reading", "writing"), label, ControllerProperty.TextValue,
+                state => label.text = new[] { "听力", "口语", "阅读", "书写" }[state]);
+            Looks(AddController(slider, "result", "S", "A", "B"), Field<Image>(slider, "_Fill"));
+            Controller noData = AddController(slider, "noData", "true", "false");
+            ShowIn(noData, Field<Text>(slider, "_noDataLabel"), "true");
+            ShowIn(noData, Field<Slider>(slider, "_slider"), "false");
         }
     }
 
     /// <summary>
     /// The coupon list's pictures and its coupon card (a toggle, its usable and used looks); the
-    /// title bonus's level icons and reward head; the store's scroll list with its ad, line and item
-    /// prefabs (each item's status controller and head); the exchange alert's type controller and
-    /// head; my head wear's three tabs, its pages hidden until shown, each page's head and item
-    /// prefab (the store item with its status controller).
+    /// title bonus's level icons and reward head; the store's scroll list with its ad row template,
+    /// line and line container prefabs (each item's head and status controller: owned, or its
+    /// price); the exchange alert's type controller (each type's own text and buttons) and head; my
+    /// head wear's three tabs in their group, its pages hidden until shown, each page's head and
+    /// row template (the store row with its status controller).
     /// </summary>
     private static void ShopScreens()
     {
@@ -250,26 +276,35 @@ public static partial class PrefabContent
             ScrollRect scroll = Field<ScrollRect>(mall, "_contentScrollView");
             scroll.content = (RectTransform)Field<Transform>(mall, "_listContainer");
             SetField(mall, "_childrenFilter", scroll.gameObject.AddComponent<ScrollRectChildrenFilter>());
-            Field<GameObject>(mall, "PrefabMallLineContainer").AddComponent<MallLineContainer>();
-            Field<GameObject>(Field<UIWarpContent>(Field<MainAdPage>(mall, "_mainAdPage"), "_advList"), "goItemPrefab").AddComponent<HeadAdItem>();
-            MallLineItem line = Field<GameObject>(mall, "PrefabMallLineItem").AddComponent<MallLineItem>();
+            SetField(mall, "PrefabMallLineContainer", Prefab<MallLineContainer>("MallLineContainer").gameObject);
+            RowTemplate(Field<UIWarpContent>(Field<MainAdPage>(mall, "_mainAdPage"), "_advList")).AddComponent<HeadAdItem>();
+            MallLineItem line = Prefab<MallLineItem>("MallLineItem");
+            SetField(mall, "PrefabMallLineItem", line.gameObject);
             foreach (string cell in new[] { "_MallItem1", "_MallItem2", "_MallItem3", "_MallItem4" })
             {
                 MallItem item = Field<MallItem>(line, cell);
-                AddController(item, "status", "haveGot", "notEnough", "enough");
+                Price(AddController(item, "status", "haveGot", "notEnough", "enough"), item);
                 DressHead(Field<UserHead>(item, "_mallItemImg"));
             }
         });
         PlayerLoop.SetPrefabContent("UIStoreAlert", prefab =>
         {
             UIStoreAlert alert = prefab.AddComponent<UIStoreAlert>();
-            AddController(alert, "alertType", "confirm", "success", "coinNotEnough", "getSuccess");
+            Controller type = AddController(alert, "alertType", "confirm", "success", "coinNotEnough", "getSuccess");
+            ShowIn(type, Field<Text>(alert, "_itemNameLabel"), "confirm");
+            ShowIn(type, Field<Button>(alert, "_confirmBtn"), "confirm");
+            ShowIn(type, Field<Text>(alert, "_successLabel"), "success");
+            ShowIn(type, Field<Button>(alert, "_successBtn"), "success", "getSuccess");
+            Text coinNotEnough = Children<Text>(alert, 1)[0];
+            coinNotEnough.text = "金币不足，快去学习赚金币吧";
+            ShowIn(type, coinNotEnough, "coinNotEnough");
+            ShowIn(type, Field<Button>(alert, "_studyBtn"), "coinNotEnough");
             DressHead(Field<UserHead>(alert, "_itemImg"));
         });
         PlayerLoop.SetPrefabContent("UIMyHeadDress", prefab =>
         {
             UIMyHeadDress headDress = prefab.AddComponent<UIMyHeadDress>();
-            Toggle[] tabs = Children<Toggle>(Field<ToggleGroup>(headDress, "_toggleGroup"), 3);
+            Toggle[] tabs = Choices(Field<ToggleGroup>(headDress, "_toggleGroup"), 3);
             foreach (Toggle tab in tabs) Children<Text>(tab, 1);
             SetField(headDress, "_toggles", tabs);
             foreach (string page in new[] { "_headView", "_dressStoreView", "_dressView" })
@@ -278,16 +313,16 @@ public static partial class PrefabContent
             }
             MHDDressView mine = Field<MHDDressView>(headDress, "_dressView");
             DressHead(Field<UserHead>(mine, "_userHead"));
-            MHDDressItem item = Field<GameObject>(Field<UIWarpContent>(mine, "_dressListScroll"), "goItemPrefab").AddComponent<MHDDressItem>();
+            MHDDressItem item = RowTemplate(Field<UIWarpContent>(mine, "_dressListScroll")).AddComponent<MHDDressItem>();
             DressHead(Field<UserHead>(item, "_dressIcon"));
             MHDHeadView heads = Field<MHDHeadView>(headDress, "_headView");
             DressHead(Field<UserHead>(heads, "_userHead"));
-            MHDHeadItem head = Field<GameObject>(Field<UIWarpContent>(heads, "_headListScroll"), "goItemPrefab").AddComponent<MHDHeadItem>();
+            MHDHeadItem head = RowTemplate(Field<UIWarpContent>(heads, "_headListScroll")).AddComponent<MHDHeadItem>();
             DressHead(Field<UserHead>(head, "_headIcon"));
             MHDDressStoreView store = Field<MHDDressStoreView>(headDress, "_dressStoreView");
             DressHead(Field<UserHead>(store, "_userHead"));
-            MHDDressStoreItem storeItem = Field<GameObject>(Field<UIWarpContent>(store, "_dressStoreListScroll"), "goItemPrefab").AddComponent<MHDDressStoreItem>();
-            AddController(storeItem, "status", "haveGot", "notEnough", "enough");
+            MHDDressStoreItem storeItem = RowTemplate(Field<UIWarpContent>(store, "_dressStoreListScroll")).AddComponent<MHDDressStoreItem>();
+            Price(AddController(storeItem, "status", "haveGot", "notEnough", "enough"), storeItem);
             DressHead(Field<UserHead>(storeItem, "_dressIcon"));
         });
     }
@@ -297,8 +332,8 @@ public static partial class PrefabContent
     /// (hidden; its second child the star's own clip), the home page's characters and its npc (a
     /// button, its animated body as first child and its greeting sound);
     /// the teenager lock's panels hidden until shown, the time lock's two tips; the picture book
-    /// list's theme toggle template in its group, the shelf (its items under its first child) and
-    /// the book item with its button.
+    /// list's theme toggle template in its group (the first theme's tab, the others its copies),
+    /// the shelf (its items under its first child) and the book item with its button.
     /// </summary>
     private static void HomeScreens()
     {
@@ -342,6 +377,7 @@ public static partial class PrefabContent
             UIPictureBookChoose choose = prefab.AddComponent<UIPictureBookChoose>();
             Toggle toggle = Field<GameObject>(choose, "toggleTemplate").AddComponent<Toggle>();
             toggle.group = Field<ToggleGroup>(choose, "togglesGroup");
+            toggle.transform.SetParent(toggle.group.transform, false);
             Children<Text>(toggle, 1);
             PictureBookShelfItem shelf = Prefab<PictureBookShelfItem>("PictureBookShelf");
             new GameObject("items").transform.SetParent(shelf.transform, false);
@@ -395,5 +431,39 @@ public static partial class PrefabContent
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent, false);
         return child;
+    }
+
+    /// <summary>A list's row template, hidden: the list shows only the rows it makes from it.</summary>
+    private static GameObject RowTemplate(UIWarpContent list)
+    {
+        GameObject row = Field<GameObject>(list, "goItemPrefab");
+        row.SetActive(false);
+        return row;
+    }
+
+    /// <summary>Toggles that choose one value: children of their group, each in it.</summary>
+    private static Toggle[] Choices(ToggleGroup group, int count)
+    {
+        Toggle[] toggles = Children<Toggle>(group, count);
+        foreach (Toggle toggle in toggles) toggle.group = group;
+        return toggles;
+    }
+
+    /// <summary>A picture the controller gives a look of each state's own.</summary>
+    private static void Looks(Controller controller, Component part)
+    {
+        Image image = part.GetComponent<Image>();
+        Sprite[] looks = Sprites(controller.stateValues.Count);
+        Relate(controller, image, ControllerProperty.Image, state => image.sprite = looks[state]);
+    }
+
+    /// <summary>A store item's status: owned shows its mark, the other states its price.</summary>
+    private static void Price(Controller status, Component item)
+    {
+        ShowIn(status, Field<Image>(item, "_haveCostIcon"), "haveGot");
+        foreach (string part in new[] { "_costBg", "_costIcon", "_costLabel" })
+        {
+            ShowIn(status, Field<Component>(item, part), "notEnough", "enough");
+        }
     }
 }

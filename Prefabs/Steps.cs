@@ -3,12 +3,18 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityFramework;
 
 public static partial class PrefabContent
 {
-    /// <summary>The steps' scene scripts and serialized values, the write step's skin and letters.</summary>
+    /// <summary>
+    /// The steps' root, a canvas as big as the config's build size; the steps' scene scripts and
+    /// serialized values, the write step's skin and letters.
+    /// </summary>
     private static void Steps()
     {
+        PlayerLoop.SetPrefabContent("GameController", prefab =>
+            ((RectTransform)prefab.transform).sizeDelta = new Vector2(ConfigManager.Instance.BuildWidth, ConfigManager.Instance.BuildHeight));
         // Play with me (the Practice rows use its prefab too): the step's type loads the tip that
         // asks for a card; its three cards are picked by a tap.
         PlayerLoop.SetPrefabContent("PlayWithMeStep", prefab =>

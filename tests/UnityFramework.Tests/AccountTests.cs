@@ -167,8 +167,10 @@ public class AccountTests : GameTest
         Click(parentCenter, "_closeBtn");
         Click(Opened<UIMainMenu>(EUITYPE.MainMenu), "userInfoBarBtn");
         UITask board = Opened<UITask>(EUITYPE.Task);
-        Click(board, "_editBtn");
         EditInfoView editInfo = Field<EditInfoView>(board, "_editInfoView");
+        Assert.False(editInfo.gameObject.activeSelf);
+        Click(board, "_editBtn");
+        Assert.True(editInfo.gameObject.activeSelf);
         // The view hooks its buttons in Start, on its first frame.
         Wait(0.1);
         Field<InputField>(editInfo, "_nickInput").text = "小红";
@@ -191,8 +193,9 @@ public class AccountTests : GameTest
         UISetting parentCenter = OpenSettings(0);
         SignIn("wx-bind");
         MyAccountDisplayPage account = parentCenter.GetComponentInChildren<MyAccountDisplayPage>();
-        Click(account, "_bindMobileBtn");
         UIBindMobile bind = Field<UIBindMobile>(parentCenter, "_uiBindMobile");
+        Assert.False(bind.gameObject.activeSelf);
+        Click(account, "_bindMobileBtn");
         Assert.True(bind.gameObject.activeSelf);
         Assert.Equal("绑定手机号", Field<Text>(bind, "_title").text);
 

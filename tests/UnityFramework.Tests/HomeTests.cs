@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -105,8 +107,13 @@ public class HomeTests : GameTest
         StartToMainMenu();
         UISetting setting = OpenSettings(2);
         SettingPage page = setting.GetComponentInChildren<SettingPage>();
-        Field<Toggle[]>(page, "_useTimeToggles")[0].isOn = true;
-        Field<Toggle[]>(page, "_useRateToggles")[0].isOn = true;
+        // A row keeps one choice, the last made.
+        foreach (string row in new[] { "_useTimeToggles", "_useRateToggles" })
+        {
+            Field<Toggle[]>(page, row)[1].isOn = true;
+            Field<Toggle[]>(page, row)[0].isOn = true;
+            Assert.Equal(new[] { true, false, false, false }, Field<Toggle[]>(page, row).Select(t => t.isOn));
+        }
         Assert.Equal(10, ProxyPlayer.Instance.RestTime);
         Assert.Equal(1, ProxyPlayer.Instance.RestPlayTimes);
         Click(setting, "_closeBtn");
@@ -139,6 +146,17 @@ public class HomeTests : GameTest
     [Fact]
     public void TheSettingsPagesAskBeforeMutingExplainAndSendFeedback()
     {
+        // The operator lists four articles on the discover page.
+        StartServer(Path.Combine(Root, "server"));
+        string file = Path.Combine(Root, "server", "catalog.json");
+        JsonNode catalog = JsonNode.Parse(File.ReadAllText(file));
+        string[] articles = { "字母歌", "动物单词", "颜色儿歌", "数字游戏" };
+        catalog["Pages"]["DiscoveryList"] = new JsonArray(articles.Select((title, i) => (JsonNode)new JsonObject
+        {
+            ["id"] = (i + 1).ToString(), ["title"] = title, ["url"] = "", ["pic"] = "http://127.0.0.1:" + Port + "/xyyApp/pic/" + i + ".png",
+            ["desp"] = "", ["click"] = "0", ["stat"] = "0", ["icon"] = "",
+        }).ToArray());
+        File.WriteAllText(file, catalog.ToJsonString());
         StartToMainMenu();
         UISetting setting = OpenSettings(2);
         SettingPage page = setting.GetComponentInChildren<SettingPage>();
@@ -158,9 +176,14 @@ public class HomeTests : GameTest
         Click(page.GetComponentInChildren<HelpIcon>(), "_selfBtn");
         SettingTip tip = Field<SettingTip>(page, "_settingTip");
         Assert.True(tip.gameObject.activeSelf);
-        Assert.Equal("每天可以学习的时长", Field<Text>(tip, "_topContentLabel").text);
+        Assert.Equal("每天可以学习的时长", Assert.Single(tip.GetComponentsInChildren<Text>()).text);
         Click(setting, "_forbidSp");
         Assert.False(tip.gameObject.activeSelf);
+
+        // The discover page lists the articles.
+        Field<ToggleGroup>(setting, "_toggleGroup").transform.GetChild(3).GetComponent<Toggle>().isOn = true;
+        Wait(0.1);
+        Assert.Equal(articles, setting.GetComponentInChildren<DiscoverPage>().GetComponentsInChildren<AdvListItem>().Select(item => Field<Text>(item, "_advName").text));
 
         // About us names the app and its version.
         Field<ToggleGroup>(setting, "_toggleGroup").transform.GetChild(4).GetComponent<Toggle>().isOn = true;
@@ -341,7 +364,7 @@ public class HomeTests : GameTest
         UIManager.Instance.OpenUI(EUITYPE.PictureBookChoose);
         UIPictureBookChoose choose = Opened<UIPictureBookChoose>(EUITYPE.PictureBookChoose);
         List<Toggle> themes = Field<List<Toggle>>(choose, "_toggleList");
-        Assert.Equal(new[] { "推荐", "动物", "生活" }, themes.ConvertAll(toggle => toggle.name));
+        Assert.Equal(new[] { "推荐", "动物", "生活" }, choose.GetComponentsInChildren<Toggle>().Select(toggle => toggle.name));
         Assert.True(themes[0].isOn);
         UIPictureBookContent shelves = Field<UIPictureBookContent>(choose, "scroller");
         Assert.Equal(new[] { "The Cat", "The Dog" }, Books(shelves));

@@ -147,6 +147,8 @@ public class LessonTests : GameTest
         LessonTopicChoose topics = Opened<LessonTopicChoose>(EUITYPE.TopicLessonChoose);
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.MainMenu));
         Assert.Equal(ProxyLesson.Instance.GetCoursesById("A").Topics, Field<TopicData[]>(topics, "_topicDatas"));
+        // The screen is wide enough for the trial item and every topic.
+        Assert.Equal(Enumerable.Range(0, 5), Field<List<TopicItem>>(topics, "_topicItemInViewList").Select(item => item.listIndex));
 
         // The course's own topics are bought: a guest is asked to sign in. The first item is the
         // trial lessons.

@@ -150,7 +150,10 @@ public class ShopTests : GameTest
         UITask board = Opened<UITask>(EUITYPE.Task);
         UIWarpContent list = Field<UIWarpContent>(board, "_taskListView");
         Assert.True(RunUntil(() => Field<ScrollRect>(list, "scrollRect").content.childCount == 6, 10));
-        TaskItem[] rows = Field<ScrollRect>(list, "scrollRect").content.GetComponentsInChildren<TaskItem>();
+        // Signed in, the board shows its six tasks and no login button.
+        TaskItem[] rows = board.GetComponentsInChildren<TaskItem>();
+        Assert.Equal(6, rows.Length);
+        Assert.False(Field<Button>(board, "_loginBtn").gameObject.activeInHierarchy);
         TaskItem[] claimable = rows.Where(r => Field<Button>(r, "_finishBtn").gameObject.activeSelf).ToArray();
         Assert.Equal("玩1次益智游戏", Field<Text>(Assert.Single(claimable), "_descLabel").text);
         // The rows hook their buttons in Start, on their first frame.
@@ -272,13 +275,23 @@ public class ShopTests : GameTest
         Click(Opened<UITask>(EUITYPE.Task), "_storeBtn");
         Opened<UIMall>(EUITYPE.Mall, 10);
         Wait(0.1);
-        MallItem[] goods = Opened<UIMall>(EUITYPE.Mall).GetComponentsInChildren<MallItem>().Where(m => Field<Text>(m, "_costLabel").text != "").ToArray();
+        MallItem[] goods = Opened<UIMall>(EUITYPE.Mall).GetComponentsInChildren<MallItem>();
         // 50 coins is affordable, 80 and 120 are not.
         Assert.Equal(new[] { "X 50:enough", "X 80:notEnough", "X 120:notEnough" },
-            goods.Select(m => Field<Text>(m, "_costLabel").text + ":" + Field<Controller>(m, "_statusController").stateValues[Field<Controller>(m, "_statusController").selectedIndex]));
+            goods.Select(m => Field<Text>(m, "_costLabel").text + ":" + Field<Controller>(m, "_statusController").GetSelectedState()));
+
+        // Asked for 80 coins, the alert says why it refuses and offers only to close or to study.
+        Click(goods[1], "_mallBtn");
+        UIStoreAlert refused = Opened<UIStoreAlert>(EUITYPE.StoreAlert);
+        Click(refused, "_confirmBtn");
+        Assert.True(RunUntil(() => Field<Controller>(refused, "_typeController").GetSelectedState() == "coinNotEnough", 10));
+        Assert.Equal(new[] { "_closeBtn", "_studyBtn" }, refused.GetComponentsInChildren<Button>().Select(b => b.name));
+        Assert.Equal("金币不足，快去学习赚金币吧", Assert.Single(refused.GetComponentsInChildren<Text>(), t => t.text != "").text);
+        Click(refused, "_closeBtn");
 
         Click(goods[0], "_mallBtn");
         UIStoreAlert exchange = Opened<UIStoreAlert>(EUITYPE.StoreAlert);
+        Assert.Equal(new[] { "_confirmBtn", "_closeBtn" }, exchange.GetComponentsInChildren<Button>().Select(b => b.name));
         Click(exchange, "_confirmBtn");
         Assert.True(RunUntil(() => ProxyPlayer.Instance.UserAccountInfo.GameInfo.HaveHeadDress.Contains("5"), 10));
         Assert.Equal(10, ProxyPlayer.Instance.UserAccountInfo.GameInfo.CoinTotal);

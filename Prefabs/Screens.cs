@@ -161,12 +161,13 @@ public static partial class PrefabContent
 
     /// <summary>
     /// The settings screen: a tab toggle in its group and a page prefab per tab, its overlays (the
-    /// bind dialog among them) hidden, the bind dialog's controllers, whose states give its confirm
-    /// and code buttons their looks. The account page's head; the report page's head, skill bars,
-    /// course progress items (the bar only with data) and share picture (the report drawn again,
-    /// with the screenshot script); the settings page's time and lesson toggles, a group a row, a
-    /// help icon and its tip (the top or the bottom one as it points); the discover page's ad
-    /// banner, its ad row and row container prefabs on the list its filter watches.
+    /// bind dialog and the WeChat guide among them) hidden, the bind dialog's controllers, whose
+    /// states give its confirm and code buttons their looks. The account page's head; the report
+    /// page's head, skill bars, course progress items (the bar only with data) and share picture
+    /// (the report drawn again, with the screenshot script); the settings page's time and lesson
+    /// toggles, a group a row, a help icon and its tip, hidden until asked for (the top or the
+    /// bottom one as it points); the discover page's ad banner, its ad row and row container
+    /// prefabs on the list its filter watches.
     /// </summary>
     private static void SettingPrefab(GameObject prefab)
     {
@@ -178,6 +179,7 @@ public static partial class PrefabContent
         Looks(AddController(bind, "status", "complete", "notComplete"), Field<Button>(bind, "_confirmBtn"));
         Looks(AddController(bind, "verifyStatus", "cding", "phoneIncorrect", "ok"), Field<Button>(bind, "_getVerifyCodeBtn"));
         bind.gameObject.SetActive(false);
+        Field<UIOpenWechatGuide>(setting, "_uiOpenWechatGuide").gameObject.SetActive(false);
 
         MyAccountPage account = Prefab<MyAccountPage>("MyAccountPage");
         DressHead(Field<UserHead>(Field<MyAccountDisplayPage>(account, "_DisplayPage"), "_userHead"));
@@ -206,6 +208,7 @@ public static partial class PrefabContent
         ShowIn(direct, Field<Text>(tip, "_bottomContentLabel"), "bottom");
         ShowIn(direct, Field<Image>(tip, "_bg"), "top");
         ShowIn(direct, Field<Text>(tip, "_topContentLabel"), "top");
+        tip.gameObject.SetActive(false);
         HelpIcon help = Children<HelpIcon>(settingPage, 1)[0];
         SetField(help, "_selfBtn", help.gameObject.AddComponent<Button>());
         SetField(help, "_tipContent", "每天可以学习的时长");

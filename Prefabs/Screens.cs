@@ -41,15 +41,19 @@ public static partial class PrefabContent
         });
         PlayerLoop.SetPrefabContent("UISetting", SettingPrefab);
         // The task board: its login controller (signed out: the login button in place of the task
-        // list), the nickname editor hidden until asked for, the task row template with a picture
-        // per task type and the claimable gift that shakes.
+        // list), the nickname editor hidden until asked for, its two sex toggles in a group, the
+        // task row template with a picture per task type and the claimable gift that shakes.
         PlayerLoop.SetPrefabContent("UITask", prefab =>
         {
             UITask task = prefab.AddComponent<UITask>();
             Controller isLogin = AddController(task, "isLogin", "false", "true");
             ShowIn(isLogin, Field<Button>(task, "_loginBtn"), "false");
             ShowIn(isLogin, Field<UIWarpContent>(task, "_taskListView"), "true");
-            Field<EditInfoView>(task, "_editInfoView").gameObject.SetActive(false);
+            EditInfoView editInfo = Field<EditInfoView>(task, "_editInfoView");
+            editInfo.gameObject.SetActive(false);
+            ToggleGroup sex = editInfo.gameObject.AddComponent<ToggleGroup>();
+            Field<Toggle>(editInfo, "_boy").group = sex;
+            Field<Toggle>(editInfo, "_girl").group = sex;
             TaskItem row = RowTemplate(Field<UIWarpContent>(task, "_taskListView")).AddComponent<TaskItem>();
             SetField(row, "_taskSprites", Sprites(8));
             Field<Image>(task, "_giftCanGet").gameObject.AddComponent<TaskGiftShake>();

@@ -177,6 +177,7 @@ public class AccountTests : GameTest
         Wait(0.1);
         Field<InputField>(editInfo, "_nickInput").text = "小红";
         Field<Toggle>(editInfo, "_girl").isOn = true;
+        Assert.False(Field<Toggle>(editInfo, "_boy").isOn);
         Click(editInfo, "_okBtn");
         Assert.True(RunUntil(() => !editInfo.gameObject.activeSelf, 10));
         Wait(0.5);

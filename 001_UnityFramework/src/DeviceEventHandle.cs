@@ -147,19 +147,6 @@ namespace UnityFramework
             {
                 return currentActivity.Call<T>(methodName);
             }
-            return OffDevice<T>(methodName);
-        }
-        /// <summary>
-        /// Without an activity the memory sizes are those of the disk the app's files are on;
-        /// anything else is the default value.
-        /// </summary>
-        private static T OffDevice<T>(string methodName)
-        {
-            System.IO.DriveInfo disk = new System.IO.DriveInfo(System.IO.Path.GetFullPath(Application.persistentDataPath));
-            if (methodName == "getAvailableInternalMemorySize")
-                return (T)(object)disk.AvailableFreeSpace;
-            if (methodName == "getTotalInternalMemorySize")
-                return (T)(object)disk.TotalSize;
             return default(T);
         }
         public T CallFunction<T>(string methodName, params object[] args)

@@ -55,7 +55,7 @@ namespace UnityEngine
         public static string productName { get { return "ProductName"; } }
         public static string companyName { get { return "Company"; } }
         public static string unityVersion { get { return "2019.4.0f1"; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return PlayerLoop.Platform; } }
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: audio. An AudioClip holds a real sample buffer (made on first
 // use; a clip made for an asset the checkout doesn't hold is silent); an AudioSource plays nothing
 // but is playing until its clip's length has passed on game time. The Microphone has one device
-// that records silence.
+// that records what the host gives it to hear (HostInput.Hear), or silence.
 using System;
 
 namespace UnityEngine
@@ -150,7 +150,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>One device, "Microphone", that records silence; its position advances with game time.</summary>
+    /// <summary>One device, "Microphone", that records what the host gives it to hear, or silence; its position advances with game time.</summary>
     public static class Microphone
     {
         private const string Device = "Microphone";
@@ -158,6 +158,8 @@ namespace UnityEngine
         private static bool _loop;
         /// <summary>The game time the recording started at: the device records in the engine's time, as the game's countdowns run.</summary>
         private static float _start;
+        /// <summary>What the device hears (HostInput.Hear); null: silence.</summary>
+        internal static AudioClip heard;
 
         public static string[] devices { get { return new[] { Device }; } }
 
@@ -165,6 +167,19 @@ namespace UnityEngine
         {
             if (lengthSec <= 0) throw new ArgumentException("Length of recording must be greater than zero seconds.");
             _clip = AudioClip.Create(Device, lengthSec * frequency, 1, frequency, false);
+            if (heard != null)
+            {
+                // It hears the host's sound from its start (its first channel, at the asked rate), then silence.
+                float[] sound = new float[heard.samples * heard.channels];
+                heard.GetData(sound, 0);
+                float[] data = new float[_clip.samples];
+                for (int i = 0; i < data.Length; i++)
+                {
+                    long at = (long)i * heard.frequency / frequency;
+                    if (at < heard.samples) data[i] = sound[at * heard.channels];
+                }
+                _clip.SetData(data, 0);
+            }
             _loop = loop;
             // A device begins to capture a moment after it is started: here, with the next frame.
             _start = Time.unscaledTime + PlayerLoop.FrameStep;

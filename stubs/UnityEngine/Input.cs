@@ -85,9 +85,16 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return Input.mousePosition; } set { Input.mousePosition = value; } }
 
+        /// <summary>The microphone hears the sound of a 16-bit PCM WAV file at each recording's start (null: silence).</summary>
+        public static void Hear(byte[] wav)
+        {
+            Microphone.heard = wav == null ? null : Wav.Read("heard", wav);
+        }
+
         /// <summary>Releases everything (between tests).</summary>
         public static void Clear()
         {
+            Microphone.heard = null;
             Input.keyDownFrame.Clear();
             Input.buttonDownFrame.Clear();
             Input.touchDownFrame = Input.touchMoveFrame = -1;

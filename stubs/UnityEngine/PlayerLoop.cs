@@ -27,6 +27,46 @@ namespace UnityEngine
         public static bool QuitRequested { get; private set; }
         internal static void RequestQuit() { QuitRequested = true; }
 
+        /// <summary>The platform the player runs as (Application.platform).</summary>
+        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
+
+        /// <summary>The Java classes the host registered, by name, with their static fields.</summary>
+        internal static readonly Dictionary<string, Dictionary<string, object>> JavaStatics = new Dictionary<string, Dictionary<string, object>>();
+
+        /// <summary>Registers a Java class with a static field, which AndroidJavaClass.GetStatic reads.</summary>
+        public static void SetJavaStatic(string className, string fieldName, object value)
+        {
+            if (!JavaStatics.TryGetValue(className, out Dictionary<string, object> statics)) JavaStatics[className] = statics = new Dictionary<string, object>();
+            statics[fieldName] = value;
+        }
+
+        /// <summary>The device's messages not yet sent: object name, method name, message.</summary>
+        private static readonly List<string[]> _messages = new List<string[]>();
+
+        /// <summary>
+        /// The device's UnitySendMessage, from any thread: at the start of the next frame, on the
+        /// main thread, the active object of that name gets the message by SendMessage.
+        /// </summary>
+        public static void UnitySendMessage(string objectName, string methodName, string message)
+        {
+            lock (_messages) _messages.Add(new[] { objectName, methodName, message });
+        }
+
+        private static void RunMessages()
+        {
+            string[][] due;
+            lock (_messages)
+            {
+                due = _messages.ToArray();
+                _messages.Clear();
+            }
+            foreach (string[] m in due)
+            {
+                GameObject go = GameObject.Find(m[0]);
+                if (go != null) go.SendMessage(m[1], m[2]);
+            }
+        }
+
         /// <summary>Runs one frame.</summary>
         public static void Frame()
         {
@@ -35,6 +75,7 @@ namespace UnityEngine
             try
             {
                 int frame = Time.frameCount;
+                RunMessages();
                 ResumeCoroutines(frame, Coroutine.Phase.Fixed);
                 foreach (MonoBehaviour mb in LiveBehaviours())
                 {
@@ -88,6 +129,7 @@ namespace UnityEngine
             _invokes.Clear();
             _destroyQueue.Clear();
             _prefabContent.Clear();
+            lock (_messages) _messages.Clear();
             HostInput.Clear();
             QuitRequested = false;
             Time.Reset();

@@ -2,7 +2,8 @@
 // and the scene's content, creates the scene's one object (Client), runs frames at the engine's
 // pace until Application.Quit or a limit from the command line, and prints the log. A user's input
 // from the command line (taps, keys, typing, a finger's trace) goes in through the engine's own
-// input and UI events, one after the other; --screen prints what the screen shows.
+// input and UI events, one after the other; --screen prints what the screen shows. It runs as the
+// Android player, with the app's Android side (stubs/Android) as its activity.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,8 +15,8 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    private const string Usage = "usage: UnityPlayer [--frames N] [--seconds S] [--root DIR] [--mode Release|Production] [--screen]"
-        + " [--wait S | --tap Name[#N] | --key KeyCode | --type Name=text | --trace \"x,y|Name ...\"]...";
+    private const string Usage = "usage: UnityPlayer [--frames N] [--seconds S] [--root DIR] [--mode Release|Production] [--screen] [--account NAME] [--mic FILE]"
+        + " [--wait S | --tap Name[#N] | --key KeyCode | --type Name=text | --trace \"x,y|Name ...\" | --buy PRODUCTID]...";
 
     /// <summary>The inputs in their order: option and argument.</summary>
     private static readonly List<KeyValuePair<string, string>> _inputs = new List<KeyValuePair<string, string>>();
@@ -27,12 +28,13 @@ public static class Program
     private static bool _screen;
     /// <summary>The finger's points still to go while a trace runs.</summary>
     private static Queue<Vector2> _finger;
+    private static UnityPlayerActivity _activity;
 
     public static int Main(string[] args)
     {
         int maxFrames = int.MaxValue;
         double maxSeconds = double.MaxValue;
-        string mode = null;
+        string mode = null, account = null;
         for (int i = 0; i < args.Length; i++)
         {
             string arg = i + 1 < args.Length ? args[i + 1] : null;
@@ -43,7 +45,9 @@ public static class Program
                 case "--seconds": maxSeconds = double.Parse(arg, CultureInfo.InvariantCulture); break;
                 case "--root": Environment.SetEnvironmentVariable("UNITY_PLAYER_ROOT", arg); break;
                 case "--mode": mode = arg; break;
-                case "--wait": case "--tap": case "--key": case "--type": case "--trace":
+                case "--account": account = arg; break;
+                case "--mic": HostInput.Hear(System.IO.File.ReadAllBytes(arg)); break;
+                case "--wait": case "--tap": case "--key": case "--type": case "--trace": case "--buy":
                     if (arg == null || args[i] == "--key" && !Enum.TryParse(arg, out KeyCode _) || args[i] == "--type" && !arg.Contains("=")) goto default;
                     _inputs.Add(new KeyValuePair<string, string>(args[i], arg));
                     break;
@@ -54,6 +58,7 @@ public static class Program
         Console.WriteLine("player root: " + System.IO.Path.GetDirectoryName(Application.persistentDataPath));
 
         PrefabContent.Load();
+        _activity = UnityPlayerActivity.Start(account);
 
         Client client = new GameObject("Client").AddComponent<Client>();
         if (mode != null)
@@ -145,8 +150,11 @@ public static class Program
         switch (option)
         {
             case "--key":
-                HostInput.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                // The back key closes an open web view; it reaches the game otherwise.
+                if (arg != "Escape" || !_activity.Back()) HostInput.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 return true;
+            case "--buy":
+                return _activity.Buy(arg);
             case "--tap":
                 // "Name#N": the N-th of that name, in the order --screen lists them.
                 int hash = arg.LastIndexOf('#');
@@ -290,6 +298,8 @@ public static class Program
     {
         List<Transform> screens = Screens();
         Console.WriteLine("screen " + when + ": " + string.Join(", ", screens.ConvertAll(screen => screen.name)));
+        if (_activity.Toast != null) Console.WriteLine("  toast: " + _activity.Toast);
+        if (_activity.WebView != null) Console.WriteLine("  web view: " + _activity.WebView);
         foreach (Transform t in Reachable())
         {
             GameObject go = t.gameObject;

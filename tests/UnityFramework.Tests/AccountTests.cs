@@ -12,7 +12,7 @@ using Xunit;
 public class AccountTests : GameTest
 {
     [Fact]
-    public void LoggingInOffTheDeviceEndsAsAHandledFailure()
+    public void LoggingInWithoutTheDevicesAccountEndsAsAHandledFailure()
     {
         StartToMainMenu();
         // A guest's account on the server (asked for when a guest's Apple order is checked) is
@@ -25,11 +25,11 @@ public class AccountTests : GameTest
         UIManager.Instance.OpenUI(EUITYPE.Login, ui => ((UILogin)ui).OnLoginFinish = ok => finished = ok);
         UILogin login = Opened<UILogin>(EUITYPE.Login);
 
-        // WeChat and QQ sign in on the device, which has no account here: the login fails and
-        // the page takes input again.
+        // The device's sign-in page has no account to sign in with and answers cancelled: the
+        // login fails and the page takes input again.
         Click(login, "loginBtn");
+        Assert.True(RunUntil(() => Field<bool>(login, "_handelAble"), 1));
         Assert.False(ProxyPlayer.Instance.IsLogin);
-        Assert.True(Field<bool>(login, "_handelAble"));
         Assert.Null(finished);
 
         // Going on as a guest is asked once more, then ends the page unlogged.
@@ -40,13 +40,19 @@ public class AccountTests : GameTest
         Assert.False(finished);
         UIManager.Instance.CloseUI(EUITYPE.Login);
 
-        // The parent center's account tab asks a guest to log in, with the same outcome.
+        // The parent center's account tab asks a guest to log in, with the same outcome; once the
+        // device holds an account, its page signs in with it.
         UISetting parentCenter = OpenSettings(0);
         SettingLoginPage loginPage = Field<SettingLoginPage>(parentCenter, "_loginPage");
         Assert.True(loginPage.gameObject.activeSelf);
         Click(loginPage, "_loginBtn");
+        Wait(0.1);
         Assert.False(ProxyPlayer.Instance.IsLogin);
         Assert.True(loginPage.gameObject.activeSelf);
+        Activity.Account = "wx-page";
+        Click(loginPage, "_loginBtn");
+        Assert.True(RunUntil(() => !loginPage.gameObject.activeSelf, 10));
+        Assert.True(ProxyPlayer.Instance.IsLogin);
         Assert.Empty(Errors);
     }
 
@@ -83,15 +89,17 @@ public class AccountTests : GameTest
         SignIn("wx-expired");
         // The server no longer knows this login: the task board's request is answered
         // "pauth_error", so the account is logged out and asked to log in again; the alert's
-        // login button goes to the sign-in, which fails off the device.
+        // login button signs in again on the device's page.
         ProxyPlayer.Instance.UserAccountInfo.PAuth = "expired";
         Click(Current, "userInfoBarBtn");
         Assert.True(RunUntil(() => AlertText() != null, 10));
         Assert.Equal("登录提示|登录已过期\n请重新登录|取消/登录", AlertText());
         Assert.False(ProxyPlayer.Instance.IsLogin);
         Assert.False(ProxyPlayer.Instance.LastLoginInfo.IsLogined);
+        int mark = Log.Count;
         ClickAlert("登录");
-        Assert.False(ProxyPlayer.Instance.IsLogin);
+        Assert.True(RunUntil(() => Log.FindIndex(mark, line => line.Contains("同步数据结果:True")) >= 0, 20));
+        Assert.True(ProxyPlayer.Instance.IsLogin);
 
         // The other branches of DealLoginException, each on a logged-in account.
         (GetUserInfoResultCode code, string alert, bool loggedOut)[] cases =

@@ -18,7 +18,8 @@ using Xunit;
 /// <summary>
 /// Each test runs on a fresh engine stand-in under a player root of its own, as a new process of
 /// the game, and sees the log. The server stand-in is one for all tests unless a test starts its
-/// own; the prefabs the checkout doesn't hold get the content the screens read.
+/// own; the prefabs the checkout doesn't hold get the content the screens read. The game runs as
+/// the Android player with the app's Android side stand-in, holding no account.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -29,6 +30,8 @@ public abstract class GameTest : IDisposable
     protected int Port;
     /// <summary>The test's own server, if it started one.</summary>
     protected HttpListener Server;
+    /// <summary>The app's Android side the game calls.</summary>
+    protected readonly UnityPlayerActivity Activity = UnityPlayerActivity.Start(null);
 
     private static int _sharedPort;
 
@@ -191,21 +194,18 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Signs in with WeChat. Off the device the sign-in page never answers and the device has no
-    /// id, so this does what LoginManager does with the page's answer, with a device's id; the
+    /// Signs in with WeChat: the device's sign-in page answers for the account it holds, the
     /// server makes or finds the account, LoginManager reads its reply, syncs the account and
     /// then the records.
     /// </summary>
-    protected void SignIn(string code)
+    protected void SignIn(string account)
     {
         bool? done = null;
         Callback<bool> onFinish = ok => done = ok;
         int mark = Log.Count;
         BroadcastManager.AddListener((ushort)BroadcastManager.EVENT.Unity_OnLoginFinish, onFinish);
-        SetField(LoginManager.Instance, "_loginType", LoginManager.LoginType.WeChat);
-        BroadcastManager.AddListener((ushort)EBROADCAST.LOGIN_DONE,
-            (Callback<string>)Delegate.CreateDelegate(typeof(Callback<string>), LoginManager.Instance, "OnLoginServerDone"));
-        ProxyNetData.Instance.LoginServer("weixin", "test-device", code, null, null);
+        Activity.Account = account;
+        LoginManager.Instance.OpenLoginPage();
         Assert.True(RunUntil(() => done != null, 20), "no login result");
         BroadcastManager.RemoveListener((ushort)BroadcastManager.EVENT.Unity_OnLoginFinish, onFinish);
         Assert.True(done, "the login failed");

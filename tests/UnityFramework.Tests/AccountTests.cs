@@ -177,8 +177,11 @@ public class AccountTests : GameTest
         UITask board = Opened<UITask>(EUITYPE.Task);
         Click(board, "_editBtn");
         EditInfoView editInfo = Field<EditInfoView>(board, "_editInfoView");
-        // The view hooks its buttons in Start, on its first frame.
+        // The view hooks its buttons in Start, on its first frame. An empty nick is refused by a toast.
         Wait(0.1);
+        Field<InputField>(editInfo, "_nickInput").text = " ";
+        Click(editInfo, "_okBtn");
+        Assert.Equal("昵称不能为空", Activity.Toast);
         Field<InputField>(editInfo, "_nickInput").text = "小红";
         Field<Toggle>(editInfo, "_girl").isOn = true;
         Click(editInfo, "_okBtn");

@@ -133,6 +133,9 @@ public class ArchiveTests : GameTest
         Field<Callback<ESharePlatform>>(sheet, "_callback")(ESharePlatform.QQ);
         Click(sheet, "_closeBtn");
         Assert.Contains(Log, line => line.StartsWith("Share QQ WebPage title=小宝贝的学习报告") && line.Contains("/xyyApp/report?&topic_id="));
+        // The share is answered done: the day's first share earns coins.
+        Opened<UICoinGet>(EUITYPE.CoinGet, 10);
+        UIManager.Instance.CloseUI(EUITYPE.CoinGet);
 
         // Back closes it; a topic without a record has no report and closes at once.
         Wait(0.1);

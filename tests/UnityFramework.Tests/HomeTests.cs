@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityFramework;
@@ -315,13 +314,15 @@ public class HomeTests : GameTest
         Wait(0.1);
         Assert.Same(menu, Current);
 
-        // The device reports its web view closed, as its activity calls the game.
+        // The back key closes the device's web view, which reports it closed to the game.
         int coinRefreshes = 0;
         Callback refresh = () => coinRefreshes++;
         BroadcastManager.AddListener((ushort)EProtocol.RefreshCoin, refresh);
         city.onClick.Invoke();
         Opened<UIAnimaCity>(EUITYPE.AnimaCity);
-        typeof(DeviceEventHandle).GetMethod("DeviceWebViewClosed", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(DeviceEventHandle.Instance, null);
+        Assert.Equal(UIAnimaCity.URL, Activity.WebView);
+        Assert.True(Activity.Back());
+        Wait(0.1);
         BroadcastManager.RemoveListener((ushort)EProtocol.RefreshCoin, refresh);
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.AnimaCity));
         Assert.Equal(1, coinRefreshes);

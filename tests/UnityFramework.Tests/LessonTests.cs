@@ -215,14 +215,41 @@ public class LessonTests : GameTest
         Assert.True(Play(() => StepIs("C1-1-3"), 10));
         Assert.True(Play(() => CurrentStep() == null && UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose), 300), "the step chooser did not return");
 
-        // The microphone records silence and no evaluator answers off the device: each card gets
-        // the timeout's grade.
+        // The microphone records silence: the device's scoring grades each card from it, 0.
         ArchiveTopicStep saved = Saved("C1-1", "C1-1-3");
         Assert.True(saved.Passed);
-        Assert.Equal(SayWithMeStep.OutTimeSayScoreConst, saved.StepScore);
         Assert.Equal(new[] { "cat", "dog", "pig" }, saved.ArchiveAnswerList.Select(a => a.KnowledgePoint));
-        Assert.All(saved.ArchiveAnswerList, a => Assert.Equal(SayWithMeStep.OutTimeSayScoreConst, a.AnswerScore));
-        Assert.Equal(new[] { "评分超时", "评分超时", "评分超时" }, Errors);
+        Assert.All(saved.ArchiveAnswerList, a => Assert.Equal(0, a.AnswerScore));
+
+        // Heard from a sound that fills the recording, each card grades high.
+        HostInput.Hear(Wav(8));
+        BeginStep("C1-1", "C1-1-3");
+        Assert.True(Play(() => StepIs("C1-1-3"), 10));
+        Assert.True(Play(() => CurrentStep() == null && UIManager.Instance.IsOpen(EUITYPE.TopicStepChoose), 300), "the step chooser did not return");
+        Assert.All(Saved("C1-1", "C1-1-3").ArchiveAnswerList, a => Assert.InRange(a.AnswerScore, 90, 100));
+        Assert.Empty(Errors);
+    }
+
+    /// <summary>A 16-bit mono WAV of a 200 Hz tone of that many seconds.</summary>
+    private static byte[] Wav(int seconds)
+    {
+        int rate = 16000, n = rate * seconds;
+        System.IO.MemoryStream wav = new System.IO.MemoryStream();
+        System.IO.BinaryWriter w = new System.IO.BinaryWriter(wav);
+        w.Write("RIFF"u8);
+        w.Write(36 + n * 2);
+        w.Write("WAVEfmt "u8);
+        w.Write(16);
+        w.Write((short)1);
+        w.Write((short)1);
+        w.Write(rate);
+        w.Write(rate * 2);
+        w.Write((short)2);
+        w.Write((short)16);
+        w.Write("data"u8);
+        w.Write(n * 2);
+        for (int i = 0; i < n; i++) w.Write((short)(8000 * Math.Sin(2 * Math.PI * 200 * i / rate)));
+        return wav.ToArray();
     }
 
     [Fact]

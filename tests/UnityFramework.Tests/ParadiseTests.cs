@@ -182,9 +182,9 @@ public class ParadiseTests : GameTest
         UIPicBookShare share = Opened<UIPicBookShare>(EUITYPE.PicBookShare, 10);
         Assert.NotNull(Field<RawImage>(share, "shareImg").texture);
 
-        // The sharing service reports the share done, as its callback does on the device.
-        BroadcastManager.Broadcast(BroadcastEvent.SOCIALIZE_SHARE_RESULT, true);
-        Assert.False(UIManager.Instance.IsOpen(EUITYPE.PicBookShare));
+        // The sharing service reports the share done.
+        Click(share, "wechatBtn");
+        Assert.True(RunUntil(() => !UIManager.Instance.IsOpen(EUITYPE.PicBookShare), 1));
         Assert.False(UIManager.Instance.IsOpen(EUITYPE.TipPicBookUnlock));
         Assert.True(ProxyPictureBook.Instance.CurSelectBookInfo.Unlock);
         Assert.Equal(4, ProxyPictureBook.Instance.UnlockFreeChanceLimit());

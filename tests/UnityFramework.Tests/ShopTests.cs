@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -25,8 +24,8 @@ public class ShopTests : GameTest
         Click(Current, "upgradeBtn");
         AnswerParentLock(true);
         // The device's web view shows the buy page; choosing the first product answers back.
-        Assert.True(RunUntil(() => Log.Exists(line => line.StartsWith("打开购买页面")), 1));
-        BroadcastManager.Broadcast<string>(9, "{\"msg_type\":\"buyh5\",\"buy_result\":\"Buy\",\"productid\":\"1\"}");
+        Assert.True(RunUntil(() => Activity.WebView != null, 1));
+        Assert.True(Activity.Buy("1"));
         UIPaySetting pay = Opened<UIPaySetting>(EUITYPE.PaySetting, 10);
         // The coupons issued to every account come: the best usable one is taken off the price.
         Assert.True(RunUntil(() => Field<Text>(pay, "couponSome").text == "¥ -20", 10));
@@ -191,7 +190,8 @@ public class ShopTests : GameTest
         // A free book opens in the device's web view; closing it reports the reading to the server.
         PictureBookListItem cat = Array.Find(books.GetComponentsInChildren<PictureBookListItem>(), item => item.GetInfo().Title == "The Cat");
         cat.GetComponent<Button>().onClick.Invoke();
-        typeof(DeviceEventHandle).GetMethod("DeviceWebViewClosed", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(DeviceEventHandle.Instance, null);
+        Assert.NotNull(Activity.WebView);
+        Assert.True(Activity.Back());
         Wait(0.3);
 
         UIManager.Instance.OpenUI(EUITYPE.Task);

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the player loop that the engine runs and the host drives.
-// Messages are found by name (private ones too); a frame runs Start, Update, due Invokes,
-// coroutines, LateUpdate, end-of-frame coroutines and then the deferred Destroys. Game time moves a
-// fixed step per frame, so runs repeat.
+// Messages are found by name (private ones too); a frame runs the device's messages
+// (UnitySendMessage), Start, Update, due Invokes, coroutines, LateUpdate, end-of-frame coroutines
+// and then the deferred Destroys. Game time moves a fixed step per frame, so runs repeat.
 using System;
 using System.Collections;
 using System.Collections.Generic;

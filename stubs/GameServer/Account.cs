@@ -22,7 +22,7 @@ namespace GameServer
         public string UserIcon = "1";
         /// <summary>The mobile number bound by a text message's code ("" none).</summary>
         public string Mobile = "";
-        /// <summary>The number and code of the last text message sent ("13800000000:123456").</summary>
+        /// <summary>The number, code and send time (UTC ticks) of the last text message's code not used up ("13800000000:123456:639…").</summary>
         public string SentCode = "";
         public string HeadDress = "1";
         public int Privacy = 1;

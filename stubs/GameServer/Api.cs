@@ -283,27 +283,41 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The text-message service's stand-in is the server's log: a new code for the number is
-        /// printed there as the message, and kept for binding or unbinding that number.
+        /// The text-message service's stand-in is the server's log: a code for the number is
+        /// printed there as the message, and kept for binding or unbinding that number. A code is
+        /// good for the 30 minutes the message names: asked again within them, the same code is
+        /// sent again.
         /// </summary>
         private static ApiReply SendCode(Account a, string mobile)
         {
-            string code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
-            a.SentCode = mobile + ":" + code;
+            string code = GoodCode(a, mobile);
+            if (code == null)
+            {
+                code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
+                a.SentCode = mobile + ":" + code + ":" + DateTime.UtcNow.Ticks;
+            }
             Console.WriteLine("text message to " + mobile + ": 验证码 " + code + "，30分钟内有效");
             return ApiReply.Ok(new { code = "success", codetext = "" });
         }
 
+        /// <summary>The code sent to that number while it is good, else null.</summary>
+        private static string GoodCode(Account a, string mobile)
+        {
+            string[] sent = a.SentCode.Split(':');
+            return sent.Length == 3 && sent[0] == mobile && DateTime.UtcNow < new DateTime(long.Parse(sent[2]), DateTimeKind.Utc).AddMinutes(30) ? sent[1] : null;
+        }
+
         /// <summary>
-        /// The code last sent to that number binds it to the account, or unbinds it if it is the
-        /// bound one; anything else is refused.
+        /// The code last sent to that number, while good, binds it to the account, or unbinds it if
+        /// it is the bound one, and is used up; anything else is refused.
         /// </summary>
         private static ApiReply BindMobile(Account a, string mobile, string code, bool bind)
         {
-            if (a.SentCode != mobile + ":" + code || !bind && mobile != a.Mobile)
+            if (code == null || GoodCode(a, mobile) != code || !bind && mobile != a.Mobile)
             {
                 return ApiReply.Ok(new { code = "fail", codetext = "验证码错误" });
             }
+            a.SentCode = "";
             a.Mobile = bind ? mobile : "";
             return ApiReply.Ok(new { code = "success", codetext = bind ? "绑定成功" : "解绑成功" });
         }

@@ -1,10 +1,8 @@
 // Stands in for the game's server: answers each request the game makes, in the shapes its
 // parsers read (CmdRequestData, HttpHandleParser, ProxyPlayer, PaymentManager, ADVSystem, ...).
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -176,58 +174,11 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The one picture the server holds, a blank (white) PNG of the screen's size, 1920 x 1080,
-        /// as wide as the start ad and the home page's pop-up ad need: the ads, the share pictures
-        /// and the book covers.
+        /// The one picture the server holds, a blank (white) PNG of the screen's size, 1920 x 1080
+        /// (blank.png beside this file), as wide as the start ad and the home page's pop-up ad need:
+        /// the ads, the share pictures and the book covers.
         /// </summary>
-        private static readonly byte[] Picture = BlankPng(1920, 1080);
-
-        /// <summary>An 8-bit grey PNG of white rows, each with filter byte 0.</summary>
-        private static byte[] BlankPng(int width, int height)
-        {
-            byte[] rows = new byte[(width + 1) * height];
-            for (int i = 0; i < rows.Length; i++)
-            {
-                rows[i] = (byte)(i % (width + 1) == 0 ? 0 : 255);
-            }
-            MemoryStream pixels = new MemoryStream();
-            using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Optimal))
-            {
-                zlib.Write(rows, 0, rows.Length);
-            }
-            byte[] header = new byte[13];
-            BinaryPrimitives.WriteInt32BigEndian(header, width);
-            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
-            header[8] = 8;
-            MemoryStream png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            foreach ((string type, byte[] data) in new[] { ("IHDR", header), ("IDAT", pixels.ToArray()), ("IEND", new byte[0]) })
-            {
-                byte[] chunk = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-                byte[] number = new byte[4];
-                BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
-                png.Write(number);
-                png.Write(chunk);
-                BinaryPrimitives.WriteUInt32BigEndian(number, Crc32(chunk));
-                png.Write(number);
-            }
-            return png.ToArray();
-        }
-
-        /// <summary>The CRC-32 a PNG chunk ends with.</summary>
-        private static uint Crc32(byte[] bytes)
-        {
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in bytes)
-            {
-                crc ^= b;
-                for (int bit = 0; bit < 8; bit++)
-                {
-                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-                }
-            }
-            return ~crc;
-        }
+        private static readonly byte[] Picture = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "blank.png"));
 
         /// <summary>
         /// The page module's data as the operator set it; a page not in the catalog answers data

@@ -232,26 +232,15 @@ public class LessonTests : GameTest
         Assert.Empty(Errors);
     }
 
-    /// <summary>A 16-bit mono WAV of a 200 Hz tone of that many seconds.</summary>
+    /// <summary>A 16-bit mono WAV of a 200 Hz tone of that many seconds, written as the game writes a clip.</summary>
     private static byte[] Wav(int seconds)
     {
-        int rate = 16000, n = rate * seconds;
-        System.IO.MemoryStream wav = new System.IO.MemoryStream();
-        System.IO.BinaryWriter w = new System.IO.BinaryWriter(wav);
-        w.Write("RIFF"u8);
-        w.Write(36 + n * 2);
-        w.Write("WAVEfmt "u8);
-        w.Write(16);
-        w.Write((short)1);
-        w.Write((short)1);
-        w.Write(rate);
-        w.Write(rate * 2);
-        w.Write((short)2);
-        w.Write((short)16);
-        w.Write("data"u8);
-        w.Write(n * 2);
-        for (int i = 0; i < n; i++) w.Write((short)(8000 * Math.Sin(2 * Math.PI * 200 * i / rate)));
-        return wav.ToArray();
+        int rate = 16000;
+        AudioClip tone = AudioClip.Create("tone", rate * seconds, 1, rate, false);
+        tone.SetData(Enumerable.Range(0, rate * seconds).Select(i => 0.25f * (float)Math.Sin(2 * Math.PI * 200 * i / rate)).ToArray(), 0);
+        string path = System.IO.Path.Combine(Application.persistentDataPath, "tone.wav");
+        AudioConvert.FromAudioClip(tone, path);
+        return System.IO.File.ReadAllBytes(path);
     }
 
     [Fact]
